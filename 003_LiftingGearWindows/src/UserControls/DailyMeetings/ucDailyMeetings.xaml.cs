@@ -1,0 +1,18 @@
+using LiftingGear_Windows.DialogBoxes;
+using LiftingGear_Windows.Utilities;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace LiftingGear_Windows.UserControls.DailyMeetings
+{
+    /// <summary>
+    /// Interaction logic for ucDailyMeetings.xaml
+    /// </summary>
+    public partial class ucDailyMeetings : UserControl
+    {
+        public ucDailyMeetings()
+        {
+            InitializeComponent();
+        }
+    }
+}

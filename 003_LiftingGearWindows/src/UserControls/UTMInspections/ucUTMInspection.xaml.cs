@@ -1,0 +1,19 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace LiftingGear_Windows.UserControls.UTMInspections
+{
+    /// <summary>
+    /// Interaction logic for ucUTMInspection.xaml
+    /// </summary>
+    public partial class ucUTMInspection : UserControl
+    {
+        /// <summary>
+        /// The code-behind only loads the XAML and adds no behaviour.
+        /// </summary>
+        public ucUTMInspection()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,36 @@
+/*
+ * Code-behind for a screen laid out as a Back button with a vertically scrolling list named
+ * listItems below it; the markup routes the Loaded event to UserControl_Loaded, and the
+ * constructor builds the layout first.
+ */
+using ApiManager.Constants;
+using ApiManager.PayLoadModel;
+using ApiManager.Services.AccountApiServices;
+using ApiManager.Services.APIConfigurations;
+using ApiManager.Services.HelidackInspectionServices;
+using iTextSharp.text;
+using iTextSharp.text.pdf;
+using LiftingGear_Windows.DataModel;
+using LiftingGear_Windows.ReportsGenerator;
+using System.Windows;
+using System.Windows.Controls;
+using Ookii.Dialogs.Wpf;
+
+namespace LiftingGear_Windows.UserControls
+{
+    /// <summary>
+    /// Interaction logic for ucStandardTypes.xaml
+    /// </summary>
+    public partial class ucStandardTypes : UserControl
+    {
+        public ucStandardTypes()
+        {
+            InitializeComponent();
+        }
+
+        private void UserControl_Loaded(object sender, RoutedEventArgs e)
+        {
+
+        }
+    }
+}
