@@ -1,4 +1,3 @@
-using DORVERIX.Entities.Responses;
 using System.Collections.Generic;
 using DORVERIX.Entities;
 using Newtonsoft.Json;

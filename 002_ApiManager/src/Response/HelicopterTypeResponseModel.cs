@@ -1,4 +1,3 @@
-using DORVERIX.Entities.Responses;
 using System.Collections.Generic;
 
 namespace ApiManager.Response

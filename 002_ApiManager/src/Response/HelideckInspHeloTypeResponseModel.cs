@@ -1,5 +1,4 @@
 using DORVERIX.Entities;
-using DORVERIX.Entities.Responses;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 

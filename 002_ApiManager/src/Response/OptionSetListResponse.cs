@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DORVERIX.Entities.Responses;
 using DORVERIX.Entities;
 
 namespace ApiManager.Response

@@ -1,0 +1,26 @@
+using System;
+
+namespace DORVERIX.Entities
+{
+    /// <summary>
+    /// Rope-access category; same member set as RACategoryRequestModel.
+    /// </summary>
+    public class RACategoryModel : BaseModel
+    {
+        private int _rACategoryId;
+        private string _name;
+        private string _description;
+        private DateTime _createdOn;
+        private DateTime? _modifiedOn;
+        private string _createdBy;
+        private string _modifiedBy;
+
+        public int RACategoryId { get => _rACategoryId; set => SetProperty(ref _rACategoryId, value); }
+        public string Name { get => _name; set => SetProperty(ref _name, value); }
+        public string Description { get => _description; set => SetProperty(ref _description, value); }
+        public DateTime CreatedOn { get => _createdOn; set => SetProperty(ref _createdOn, value); }
+        public DateTime? ModifiedOn { get => _modifiedOn; set => SetProperty(ref _modifiedOn, value); }
+        public string CreatedBy { get => _createdBy; set => SetProperty(ref _createdBy, value); }
+        public string ModifiedBy { get => _modifiedBy; set => SetProperty(ref _modifiedBy, value); }
+    }
+}
