@@ -295,7 +295,7 @@ namespace LiftingGear_Windows.ViewModels
                 Application.Current.Dispatcher.Invoke(() =>
                 {
                     locationPopup.Close();
-                    if (sender == null)
+                    if (sender is false)
                     {
                         new frmMessageBox
                         {

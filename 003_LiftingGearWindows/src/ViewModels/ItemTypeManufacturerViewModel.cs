@@ -156,7 +156,7 @@ namespace LiftingGear_Windows.ViewModels
             AllItemTypes = new DAL.ItemType().Get(null).OrderBy(x => x.Name).ToList();
             // ItemTypes starts as a copy of all types, sorted by name, so the picker works before
             // any category is chosen; the category setter later replaces it.
-            ItemTypes = LiftingGear_Windows.Classes.CommonMethods.CopyToList(AllItemTypes);
+            ItemTypes = LiftingGear_Windows.Classes.CommonMethods.CopyToList<ItemTypeModel>(AllItemTypes);
 
             if (_itemType != null)
             {

@@ -764,7 +764,7 @@ namespace LiftingGear_Windows.ViewModels
                     {
                         new ItemTypeCategory().DeleteAll(PopupModel.ItemType.ItemTypeID);
 
-                        var it = OriginalList.FirstOrDefault(x => x.ItemType.Id == PopupModel.ItemType.ItemTypeID);
+                        var it = OriginalList.FirstOrDefault(x => x.ItemType.ItemTypeID == PopupModel.ItemType.ItemTypeID);
 
                         if (it != null)
                             existingCategories = it.Categories;

@@ -39,6 +39,7 @@ namespace LiftingGear_Windows.ViewModels
         private bool _hasPreviousPage = false;
         private string _keyword;
         private List<LocationModel> _originalList = new List<LocationModel>(); // Store original data for filtering
+        private LiftingGear_Windows.Views.frmAddEditLocation AddEditForm;
         #endregion
 
         #region Initializing Variables...
@@ -185,7 +186,7 @@ namespace LiftingGear_Windows.ViewModels
                 System.Windows.Threading.DispatcherPriority.Background);
             }
         }
-        public LocationViewModel(bool add = false)
+        public LocationViewModel(bool isAddUpdate = false)
         {
             ItemsList = new List<LocationModel>();
             ItemsCollection = new ObservableCollection<LocationModel>();
@@ -211,7 +212,7 @@ namespace LiftingGear_Windows.ViewModels
             AvailableLocations.AddRange(available);
             LoadData();
             EditMode = false;
-            IsAddNew = add;
+            IsAddNew = isAddUpdate;
         }
 
         // Pagination execute methods...
@@ -306,10 +307,20 @@ namespace LiftingGear_Windows.ViewModels
 
         private void ExecuteEditCommand(object obj)
         {
+            CurrentModel = (LocationModel)obj;
+            IsAddNew = false;
+            AddEditForm = new LiftingGear_Windows.Views.frmAddEditLocation();
+            AddEditForm.DataContext = this;
+            AddEditForm.ShowDialog();
         }
 
         private void ExecuteAddCommand(object obj)
         {
+            CurrentModel = new LocationModel();
+            IsAddNew = true;
+            AddEditForm = new LiftingGear_Windows.Views.frmAddEditLocation();
+            AddEditForm.DataContext = this;
+            AddEditForm.ShowDialog();
         }
 
         private void ExecuteSaveCommand(object obj)
@@ -429,6 +440,7 @@ namespace LiftingGear_Windows.ViewModels
                             LoadData();
                             // Reset form after successful save...
                             ResetLocationForm();
+                            AddEditForm?.Close();
                         }));
                         OnCompleted?.Invoke(true, null);
                     }
@@ -445,6 +457,7 @@ namespace LiftingGear_Windows.ViewModels
                                 CancelText = "Cancel"
                             };
                             messageBox.ShowDialog();
+                            AddEditForm?.Close();
                         }));
                         OnCompleted?.Invoke(false, null);
                     }

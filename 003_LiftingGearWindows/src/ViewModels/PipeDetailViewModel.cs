@@ -91,7 +91,7 @@ namespace LiftingGear_Windows.ViewModels
             SaveCommand = new RelayCommand(ExecuteSaveCommand);
             BackCommand = new RelayCommand(ExecuteBackCommand);
             ItemsCollection = new ObservableCollection<PipeDetailModel>();
-            ItemsList = new PipeDetail().Get();
+            ItemsList = new PipeDetail().Get(null);
 
             foreach (var item in ItemsList)
             {

@@ -222,7 +222,7 @@ namespace LiftingGear_Windows.ViewModels
             StandardTypeList = db.Get(null).OrderBy(x => x.StandardName).ToList();
             foreach (var item in StandardTypeList)
             {
-                item.Synced = ((item.StandardID != 0 && item.IsUpdated != 1 && item.IsDeleted != 1) ? false : true);
+                item.Synced = ((item.StandardID != 0 && item.IsUpdated != 1 && item.IsDeleted != 1) ? true : false);
             }
             OriginalList = StandardTypeList.ToList();
             ApplyPagination();

@@ -61,7 +61,7 @@ namespace LiftingGear_Windows.ViewModels
             SuspectAreasList = db.Get(null).OrderBy(x => x.SusAreaName).ToList();
             foreach (var item in SuspectAreasList)
             {
-                item.Synced = ((item.SusAreaId != 0 && item.IsUpdated != 1 && item.IsDeleted != 1) ? false : true);
+                item.Synced = ((item.SusAreaId != 0 && item.IsUpdated != 1 && item.IsDeleted != 1) ? true : false);
                 SuspectAreasCollection.Add(new SuspectAreaDataModel
                 {
                     SuspectArea = item,

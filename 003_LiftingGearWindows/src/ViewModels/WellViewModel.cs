@@ -42,7 +42,7 @@ namespace LiftingGear_Windows.ViewModels
             ItemsCollection = new ObservableCollection<WellModel>();
             // Loads every stored well and copies each into the bound collection, so the list is
             // filled as soon as the screen opens.
-            ItemsList = new Well().Get();
+            ItemsList = new Well().Get(null);
             foreach (WellModel item in ItemsList)
             {
                 ItemsCollection.Add(item);
@@ -56,7 +56,7 @@ namespace LiftingGear_Windows.ViewModels
         private void ExecuteAddCommand(object obj)
         {
             CurrentModel = new WellModel();
-            frmAddEditPipeDetail Win = new frmAddEditPipeDetail();
+            frmAddEditWell Win = new frmAddEditWell();
             Win.DataContext = this;
             // ShowDialog blocks until the form closes; with this view model as DataContext, the
             // form's bindings reach CurrentModel and the commands here.

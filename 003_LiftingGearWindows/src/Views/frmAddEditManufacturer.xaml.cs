@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using LiftingGear_Windows.Utilities;
 using LiftingGear_Windows.ViewModels;
-using MaterialDesignThemes.Wpf;
 using System.Windows.Controls;
 
 namespace LiftingGear_Windows.Views
@@ -34,11 +33,11 @@ namespace LiftingGear_Windows.Views
         {
             if (this.DataContext != null)
             {
-                // The DataContext must be an ItemTypeManufacturerViewModel, and the sender a Chip,
+                // The DataContext must be an ItemTypeManufacturerViewModel, and the sender a Button,
                 // or the casts throw.
                 var ivm = ((ItemTypeManufacturerViewModel)this.DataContext);
-                var chip = (Chip)sender;
-                // The chip's Tag holds the item type ID; a null Tag converts to 0, a non-numeric
+                var chip = (Button)sender;
+                // The button's Tag holds the item type ID; a null Tag converts to 0, a non-numeric
                 // one throws.
                 ivm.RemoveItemType(Convert.ToInt32(chip.Tag));
             }

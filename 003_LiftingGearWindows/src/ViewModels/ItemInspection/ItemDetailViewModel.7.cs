@@ -267,10 +267,10 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                     // close the popup :
                     locationPopup.Close();
 
-                    // A null sender means the location was not saved. Any other sender reloads the
+                    // A false sender means the location was not saved. Any other sender reloads the
                     // list for the current rig, leaving out negative location ids and sorting by
                     // name.
-                    if (sender == null)
+                    if (sender is false)
                     {
                         frmMessageBox messageBox = new frmMessageBox()
                         {
