@@ -66,8 +66,8 @@ namespace LiftingGear_Windows.Classes
 
         public static T Execute<T>(
             string endPoint,
-            Method apiMethod,
-            string payload,
+            Method apiMethod = Method.GET,
+            string payload = null,
             Dictionary<string, Object> parameters = null,
             int? timeoutMilliseconds = null) where T : new()
         {

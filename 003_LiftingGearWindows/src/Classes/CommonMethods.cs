@@ -24,7 +24,7 @@ using Newtonsoft.Json;
 
 namespace LiftingGear_Windows.Classes
 {
-    public class CommonMethods
+    public static class CommonMethods
     {
         /// <summary>
         /// One client is shared by all downloads so connections are reused rather than opened per
@@ -39,7 +39,7 @@ namespace LiftingGear_Windows.Classes
         }
 
 
-        public static T CopyTo<T>(object obj)
+        public static T CopyTo<T>(this object obj)
         {
             Type t1 = obj.GetType();
             T t = Activator.CreateInstance<T>();
@@ -75,7 +75,7 @@ namespace LiftingGear_Windows.Classes
             return t;
         }
 
-        public static List<T> CopyToList<T>(IEnumerable<object> list)
+        public static List<T> CopyToList<T>(this IEnumerable<object> list)
         {
             List<T> listResult = new List<T>();
             foreach (var item in list)
@@ -241,7 +241,7 @@ namespace LiftingGear_Windows.Classes
             }
             return obj;
         }
-        public static void LogError(string error, string source, bool show)
+        public static void LogError(string error, string source, bool show = false)
         {
             ErrorLog errorLog = new ErrorLog
             {
@@ -459,7 +459,7 @@ namespace LiftingGear_Windows.Classes
                 return fallback;
             }
         }
-        public static BitmapImage GetBitmapImage(string url, bool view)
+        public static BitmapImage GetBitmapImage(string url, bool view = false)
         {
             var bm = new BitmapImage();
             try

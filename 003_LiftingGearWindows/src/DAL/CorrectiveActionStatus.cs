@@ -5,7 +5,6 @@
  * handles single edits, and Get reads rows back, optionally filtered by a model.
  */
 using ApiManager;
-using ApiManager.Request;
 using ApiManager.Response;
 using DORVERIX.Entities;
 using System.Collections.Generic;

@@ -590,7 +590,7 @@ namespace LiftingGear_Windows.DAL
                         Coordinates = coordinates,
                         HLA_Limitations = h.HLA_Limitations ?? "",
                         Status = h.Status ?? "",
-                        ZENNOZA = h.ZENNOZA ? "1" : "",
+                        ADNOC = h.ADNOC ? "1" : "",
                         LastInspDate = h.LastInspDate?.ToString("yyyy-MM-dd") ?? "",
                         LAAExpiryDate = h.LAAExpiryDate?.ToString("yyyy-MM-dd") ?? "",
                         AW139 = h.AW139,

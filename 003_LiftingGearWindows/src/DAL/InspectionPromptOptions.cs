@@ -30,14 +30,14 @@ namespace LiftingGear_Windows.DAL
                 foreach(var item in list)
                 {
                     item.ModifiedBy = item.ModifiedBy != null ? item.ModifiedBy : GetLoginParameter.UserId;
-                    if (item.ModifiedOn == null || !item.ModifiedOn.HasValue)
+                    if (item.ModifiedOn == default(DateTime))
                     {
                         item.ModifiedOn = DateTime.Now;
                     }
                     // A record without a SyncId takes its own Id as text, e.g. Id 42 becomes "42".
                     // A missing SyncId therefore does not make Count(true) count the row.
                     item.SyncId = item.SyncId != null ? item.SyncId : item.Id.ToString();
-                    if (item.CreatedOn == null || !item.CreatedOn.HasValue)
+                    if (item.CreatedOn == default(DateTime))
                     {
                         item.CreatedOn = DateTime.Now;
                     }

@@ -39,13 +39,13 @@ namespace LiftingGear_Windows.DAL
                     }
 
                     newItem.ModifiedBy = newItem.ModifiedBy != null ? newItem.ModifiedBy : GetLoginParameter.UserId;
-                    if (newItem.ModifiedOn == null || !newItem.ModifiedOn.HasValue)
+                    if (newItem.ModifiedOn == default(DateTime))
                     {
 
                         newItem.ModifiedOn = DateTime.Now;
                     }
                     newItem.SyncId = newItem.SyncId != null ? newItem.SyncId : newItem.Id.ToString();
-                    if (newItem.CreatedOn == null || !newItem.CreatedOn.HasValue)
+                    if (newItem.CreatedOn == default(DateTime))
                     {
 
                         newItem.CreatedOn = DateTime.Now;

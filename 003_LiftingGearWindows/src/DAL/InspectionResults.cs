@@ -37,14 +37,14 @@ namespace LiftingGear_Windows.DAL
                         ItemId = item.ItemId,
                     }).FirstOrDefault().Id;
                     item.ModifiedBy = item.ModifiedBy != null ? item.ModifiedBy : GetLoginParameter.UserId;
-                    if (item.ModifiedOn == null || !item.ModifiedOn.HasValue)
+                    if (item.ModifiedOn == default(DateTime))
                     {
                         item.ModifiedOn = DateTime.Now;
                     }
                     item.SyncId = item.SyncId != null ? item.SyncId : item.Id.ToString();
                     // Dates starting with 1900-01-01 are treated as empty and stored as null.
                     if (IsSqlEmptyDate(item.ResultDate)) item.ResultDate = null;
-                    if (item.CreatedOn == null || !item.CreatedOn.HasValue)
+                    if (item.CreatedOn == default(DateTime))
                     {
                         item.CreatedOn = DateTime.Now;
                     }

@@ -153,7 +153,7 @@ namespace LiftingGear_Windows.DAL
                 // Only maxrecords is sent as a query value.
                 request.Add("maxrecords", maxRecords);
 
-                InspectionUnitListResponse result = ApiHelper.Execute<InspectionUnitListResponse>("api/inspectionUnits/getAllInspectionUnits", Method.GET, resource: request);
+                InspectionUnitListResponse result = ApiHelper.Execute<InspectionUnitListResponse>("api/inspectionUnits/getAllInspectionUnits", Method.GET, parameters: request);
                 // The api result replaces the default only when Success is true.
                 if (result.Success)
                 {

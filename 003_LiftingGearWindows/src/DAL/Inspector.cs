@@ -131,7 +131,7 @@ namespace LiftingGear_Windows.DAL
                 // jobNo and maxrecords go to the api as query values, with defaults 0 and 10000.
                 request.Add("maxrecords", maxrecords);
 
-                InspectorListResponse result = ApiHelper.Execute<InspectorListResponse>("api/Insepector/GetInspector", Method.GET, resource: request);
+                InspectorListResponse result = ApiHelper.Execute<InspectorListResponse>("api/Insepector/GetInspector", Method.GET, parameters: request);
                 if (result.Success)
                 {
                     response = result;

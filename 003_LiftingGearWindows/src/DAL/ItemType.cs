@@ -265,8 +265,8 @@ namespace LiftingGear_Windows.DAL
                         SQLiteHelper.ExecuteQuery(ItemManufacturer, false, true, SyncParameters(item));
                         string ItemtypeCategory = "Update ItemTypeCategory Set ItemtypeId = @EntityId where LocalItemTypeId = @SyncId";
                         SQLiteHelper.ExecuteQuery(ItemtypeCategory, false, true, SyncParameters(item));
-                        string Standard = "Update Standard Set ItemtypeID = @EntityId where ItemtypeID = @EntityId";
-                        SQLiteHelper.ExecuteQuery(Standard, false, true, new List<SQLiteParameter> { new SQLiteParameter("@EntityId", item.EntityId) });
+                        string Standard = "Update Standard Set ItemtypeID = @EntityId where ItemtypeID = @SyncId";
+                        SQLiteHelper.ExecuteQuery(Standard, false, true, SyncParameters(item));
                     }
                 }
             }

@@ -173,7 +173,7 @@ namespace LiftingGear_Windows.DAL
             List<ItemTypeManufacturerModel> manufacturers = new List<ItemTypeManufacturerModel>();
             try
             {
-                string query = @"SELECT * FROM ItemTypeManufacturer WHERE LocalManId = @LocalManId";
+                string query = @"SELECT * FROM Item_Type_Manufacturer WHERE LocalManId = @LocalManId";
                 using (SQLiteCommand command = new SQLiteCommand(query, Connections.GetSqliteConnection()))
                 {
                     command.Parameters.AddWithValue("@LocalManId", itemTypeId);

@@ -26,7 +26,7 @@ namespace LiftingGear_Windows.DAL
 
         public int Delete(int id)
         {
-            int result = SQLite.Delete(new JobModel { JobNo = id });
+            int result = SQLite.Delete(new JobEquipementModel { JobEquipmentsId = id }, TABLE_NAME);
             return result;
         }
 

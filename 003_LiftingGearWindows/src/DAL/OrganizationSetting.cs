@@ -7,7 +7,6 @@
 using ApiManager.Response;
 using DORVERIX.Entities;
 using LiftingGear_Windows.Classes;
-using NLog;
 using RestSharp;
 using System;
 using System.Collections.Generic;

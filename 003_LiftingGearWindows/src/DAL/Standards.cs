@@ -2,7 +2,6 @@ using ApiManager.Requests;
 using ApiManager.Response;
 using DORVERIX.Entities;
 using LiftingGear_Windows.Classes;
-using LiftingGear_Windows.DashboardModals;
 using LiftingGear_Windows.Models;
 using Newtonsoft.Json;
 using RestSharp;

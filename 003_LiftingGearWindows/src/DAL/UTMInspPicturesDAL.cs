@@ -10,7 +10,6 @@ using DORVERIX.Entities;
 using LiftingGear_Windows.Classes;
 using LiftingGear_Windows.Models;
 using Newtonsoft.Json;
-using NLog;
 using RestSharp;
 using System;
 using System.Collections.Generic;
@@ -81,7 +80,7 @@ namespace LiftingGear_Windows.DAL
                 {
                     model.CreatedOn = DateTime.Now;
                     model.CreatedBy = (model.CreatedBy != null) ? model.CreatedBy.ToString() : GetLoginParameter.UserId;
-                    model.UTMId = SQLite.Insert<UTMInspPicturesModel>(TABLE_NAME, model, true);
+                    model.Id = SQLite.Insert<UTMInspPicturesModel>(TABLE_NAME, model, true);
                     rowsaffected = model.Id > 0 ? rowsaffected + 1 : rowsaffected;
                 }
 

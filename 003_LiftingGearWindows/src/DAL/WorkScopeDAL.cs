@@ -1,4 +1,3 @@
-using ApiManager.Request;
 using ApiManager.Response;
 using DORVERIX.Entities;
 using LiftingGear_Windows.Classes;

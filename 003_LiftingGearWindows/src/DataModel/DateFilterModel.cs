@@ -1,4 +1,3 @@
-using ApiManager.PostModel;
 using LiftingGear_Windows.DataModel;
 using System;
 using System.ComponentModel;

@@ -1,10 +1,8 @@
 using LiftingGear_Windows.Classes;
 using LiftingGear_Windows.DAL;
 using DORVERIX.Entities;
-using MaterialDesignThemes.Wpf;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using NLog;
 using System;
 using System.Windows.Threading;
 namespace LiftingGear_Windows.DataModel

@@ -75,7 +75,7 @@ namespace LiftingGear_Windows.ViewModels
                 {
                     ShowProgress = false;
                 });
-                if (result == null)
+                if (result == null || (!string.IsNullOrEmpty(result.Id) && !result.IsActiveForMobile))
                 {
                     Application.Current.Dispatcher.Invoke(() =>
                     {

@@ -1,0 +1,2 @@
+global using SQLiteManager = Zentanor.CodeBlocks.SQLiteManager;
+global using Zentanor.CodeBlocks.SQLiteManager;
