@@ -7,7 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Linq;
-using Usman.CodeBlocks.SQLiteManager;
+using Zentanor.CodeBlocks.SQLiteManager;
 
 namespace LiftingGear_Windows.DAL
 {

@@ -9,7 +9,7 @@ using DORVERIX.Entities;
 using LiftingGear_Windows.Classes;
 using System;
 using System.Collections.Generic;
-using Usman.CodeBlocks.SQLiteManager;
+using Zentanor.CodeBlocks.SQLiteManager;
 
 namespace LiftingGear_Windows.DAL
 {

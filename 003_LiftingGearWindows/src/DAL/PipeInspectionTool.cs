@@ -18,7 +18,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using Usman.CodeBlocks.SQLiteManager;
+using Zentanor.CodeBlocks.SQLiteManager;
 
 namespace LiftingGear_Windows.DAL
 {

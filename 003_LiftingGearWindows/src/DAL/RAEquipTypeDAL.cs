@@ -10,7 +10,7 @@ using LiftingGear_Windows.Classes;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Usman.CodeBlocks.SQLiteManager;
+using Zentanor.CodeBlocks.SQLiteManager;
 
 namespace LiftingGear_Windows.DAL
 {

@@ -13,7 +13,7 @@ using LiftingGear_Windows.Models;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
-using Usman.CodeBlocks.SQLiteManager;
+using Zentanor.CodeBlocks.SQLiteManager;
 
 namespace LiftingGear_Windows.DAL
 {

@@ -10,7 +10,7 @@ using LiftingGear_Windows.Models;
 using RestSharp;
 using System;
 using System.Collections.Generic;
-using Usman.CodeBlocks.SQLiteManager;
+using Zentanor.CodeBlocks.SQLiteManager;
 
 namespace LiftingGear_Windows.DAL
 {

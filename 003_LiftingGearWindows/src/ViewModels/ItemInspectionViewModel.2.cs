@@ -25,7 +25,7 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Input;
 using TrackingSystem_Windows.Methods;
-using Usman.CodeBlocks.SQLiteManager;
+using Zentanor.CodeBlocks.SQLiteManager;
 
 namespace LiftingGear_Windows.ViewModels
 {
