@@ -257,13 +257,16 @@ namespace LiftingGear_Windows.Classes
             var str = JsonConvert.SerializeObject(logList);
             File.WriteAllText(Globals.ErrorLogFilePath, str);
             if (show)
-            {
-                frmMessageBox frm = new frmMessageBox();
-                frm.BoxTitle = "Inspection Management System";
-                frm.Message = errorLog.LogMessage;
-                frm.SubmitText = "Ok, Got It";
-                frm.ShowDialog();
-            }
+                ShowErrorMessage(errorLog.LogMessage);
+        }
+
+        private static void ShowErrorMessage(string message)
+        {
+            frmMessageBox frm = new frmMessageBox();
+            frm.BoxTitle = "Inspection Management System";
+            frm.Message = message;
+            frm.SubmitText = "Ok, Got It";
+            frm.ShowDialog();
         }
         public static List<ErrorLog> GetErrorLogs()
         {

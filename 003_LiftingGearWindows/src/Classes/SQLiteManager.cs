@@ -329,6 +329,7 @@ namespace Zentanor.CodeBlocks.SQLiteManager
 
         public static void Connect()
         {
+            _schemaReadyFor = null;
             using (Open()) { }
         }
 
