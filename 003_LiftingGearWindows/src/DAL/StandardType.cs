@@ -95,6 +95,11 @@ namespace LiftingGear_Windows.DAL
             }
         }
 
+        public int GetMaxStandardTypeID()
+        {
+            return Convert.ToInt32(SQLiteHelper.ExecuteScalar("SELECT IFNULL(MAX(StandardID), 0) FROM StandardType"));
+        }
+
         public List<StandardTypeModel> GetUnsync()
         {
             try

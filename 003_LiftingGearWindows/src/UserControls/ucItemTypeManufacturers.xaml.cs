@@ -2,7 +2,6 @@
  * Code-behind for the item type manufacturers view. Its layout and content are declared in the
  * XAML that the constructor loads.
  */
-using LiftingGear_Windows.Repository;
 using LiftingGear_Windows.ViewModels;
 using Newtonsoft.Json;
 using System.Windows;

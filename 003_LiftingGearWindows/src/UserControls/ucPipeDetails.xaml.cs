@@ -3,16 +3,9 @@
  * listItems; the constructor loads that layout from the markup, and the named elements exist only
  * after InitializeComponent returns.
  */
-using ApiManager.Constants;
-using ApiManager.PayLoadModel;
-using ApiManager.Services.AccountApiServices;
-using ApiManager.Services.APIConfigurations;
-using ApiManager.Services.HelidackInspectionServices;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using LiftingGear_Windows.DataModel;
-using LiftingGear_Windows.ReportsGenerator;
-using Ookii.Dialogs.Wpf;
 using System.Windows;
 using System.Windows.Controls;
 

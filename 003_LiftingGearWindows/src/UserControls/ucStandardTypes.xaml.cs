@@ -3,18 +3,11 @@
  * listItems below it; the markup routes the Loaded event to UserControl_Loaded, and the
  * constructor builds the layout first.
  */
-using ApiManager.Constants;
-using ApiManager.PayLoadModel;
-using ApiManager.Services.AccountApiServices;
-using ApiManager.Services.APIConfigurations;
-using ApiManager.Services.HelidackInspectionServices;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using LiftingGear_Windows.DataModel;
-using LiftingGear_Windows.ReportsGenerator;
 using System.Windows;
 using System.Windows.Controls;
-using Ookii.Dialogs.Wpf;
 
 namespace LiftingGear_Windows.UserControls
 {

@@ -1,8 +1,6 @@
 using LiftingGear_Windows.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
-using LiftingGear_Windows.UserControls.Popups;
-using HeliDeckInspection.Usercontrols;
 
 namespace LiftingGear_Windows.UserControls
 {

@@ -39,7 +39,6 @@ namespace LiftingGear_Windows.ViewModels
         private bool _hasPreviousPage = false;
         private string _keyword;
         private List<LocationModel> _originalList = new List<LocationModel>(); // Store original data for filtering
-        private LiftingGear_Windows.Views.frmAddEditLocation AddEditForm;
         #endregion
 
         #region Initializing Variables...
@@ -309,18 +308,27 @@ namespace LiftingGear_Windows.ViewModels
         {
             CurrentModel = (LocationModel)obj;
             IsAddNew = false;
-            AddEditForm = new LiftingGear_Windows.Views.frmAddEditLocation();
-            AddEditForm.DataContext = this;
-            AddEditForm.ShowDialog();
+            ShowAddEditForm();
         }
 
         private void ExecuteAddCommand(object obj)
         {
             CurrentModel = new LocationModel();
             IsAddNew = true;
-            AddEditForm = new LiftingGear_Windows.Views.frmAddEditLocation();
-            AddEditForm.DataContext = this;
-            AddEditForm.ShowDialog();
+            ShowAddEditForm();
+        }
+
+        /// <summary>
+        /// Opens the form on this view model and closes it when the save reports back, as the popup
+        /// callers do.
+        /// </summary>
+        private void ShowAddEditForm()
+        {
+            var form = new LiftingGear_Windows.Views.frmAddEditLocation { DataContext = this };
+            EventHandler close = (s, e) => form.Dispatcher.Invoke(form.Close);
+            OnCompleted += close;
+            form.ShowDialog();
+            OnCompleted -= close;
         }
 
         private void ExecuteSaveCommand(object obj)
@@ -440,7 +448,6 @@ namespace LiftingGear_Windows.ViewModels
                             LoadData();
                             // Reset form after successful save...
                             ResetLocationForm();
-                            AddEditForm?.Close();
                         }));
                         OnCompleted?.Invoke(true, null);
                     }
@@ -457,7 +464,6 @@ namespace LiftingGear_Windows.ViewModels
                                 CancelText = "Cancel"
                             };
                             messageBox.ShowDialog();
-                            AddEditForm?.Close();
                         }));
                         OnCompleted?.Invoke(false, null);
                     }

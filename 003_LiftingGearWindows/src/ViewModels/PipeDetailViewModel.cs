@@ -10,7 +10,6 @@ using System.Collections.ObjectModel;
 using LiftingGear_Windows.DAL;
 using ApiManager;
 using ApiManager.Requests;
-using ApiManager.Responses;
 using System;
 
 namespace LiftingGear_Windows.ViewModels

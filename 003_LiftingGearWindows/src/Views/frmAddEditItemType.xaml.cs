@@ -1,9 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using LiftingGear_Windows.Utilities;
 using LiftingGear_Windows.ViewModels;
-using MaterialDesignThemes.Wpf;
 
 namespace LiftingGear_Windows.Views
 {

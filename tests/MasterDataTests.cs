@@ -1,0 +1,161 @@
+using ApiManager.Requests;
+using DORVERIX.Entities;
+using LiftingGear_Windows.Classes;
+using LiftingGear_Windows.DAL;
+using LiftingGear_Windows.ViewModels;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+namespace LiftingGear.Tests
+{
+    /// <summary>
+    /// Master-data saves on a fresh database. View models that hold a form in a field cannot load
+    /// under Mono; for them the test makes the DAL calls of their SaveCommand, in its order.
+    /// </summary>
+    public class MasterDataTests
+    {
+        public MasterDataTests() => TestDb.Fresh();
+
+        [Fact]
+        public void StandardTypeIsSavedListedUnsyncedAndRefusedTwice()
+        {
+            var vm = new StandardTypeViewModel();
+            vm.CurrentModel.StandardName = "ASME B30";
+            Assert.Null(vm.GetStandardType(vm.CurrentModel.StandardName));
+            var db = new StandardType();
+            Assert.Equal(1, db.InsertUpdate(vm.CurrentModel));
+            var request = CommonMethods.CopyTo<StandardTypeRequestModel>(vm.CurrentModel);
+            request.SyncId = vm.CurrentModel.Id;
+            db.Sync(new List<StandardTypeRequestModel> { request });
+
+            var list = new StandardTypeViewModel { Keyword = "asme" };
+            Assert.False(list.ItemsCollection.Single().Synced);
+            // A new entry of the same name finds a stored row with a StandardID: the save refuses it.
+            Assert.True(list.GetStandardType("asme b30").StandardID > 0);
+        }
+
+        [Fact]
+        public void StandardIsSavedWithNextIdAndRefusedTwice()
+        {
+            var db = new Standards();
+            var model = new StandardModel { Name = "EN 13889", Standardtypeid = 3, ItemtypeID = 7, IsNew = true };
+            Assert.False(db.CheckIfStandardsExists(model.Name, model.ItemtypeID));
+            Assert.Equal(1, db.InsertUpdate(model));
+            model.StandardID = db.GetMaxStandardID() + 1;
+            db.InsertUpdate(model);
+            var request = CommonMethods.CopyTo<StandardRequestModel>(model);
+            request.SyncId = model.Id;
+            db.Sync(new List<StandardRequestModel> { request });
+
+            Assert.Equal(1, db.Get(new StandardModel { Name = "EN 13889" }).Single().StandardID);
+            Assert.True(db.CheckIfStandardsExists("en 13889", 7));
+        }
+
+        [Fact]
+        public void ItemTypeIsSavedWithCategoryLinksAndRefusedTwice()
+        {
+            var db = new ItemType();
+            var model = new ItemTypeModel { Name = "Shackle", CategoryTypeId = 2, IsNew = true };
+            Assert.Null(db.GetExistingItemType(model.Name));
+            Assert.Equal(1, db.InsertUpdate(model));
+            model.SyncId = model.Id.ToString();
+            model.ItemTypeID = db.GetMaxItemTypeID() + 1;
+            db.InsertUpdate(model);
+            new ItemTypeCategory().DeleteAll(model.ItemTypeID);
+            foreach (int category in new[] { 4, 5 })
+                new ItemTypeCategory().InsertUpdate(new ItemTypeCategoryModel { CategoryId = category, ItemtypeId = model.ItemTypeID, LocalItemTypeId = model.Id });
+            var request = model.CopyTo<ItemTypeRequestModel>();
+            request.SyncId = model.Id;
+            request.CategoryId = new List<int> { 4, 5 };
+            db.Sync(new List<ItemTypeRequestModel> { request });
+
+            Assert.Equal(2, new ItemTypeCategory().Get(new ItemTypeCategoryModel { ItemtypeId = model.ItemTypeID }).Count);
+            Assert.True(db.GetExistingItemType("SHACKLE").ItemTypeID > 0);
+        }
+
+        [Fact]
+        public void ManufacturerIsSavedLinkedAndUnlinked()
+        {
+            var db = new Manufacturer();
+            var model = new ManufacturerModel { ManufactureName = "Crosby", Address = "Tulsa", ItemtypeId = 9, IsNew = true };
+            Assert.Null(db.GetExistingManufacturer(model.ManufactureName));
+            Assert.Equal(1, db.InsertUpdate(model));
+            model.SyncId = model.Id.ToString();
+            model.ManufactureId = db.GetMaxManufacturerID() + 1;
+            db.InsertUpdate(model);
+            var link = new ItemTypeManufacturerModel { ItemTypeId = 9, LocalManId = model.Id, ManufacturerId = model.ManufactureId, SyncId = model.SyncId };
+            Assert.Equal(1, new ItemTypeManufacturer().InsertUpdate(link));
+            var request = CommonMethods.CopyTo<ManufacturerRequestModel>(model);
+            request.SyncId = model.Id;
+            request.ItemTypeIdList = new List<int> { 9 };
+            request.ItemTypeManufacturer = new List<ItemTypeManufacturerRequest> { new ItemTypeManufacturerRequest { ManufactureId = model.ManufactureId, ItemTypeId = 9 } };
+            db.Sync(new List<ManufacturerRequestModel> { request });
+
+            Assert.Equal(model.Id, db.GetExistingManufacturer("Crosby").Id);
+            Assert.Equal(1, new ItemTypeManufacturer().Delete(9, model.ManufactureId));
+            Assert.Empty(new ItemTypeManufacturer().Get(new ItemTypeManufacturerModel { ManufacturerId = model.ManufactureId }));
+        }
+
+        [Fact]
+        public void LocationIsSavedListedAndRefusedTwice()
+        {
+            var vm = new LocationViewModel(isAddUpdate: true);
+            vm.CurrentModel.LocationName = "Pipe Deck";
+            Assert.False(vm.CheckIfLocationExists(vm.CurrentModel.LocationName));
+            var location = new InternalRigLocationModel { Name = "Pipe Deck" };
+            Assert.Equal(1, new InternalRigLocation().InsertUpdate(location));
+            vm.CurrentModel.InternalRigLocationId = location.LocalId;
+            vm.CurrentModel.LocalInternalLocationId = location.LocalId;
+            Assert.Equal(1, new Locations().InsertUpdate(vm.CurrentModel));
+            location.SyncId = location.LocalId.ToString();
+            new InternalRigLocation().Sync(new LocationRequestModel { InternalRigLocationList = new List<InternalRigLocationModel> { location } });
+
+            var list = new LocationViewModel { Keyword = "deck" };
+            Assert.Equal("Pipe Deck", list.ItemsCollection.Single().LocationName);
+            Assert.True(list.CheckIfLocationExists("PIPE DECK"));
+        }
+
+        [Fact]
+        public void PipeDetailIsSaved()
+        {
+            var model = new PipeDetailModel { PipeOD = "5", Grade = "S-135", Range = "2" };
+            Assert.Equal(1, new PipeDetail().InsertUpdate(model));
+            var request = CommonMethods.CopyTo<PipeDetailRequestModel>(model);
+            request.SyncId = model.Id;
+            new PipeDetail().Sync(new List<PipeDetailRequestModel> { request });
+
+            Assert.Equal("S-135", new PipeDetail().Get(null).Single().Grade);
+        }
+
+        [Fact]
+        public void PipeInspectionToolIsSaved()
+        {
+            var model = new PipeInspectionToolModel { Name = "EMI unit", SerialNumber = "SN-1", Model = "T-9" };
+            Assert.Equal(1, new PipeInspectionTool().InsertUpdate(model));
+            var request = model.CopyTo<PipeInspectionToolRequest>();
+            request.SyncId = model.Id;
+            new PipeInspectionTool().Sync(new List<PipeInspectionToolRequest> { request });
+
+            Assert.Equal("SN-1", new PipeInspectionTool().Get(null).Single().SerialNumber);
+        }
+
+        [Fact]
+        public void SopIsSavedWithNextIdAndRefusedTwice()
+        {
+            var db = new SOPDAL();
+            var model = new SOPModel { SOP = "Proof load to 2x WLL", ReportingOfficeId = 1, ItemtypeId = 7 };
+            Assert.False(db.IsSOPExists(model.SOP));
+            Assert.Equal(1, db.InsertUpdate(model));
+            model.SopId = db.GetMaxSOPID() + 1;
+            model.SyncId = model.SopId.ToString();
+            db.InsertUpdate(model);
+            var request = model.CopyTo<SOPAreaRequestModel>();
+            request.SyncId = model.SopId.ToString();
+            db.Sync(new List<SOPAreaRequestModel> { request });
+
+            Assert.Equal(1, db.Get(null).Single().SopId);
+            Assert.True(db.IsSOPExists("Proof load to 2x WLL"));
+        }
+    }
+}
