@@ -7,7 +7,8 @@ using System.Security.Cryptography;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
-var builder = WebApplication.CreateBuilder(args);
+// Settings (appsettings.json) and seed.json are read from beside the program, wherever it is started from.
+var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
 builder.Services.ConfigureHttpJsonOptions(o => o.SerializerOptions.PropertyNamingPolicy = null); // names as the DTOs spell them
 var app = builder.Build();
 var cfg = app.Configuration.GetSection("StandIn");
