@@ -2204,7 +2204,7 @@ namespace LiftingGear_Windows
 
             // Ensure we have a valid organization context (session can be stale/null after restart
             // or if user never hit Fetch Data in this session). Reload from DB as a fallback.
-			var fetchSession = new FetchDataDetailsSession().Get();
+            new FetchDataDetailsSession().Get();
             // When no organization is set, or it has no positive id, the first organization row
             // stored locally is used instead. The fetch ids must still be non-zero below.
             if (Globals.CurrentOrganization == null || !(Globals.CurrentOrganization.OrganizationId > 0))
