@@ -10,7 +10,7 @@ namespace LiftingGear.Tests
 {
     /// <summary>
     /// Starts the stand-in web API (stubs/ApiServer, a net10.0 program) on a free loopback port and
-    /// stops it on dispose. Extra arguments override its settings, e.g. "--StandIn:AccessTokenSeconds=2".
+    /// stops it on dispose. Start(...) passes settings that override its own, e.g. "--StandIn:AccessTokenSeconds=2".
     /// </summary>
     public sealed class ApiServerFixture : IDisposable
     {
@@ -23,7 +23,9 @@ namespace LiftingGear.Tests
 
         public ApiServerFixture() : this(new string[0]) { }
 
-        public ApiServerFixture(params string[] settings)
+        public static ApiServerFixture Start(params string[] settings) => new ApiServerFixture(settings);
+
+        private ApiServerFixture(string[] settings)
         {
             string project = FindProjectFolder();
             string dll = FindDll(project);

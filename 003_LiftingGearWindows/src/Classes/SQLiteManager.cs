@@ -137,10 +137,15 @@ namespace Zentanor.CodeBlocks.SQLiteManager
 
         public static int ClearTable(string tableName) => SQLiteHelper.ExecuteQuery("DELETE FROM [" + tableName + "]");
 
-        /// <summary>Writes the server id into idColumn of the row whose SyncId matches and marks it as synced. extra is never given by callers.</summary>
-        public static int UpdateSyncResult(string tableName, string idColumn, string entityId, string syncId, string extra = null) =>
-            SQLiteHelper.ExecuteQuery("UPDATE [" + tableName + "] SET [" + idColumn + "] = @entityId, IsUpdated = 0 WHERE SyncId = @syncId", args:
-                new List<SQLiteParameter> { new SQLiteParameter("@entityId", entityId), new SQLiteParameter("@syncId", syncId) });
+        /// <summary>Writes the server id into idColumn of the row whose SyncId matches and marks it as synced. extra is never given by callers.
+        /// A row inserted with SyncId "0" (CorrectiveActions, pictures, crane media...) is sent with its key as SyncId, so it is found by its key and keeps that SyncId.</summary>
+        public static int UpdateSyncResult(string tableName, string idColumn, string entityId, string syncId, string extra = null)
+        {
+            using (var con = SQLiteHelper.Open())
+                return NonQuery(con, null, "UPDATE [" + tableName + "] SET [" + idColumn + "] = @entityId, IsUpdated = 0, SyncId = @syncId WHERE SyncId = @syncId" +
+                    " OR (IFNULL(SyncId, '') IN ('', '0') AND [" + Key(con, tableName) + "] = @syncId)",
+                    new List<SQLiteParameter> { new SQLiteParameter("@entityId", entityId), new SQLiteParameter("@syncId", syncId) });
+        }
 
         /// <summary>Scalar form: the first value of a query that returns rows, else the rows affected; otherwise (or isDelete) the rows affected.</summary>
         public static object RunQuery(string query, bool isScalar = true, bool isDelete = false)
