@@ -4,9 +4,7 @@
  * slides the presenter up 20 units and fades it in. Each item's start is delayed by its
  * alternation index, so the items appear one after another instead of all at once.
  */
-using LiftingGear_Windows.Controls;
 using LiftingGear_Windows.Models;
-using LiftingGear_Windows.Repository;
 using System;
 using System.Windows;
 using System.Windows.Controls;

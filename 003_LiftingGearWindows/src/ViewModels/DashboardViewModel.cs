@@ -26,11 +26,6 @@ using LiveCharts.Wpf;
 using Zentanor.CodeBlocks.SQLiteManager;
 using LiftingGear_Windows.Models;
 using System.Collections.ObjectModel;
-using LiveCharts.Definitions.Charts;
-using LiveCharts.Helpers;
-using LiveCharts.Defaults;
-using LiveCharts.Configurations;
-using LiveCharts.Definitions.Series;
 
 
 namespace LiftingGear_Windows.ViewModels
@@ -92,8 +87,9 @@ namespace LiftingGear_Windows.ViewModels
             set { SetProperty(ref _dataObservation, value, "DataObservation"); }
         }
         /// <summary>
-        /// Holds four dictionaries, each with a single brush under the key "Brush1". They are in
-        /// the order DAL.Criticality().Get(null) returns the rows, not sorted by id.
+        /// Holds four dictionaries, each with a single brush under the key "Brush1" when its row
+        /// exists. They are in the order DAL.Criticality().Get(null) returns the rows, not sorted
+        /// by id.
         /// </summary>
         private ResourceDictionaryCollection _corPallet;
         public ObservableCollection<ItemInspectionDataModel> InspectionItems
@@ -201,16 +197,16 @@ namespace LiftingGear_Windows.ViewModels
             ResourceDictionary minDictionary = new ResourceDictionary();
             ResourceDictionary obsDictionary = new ResourceDictionary();
 
-            // When no rows come back, the four dictionaries stay empty but are still added below,
-            // so CorPallet always has four entries.
+            // A dictionary with no row of its own (fewer than four rows come back) stays empty but
+            // is still added below, so CorPallet always has four entries.
             if (items != null && items.Count > 0)
             {
                 // ColorConverter parses codes such as "#FF0000" into a Color. A code it cannot
                 // parse throws, which fails construction of the view model.
                 critDictionary.Add("Brush1", new SolidColorBrush((Color)ColorConverter.ConvertFromString(items[0].ColorCode)));
-                majDictionary.Add("Brush1", new SolidColorBrush((Color)ColorConverter.ConvertFromString(items[1].ColorCode)));
-                minDictionary.Add("Brush1", new SolidColorBrush((Color)ColorConverter.ConvertFromString(items[2].ColorCode)));
-                obsDictionary.Add("Brush1", new SolidColorBrush((Color)ColorConverter.ConvertFromString(items[3].ColorCode)));
+                if (items.Count > 1) majDictionary.Add("Brush1", new SolidColorBrush((Color)ColorConverter.ConvertFromString(items[1].ColorCode)));
+                if (items.Count > 2) minDictionary.Add("Brush1", new SolidColorBrush((Color)ColorConverter.ConvertFromString(items[2].ColorCode)));
+                if (items.Count > 3) obsDictionary.Add("Brush1", new SolidColorBrush((Color)ColorConverter.ConvertFromString(items[3].ColorCode)));
             }
 
             this.CorPallet.Add(critDictionary);
