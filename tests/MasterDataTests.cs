@@ -1,5 +1,6 @@
 using ApiManager.Requests;
 using DORVERIX.Entities;
+using LiftingGear_Windows;
 using LiftingGear_Windows.Classes;
 using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.ViewModels;
@@ -10,15 +11,21 @@ using Xunit;
 namespace LiftingGear.Tests
 {
     /// <summary>
-    /// Master-data saves on a fresh database. View models that hold a form in a field cannot load
-    /// under Mono; for them the test makes the DAL calls of their SaveCommand, in its order.
+    /// Master-data saves on a fresh database, synced to the stand-in API. View models that hold a
+    /// form in a field cannot load under Mono; for them the test makes the DAL calls of their
+    /// SaveCommand, in its order. A sync count of 1 is what makes the command report "Saved and Synced".
     /// </summary>
-    public class MasterDataTests
+    public class MasterDataTests : IClassFixture<ApiServerFixture>
     {
-        public MasterDataTests() => TestDb.Fresh();
+        public MasterDataTests(ApiServerFixture server)
+        {
+            TestDb.Fresh();
+            Globals.BASE_URL = server.BaseUrl;
+            AuthSessionManager.Login(ApiServerFixture.UserName, ApiServerFixture.Password);
+        }
 
         [Fact]
-        public void StandardTypeIsSavedListedUnsyncedAndRefusedTwice()
+        public void StandardTypeIsSavedSyncedListedAndRefusedTwice()
         {
             var vm = new StandardTypeViewModel();
             vm.CurrentModel.StandardName = "ASME B30";
@@ -27,10 +34,10 @@ namespace LiftingGear.Tests
             Assert.Equal(1, db.InsertUpdate(vm.CurrentModel));
             var request = CommonMethods.CopyTo<StandardTypeRequestModel>(vm.CurrentModel);
             request.SyncId = vm.CurrentModel.Id;
-            db.Sync(new List<StandardTypeRequestModel> { request });
+            Assert.Equal(1, db.Sync(new List<StandardTypeRequestModel> { request }));
 
             var list = new StandardTypeViewModel { Keyword = "asme" };
-            Assert.False(list.ItemsCollection.Single().Synced);
+            Assert.True(list.ItemsCollection.Single().Synced);
             // A new entry of the same name finds a stored row with a StandardID: the save refuses it.
             Assert.True(list.GetStandardType("asme b30").StandardID > 0);
         }
@@ -44,11 +51,12 @@ namespace LiftingGear.Tests
             Assert.Equal(1, db.InsertUpdate(model));
             model.StandardID = db.GetMaxStandardID() + 1;
             db.InsertUpdate(model);
+            Assert.Equal(1, model.StandardID);
             var request = CommonMethods.CopyTo<StandardRequestModel>(model);
             request.SyncId = model.Id;
-            db.Sync(new List<StandardRequestModel> { request });
+            Assert.Equal(1, db.Sync(new List<StandardRequestModel> { request }));
 
-            Assert.Equal(1, db.Get(new StandardModel { Name = "EN 13889" }).Single().StandardID);
+            Assert.Contains(db.Fetch(1, 10000).Standards, x => x.Name == "EN 13889");
             Assert.True(db.CheckIfStandardsExists("en 13889", 7));
         }
 
@@ -68,9 +76,9 @@ namespace LiftingGear.Tests
             var request = model.CopyTo<ItemTypeRequestModel>();
             request.SyncId = model.Id;
             request.CategoryId = new List<int> { 4, 5 };
-            db.Sync(new List<ItemTypeRequestModel> { request });
+            Assert.Equal(1, db.Sync(new List<ItemTypeRequestModel> { request }));
 
-            Assert.Equal(2, new ItemTypeCategory().Get(new ItemTypeCategoryModel { ItemtypeId = model.ItemTypeID }).Count);
+            Assert.Equal(2, new ItemTypeCategory().Get(new ItemTypeCategoryModel { LocalItemTypeId = model.Id }).Count);
             Assert.True(db.GetExistingItemType("SHACKLE").ItemTypeID > 0);
         }
 
@@ -90,7 +98,7 @@ namespace LiftingGear.Tests
             request.SyncId = model.Id;
             request.ItemTypeIdList = new List<int> { 9 };
             request.ItemTypeManufacturer = new List<ItemTypeManufacturerRequest> { new ItemTypeManufacturerRequest { ManufactureId = model.ManufactureId, ItemTypeId = 9 } };
-            db.Sync(new List<ManufacturerRequestModel> { request });
+            Assert.Equal(1, db.Sync(new List<ManufacturerRequestModel> { request }));
 
             Assert.Equal(model.Id, db.GetExistingManufacturer("Crosby").Id);
             Assert.Equal(1, new ItemTypeManufacturer().Delete(9, model.ManufactureId));
@@ -109,7 +117,7 @@ namespace LiftingGear.Tests
             vm.CurrentModel.LocalInternalLocationId = location.LocalId;
             Assert.Equal(1, new Locations().InsertUpdate(vm.CurrentModel));
             location.SyncId = location.LocalId.ToString();
-            new InternalRigLocation().Sync(new LocationRequestModel { InternalRigLocationList = new List<InternalRigLocationModel> { location } });
+            Assert.Equal(1, new InternalRigLocation().Sync(new LocationRequestModel { InternalRigLocationList = new List<InternalRigLocationModel> { location } }));
 
             var list = new LocationViewModel { Keyword = "deck" };
             Assert.Equal("Pipe Deck", list.ItemsCollection.Single().LocationName);
@@ -123,7 +131,7 @@ namespace LiftingGear.Tests
             Assert.Equal(1, new PipeDetail().InsertUpdate(model));
             var request = CommonMethods.CopyTo<PipeDetailRequestModel>(model);
             request.SyncId = model.Id;
-            new PipeDetail().Sync(new List<PipeDetailRequestModel> { request });
+            Assert.Equal(1, new PipeDetail().Sync(new List<PipeDetailRequestModel> { request }));
 
             Assert.Equal("S-135", new PipeDetail().Get(null).Single().Grade);
         }
@@ -135,7 +143,7 @@ namespace LiftingGear.Tests
             Assert.Equal(1, new PipeInspectionTool().InsertUpdate(model));
             var request = model.CopyTo<PipeInspectionToolRequest>();
             request.SyncId = model.Id;
-            new PipeInspectionTool().Sync(new List<PipeInspectionToolRequest> { request });
+            Assert.Equal(1, new PipeInspectionTool().Sync(new List<PipeInspectionToolRequest> { request }));
 
             Assert.Equal("SN-1", new PipeInspectionTool().Get(null).Single().SerialNumber);
         }
@@ -150,11 +158,11 @@ namespace LiftingGear.Tests
             model.SopId = db.GetMaxSOPID() + 1;
             model.SyncId = model.SopId.ToString();
             db.InsertUpdate(model);
+            Assert.Equal(1, model.SopId);
             var request = model.CopyTo<SOPAreaRequestModel>();
             request.SyncId = model.SopId.ToString();
-            db.Sync(new List<SOPAreaRequestModel> { request });
+            Assert.Equal(1, db.Sync(new List<SOPAreaRequestModel> { request }));
 
-            Assert.Equal(1, db.Get(null).Single().SopId);
             Assert.True(db.IsSOPExists("Proof load to 2x WLL"));
         }
     }
