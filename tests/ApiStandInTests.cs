@@ -70,6 +70,18 @@ namespace LiftingGear.Tests
         }
 
         [Fact]
+        public void ARefreshTokenTheServerRefusesEndsTheSession()
+        {
+            ApiLoginResponse login = AuthSessionManager.Login(ApiServerFixture.UserName, ApiServerFixture.Password);
+            login.RefreshToken = "revoked";
+            CommonMethods.SaveAuthSession(login);
+
+            Assert.False(AuthSessionManager.TryRefreshAfterUnauthorized());
+            Assert.True(AuthSessionManager.IsReLoginRequired);
+            Assert.Null(AuthSessionManager.GetAccessToken());
+        }
+
+        [Fact]
         public void FetchBringsDownTheServersRecords()
         {
             AuthSessionManager.Login(ApiServerFixture.UserName, ApiServerFixture.Password);
