@@ -15,7 +15,7 @@ namespace LiftingGear.Tests
     {
         public static void Fresh()
         {
-            Globals.BASE_DIR = Path.Combine(Path.GetTempPath(), "liftinggear-tests") + Path.DirectorySeparatorChar;
+            Globals.BASE_DIR = Path.Combine(Path.GetTempPath(), "liftinggear-tests-" + System.Diagnostics.Process.GetCurrentProcess().Id) + Path.DirectorySeparatorChar;
             if (Directory.Exists(Globals.BASE_DIR)) Directory.Delete(Globals.BASE_DIR, true);
             Directory.CreateDirectory(Globals.BASE_DIR);
             SQLiteConnection.ClearAllPools();
