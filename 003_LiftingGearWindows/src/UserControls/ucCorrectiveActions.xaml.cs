@@ -25,6 +25,7 @@ namespace LiftingGear_Windows.UserControls
         // EXPORT BUTTON
         private void btnExport_Click(object sender, RoutedEventArgs e)
         {
+            ((CorrectiveActionsViewModel)DataContext).AddExport.Execute(null);
         }
     }
 }

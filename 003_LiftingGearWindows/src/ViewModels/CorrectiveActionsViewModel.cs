@@ -330,8 +330,11 @@ namespace LiftingGear_Windows.ViewModels
         public event EventHandler OnItemSynced;
         private frmNewItemTypePopupForAudit ItemTypePopup = new frmNewItemTypePopupForAudit();
         public event EventHandler OnCompleted;
-        public CorrectiveActionsViewModel()
+        // The audit tracker hands on the Audit category type; 0 lists every action.
+        private readonly int _categoryTypeId;
+        public CorrectiveActionsViewModel(int categoryTypeId = 0)
         {
+            _categoryTypeId = categoryTypeId;
             // An empty category has CategoryId 0, so the setter skips loading item types during
             // construction.
             SelectedAuditCategory = new CategoryModel();
@@ -975,6 +978,9 @@ namespace LiftingGear_Windows.ViewModels
                         models.Add(model);
                     }
 
+                    if (_categoryTypeId > 0)
+                        models = models.Where(m => m.Category?.CategoryTypeId == _categoryTypeId).ToList();
+
                     // Apply date filter if active
                     if (DateFilter != null && DateFilter.IsFilterActive)
                     {
@@ -1466,10 +1472,11 @@ namespace LiftingGear_Windows.ViewModels
                 CurrentModel.Severity = CriticalityList.Where(x => x.IsSelected).FirstOrDefault().Severity;
                 var action = CurrentModel.CorActionModel;
                 action.CriticalityId = CurrentModel.Severity.CriticalityId;
-                // LocalItemId takes the server id when there is one, otherwise the local Id. For
-                // example, ItemId 12 and Id 3 gives 12, while ItemId 0 and Id 3 gives 3. ItemID
-                // keeps whatever value the action already had.
-                action.LocalItemId = CurrentModel.Item.ItemId == 0 ? CurrentModel.Item.Id : CurrentModel.Item.ItemId;
+                // A synced item gives both ids: ItemId 12 and Id 3 store ItemID 12 and LocalItemId 3.
+                // The stub of an unsynced item carries its local Id in ItemId, so ItemId 3 and Id 0
+                // store LocalItemId 3, and ItemID keeps whatever value the action already had.
+                action.ItemID = CurrentModel.Item.Id > 0 ? CurrentModel.Item.ItemId : action.ItemID;
+                action.LocalItemId = CurrentModel.Item.Id > 0 ? CurrentModel.Item.Id : CurrentModel.Item.ItemId;
                 // The link to an inspection prompt result is cleared, so an action saved here
                 // stands alone.
                 action.InspectionPromptResultId = null;
