@@ -448,7 +448,7 @@ namespace LiftingGear_Windows.ViewModels
             headerTable.DefaultCell.Border = 0;
             PdfPTable infoSubTable = new PdfPTable(1);
             infoSubTable.DefaultCell.Border = 0;
-            Font font = new Font(Font.FontFamily.HELVETICA, 8, Font.NORMAL, BaseColor.BLACK);
+            Font font = new Font(Font.HELVETICA, 8, Font.NORMAL, BaseColor.Black);
             PdfPCell rigIdCell = new PdfPCell(new Phrase("RigID:" + fetchdetails.Rig, font)) { HorizontalAlignment = Element.ALIGN_LEFT, Border = 0 };
             infoSubTable.AddCell(rigIdCell);
             PdfPCell jobIdCell = new PdfPCell(new Phrase("JobID:" + fetchdetails.JobNo, font)) { HorizontalAlignment = Element.ALIGN_LEFT, Border = 0 };
@@ -460,9 +460,9 @@ namespace LiftingGear_Windows.ViewModels
             PdfPCell titleCell = new PdfPCell();
             titleCell.HorizontalAlignment = Element.ALIGN_CENTER;
             titleCell.VerticalAlignment = Element.ALIGN_CENTER;
-            titleCell.BorderColor = BaseColor.BLACK;
+            titleCell.BorderColor = BaseColor.Black;
             titleCell.BorderWidth = 1.5f;
-            Phrase titlePhrase = new Phrase(title, new Font(Font.FontFamily.HELVETICA, 16, Font.BOLD, BaseColor.BLACK));
+            Phrase titlePhrase = new Phrase(title, new Font(Font.HELVETICA, 16, Font.BOLD, BaseColor.Black));
             titleCell.Phrase = titlePhrase;
             headerTable.AddCell(titleCell);
             PdfPTable dateSubTable = new PdfPTable(1);
@@ -496,7 +496,7 @@ namespace LiftingGear_Windows.ViewModels
                 // DirectContentUnder draws beneath the page content, so the table stays readable
                 // over the mark.
                 PdfContentByte cb = writer.DirectContentUnder;
-                Font font = new Font(Font.FontFamily.HELVETICA, 100, Font.NORMAL, BaseColor.LIGHT_GRAY);
+                Font font = new Font(Font.HELVETICA, 100, Font.NORMAL, BaseColor.LightGray);
                 Phrase phrase = new Phrase("DRAFT", font);
                 float pageWidth = document.PageSize.Width;
                 float pageHeight = document.PageSize.Height;
@@ -550,25 +550,25 @@ namespace LiftingGear_Windows.ViewModels
                         table.SetWidths(widths);
 
                         // Add headers
-                        Font boldFont = new Font(Font.FontFamily.HELVETICA, 9, Font.BOLD);
+                        Font boldFont = new Font(Font.HELVETICA, 9, Font.BOLD);
                         PdfPCell cell = new PdfPCell(new Phrase("Picture", boldFont));
-                        cell.BackgroundColor = BaseColor.LIGHT_GRAY;
+                        cell.BackgroundColor = BaseColor.LightGray;
                         table.AddCell(cell);
                         cell = new PdfPCell(new Phrase("Item Type", boldFont));
-                        cell.BackgroundColor = BaseColor.LIGHT_GRAY;
+                        cell.BackgroundColor = BaseColor.LightGray;
                         table.AddCell(cell);
                         cell = new PdfPCell(new Phrase("Ref #", boldFont));
-                        cell.BackgroundColor = BaseColor.LIGHT_GRAY;
+                        cell.BackgroundColor = BaseColor.LightGray;
                         table.AddCell(cell);
                         cell = new PdfPCell(new Phrase("Observation", boldFont));
-                        cell.BackgroundColor = BaseColor.LIGHT_GRAY;
+                        cell.BackgroundColor = BaseColor.LightGray;
                         table.AddCell(cell);
                         cell = new PdfPCell(new Phrase("Severity", boldFont));
-                        cell.BackgroundColor = BaseColor.LIGHT_GRAY;
+                        cell.BackgroundColor = BaseColor.LightGray;
 
                         table.AddCell(cell);
                         cell = new PdfPCell(new Phrase("Status", boldFont));
-                        cell.BackgroundColor = BaseColor.LIGHT_GRAY;
+                        cell.BackgroundColor = BaseColor.LightGray;
                         table.AddCell(cell);
 
 
@@ -577,7 +577,7 @@ namespace LiftingGear_Windows.ViewModels
                         // and no data rows.
                         int totalItems = ItemsCollection.Count;
                         int processedItems = 0;
-                        Font cellFont = new Font(Font.FontFamily.HELVETICA, 9, Font.NORMAL);
+                        Font cellFont = new Font(Font.HELVETICA, 9, Font.NORMAL);
 
                         // This collection is enumerated on a worker thread. Changing it on the UI
                         // thread during the export would make the enumeration throw.
