@@ -1878,8 +1878,8 @@ namespace LiftingGear_Windows
             }
             var ctrl = new ucAuditActions();
 
-            var auditActionsVM = new CorrectiveActionsViewModel();
             var auditActionType = new CategoryType().Get(null).FirstOrDefault(x => x.CategoryTypeName == "Audit");
+            var auditActionsVM = new CorrectiveActionsViewModel(auditActionType?.CategoryTypeId ?? 0);
 
             // Audit actions use the corrective actions view model but open through the audit
             // editor handler.
