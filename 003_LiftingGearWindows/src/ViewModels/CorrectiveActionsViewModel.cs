@@ -330,8 +330,11 @@ namespace LiftingGear_Windows.ViewModels
         public event EventHandler OnItemSynced;
         private frmNewItemTypePopupForAudit ItemTypePopup = new frmNewItemTypePopupForAudit();
         public event EventHandler OnCompleted;
-        public CorrectiveActionsViewModel()
+        // The audit tracker hands on the Audit category type; 0 lists every action.
+        private readonly int _categoryTypeId;
+        public CorrectiveActionsViewModel(int categoryTypeId = 0)
         {
+            _categoryTypeId = categoryTypeId;
             // An empty category has CategoryId 0, so the setter skips loading item types during
             // construction.
             SelectedAuditCategory = new CategoryModel();
@@ -445,7 +448,7 @@ namespace LiftingGear_Windows.ViewModels
             headerTable.DefaultCell.Border = 0;
             PdfPTable infoSubTable = new PdfPTable(1);
             infoSubTable.DefaultCell.Border = 0;
-            Font font = new Font(Font.FontFamily.HELVETICA, 8, Font.NORMAL, BaseColor.BLACK);
+            Font font = new Font(Font.HELVETICA, 8, Font.NORMAL, BaseColor.Black);
             PdfPCell rigIdCell = new PdfPCell(new Phrase("RigID:" + fetchdetails.Rig, font)) { HorizontalAlignment = Element.ALIGN_LEFT, Border = 0 };
             infoSubTable.AddCell(rigIdCell);
             PdfPCell jobIdCell = new PdfPCell(new Phrase("JobID:" + fetchdetails.JobNo, font)) { HorizontalAlignment = Element.ALIGN_LEFT, Border = 0 };
@@ -457,9 +460,9 @@ namespace LiftingGear_Windows.ViewModels
             PdfPCell titleCell = new PdfPCell();
             titleCell.HorizontalAlignment = Element.ALIGN_CENTER;
             titleCell.VerticalAlignment = Element.ALIGN_CENTER;
-            titleCell.BorderColor = BaseColor.BLACK;
+            titleCell.BorderColor = BaseColor.Black;
             titleCell.BorderWidth = 1.5f;
-            Phrase titlePhrase = new Phrase(title, new Font(Font.FontFamily.HELVETICA, 16, Font.BOLD, BaseColor.BLACK));
+            Phrase titlePhrase = new Phrase(title, new Font(Font.HELVETICA, 16, Font.BOLD, BaseColor.Black));
             titleCell.Phrase = titlePhrase;
             headerTable.AddCell(titleCell);
             PdfPTable dateSubTable = new PdfPTable(1);
@@ -493,7 +496,7 @@ namespace LiftingGear_Windows.ViewModels
                 // DirectContentUnder draws beneath the page content, so the table stays readable
                 // over the mark.
                 PdfContentByte cb = writer.DirectContentUnder;
-                Font font = new Font(Font.FontFamily.HELVETICA, 100, Font.NORMAL, BaseColor.LIGHT_GRAY);
+                Font font = new Font(Font.HELVETICA, 100, Font.NORMAL, BaseColor.LightGray);
                 Phrase phrase = new Phrase("DRAFT", font);
                 float pageWidth = document.PageSize.Width;
                 float pageHeight = document.PageSize.Height;
@@ -547,25 +550,25 @@ namespace LiftingGear_Windows.ViewModels
                         table.SetWidths(widths);
 
                         // Add headers
-                        Font boldFont = new Font(Font.FontFamily.HELVETICA, 9, Font.BOLD);
+                        Font boldFont = new Font(Font.HELVETICA, 9, Font.BOLD);
                         PdfPCell cell = new PdfPCell(new Phrase("Picture", boldFont));
-                        cell.BackgroundColor = BaseColor.LIGHT_GRAY;
+                        cell.BackgroundColor = BaseColor.LightGray;
                         table.AddCell(cell);
                         cell = new PdfPCell(new Phrase("Item Type", boldFont));
-                        cell.BackgroundColor = BaseColor.LIGHT_GRAY;
+                        cell.BackgroundColor = BaseColor.LightGray;
                         table.AddCell(cell);
                         cell = new PdfPCell(new Phrase("Ref #", boldFont));
-                        cell.BackgroundColor = BaseColor.LIGHT_GRAY;
+                        cell.BackgroundColor = BaseColor.LightGray;
                         table.AddCell(cell);
                         cell = new PdfPCell(new Phrase("Observation", boldFont));
-                        cell.BackgroundColor = BaseColor.LIGHT_GRAY;
+                        cell.BackgroundColor = BaseColor.LightGray;
                         table.AddCell(cell);
                         cell = new PdfPCell(new Phrase("Severity", boldFont));
-                        cell.BackgroundColor = BaseColor.LIGHT_GRAY;
+                        cell.BackgroundColor = BaseColor.LightGray;
 
                         table.AddCell(cell);
                         cell = new PdfPCell(new Phrase("Status", boldFont));
-                        cell.BackgroundColor = BaseColor.LIGHT_GRAY;
+                        cell.BackgroundColor = BaseColor.LightGray;
                         table.AddCell(cell);
 
 
@@ -574,7 +577,7 @@ namespace LiftingGear_Windows.ViewModels
                         // and no data rows.
                         int totalItems = ItemsCollection.Count;
                         int processedItems = 0;
-                        Font cellFont = new Font(Font.FontFamily.HELVETICA, 9, Font.NORMAL);
+                        Font cellFont = new Font(Font.HELVETICA, 9, Font.NORMAL);
 
                         // This collection is enumerated on a worker thread. Changing it on the UI
                         // thread during the export would make the enumeration throw.
@@ -974,6 +977,9 @@ namespace LiftingGear_Windows.ViewModels
                         model.CorActionStatus = CorActionStatusList.Where(x => x.Id == car.Status).FirstOrDefault();
                         models.Add(model);
                     }
+
+                    if (_categoryTypeId > 0)
+                        models = models.Where(m => m.Category?.CategoryTypeId == _categoryTypeId).ToList();
 
                     // Apply date filter if active
                     if (DateFilter != null && DateFilter.IsFilterActive)
@@ -1466,10 +1472,11 @@ namespace LiftingGear_Windows.ViewModels
                 CurrentModel.Severity = CriticalityList.Where(x => x.IsSelected).FirstOrDefault().Severity;
                 var action = CurrentModel.CorActionModel;
                 action.CriticalityId = CurrentModel.Severity.CriticalityId;
-                // LocalItemId takes the server id when there is one, otherwise the local Id. For
-                // example, ItemId 12 and Id 3 gives 12, while ItemId 0 and Id 3 gives 3. ItemID
-                // keeps whatever value the action already had.
-                action.LocalItemId = CurrentModel.Item.ItemId == 0 ? CurrentModel.Item.Id : CurrentModel.Item.ItemId;
+                // A synced item gives both ids: ItemId 12 and Id 3 store ItemID 12 and LocalItemId 3.
+                // The stub of an unsynced item carries its local Id in ItemId, so ItemId 3 and Id 0
+                // store LocalItemId 3, and ItemID keeps whatever value the action already had.
+                action.ItemID = CurrentModel.Item.Id > 0 ? CurrentModel.Item.ItemId : action.ItemID;
+                action.LocalItemId = CurrentModel.Item.Id > 0 ? CurrentModel.Item.Id : CurrentModel.Item.ItemId;
                 // The link to an inspection prompt result is cleared, so an action saved here
                 // stands alone.
                 action.InspectionPromptResultId = null;
