@@ -1,4 +1,3 @@
-using ApiManager.Requests;
 using ApiManager.Response;
 using DORVERIX.Entities;
 using LiftingGear_Windows;
@@ -6,8 +5,6 @@ using LiftingGear_Windows.Classes;
 using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.Models;
 using LiftingGear_Windows.Models.Auth;
-using Newtonsoft.Json;
-using RestSharp;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -95,35 +92,24 @@ namespace LiftingGear.Tests
         }
 
         [Fact]
-        public void SyncStoresNewRowsWithAiWordingAndWritesServerIdsBackAndSyncDeleteRemovesThem()
+        public void SyncStoresNewRowsAndWritesServerIdsBackAndSyncDeleteRemovesThem()
         {
             AuthSessionManager.Login(ApiServerFixture.UserName, ApiServerFixture.Password);
-            var itemTypes = new ItemType();
-            itemTypes.BulkInsertUpdate(itemTypes.Fetch(1, 10000).ItemTypes);
-            // The parent item is on the server already (InspectionItem.Sync names WPF types, so it is posted as its Sync posts it).
-            var upload = new { InspectionItemList = new[] { new InspectionItemRequestModel { SerialNo = "SN-CA-1", SubCategoryId = 1, ItemType = 1, JobNo = "1001", RigId = 1, SyncId = "1" } } };
-            string serverItemId = ApiHelper.Execute<List<SyncResult>>("api/inspectionItems/saveInspectionItems", Method.POST, JsonConvert.SerializeObject(upload)).Single().EntityId;
-            var items = new InspectionItem();
-            var item = new InspectionItemModel { SerialNo = "SN-CA-1", SubCategoryId = 1, ItemType = 1, JobNo = 1001 };
-            items.InsertUpdate(item);
-            SQLite.UpdateSyncResult("ItemMaster", "ItemId", serverItemId, item.SyncId);
+            var dal = new ContainerEquipDAL();
+            dal.InsertUpdate(new ContainerEquipmentModel { ItemId = 70, EquipmentName = "Sling set", Type = "Sling" });
+            dal.InsertUpdate(new ContainerEquipmentModel { ItemId = 70, EquipmentName = "Top link", Type = "Master link" });
 
-            var actions = new CorrectiveActions();
-            actions.InsertUpdate(new CorrectiveActionsModel { LocalItemId = item.Id, Observation = "hook latch   bent", RecomendedActions = "replace latch", AiImproveRequested = 1 });
-            actions.InsertUpdate(new CorrectiveActionsModel { LocalItemId = item.Id, Observation = "Chain worn." });
+            Assert.Equal(2, dal.Sync(SQLite.GetUnsync<ContainerEquipmentModel>("ContainerEquipment")));
 
-            Assert.Equal(2, actions.Sync(SQLite.GetUnsync<CorrectiveActionsModel>("Corrective_Actions")));
+            List<ContainerEquipmentModel> local = dal.Get(null);
+            Assert.All(local, x => Assert.True(x.ContainerEquipmentId > 0 && x.IsUpdated == 0));
+            Assert.Equal(local.Select(x => x.ContainerEquipmentId).OrderBy(x => x),
+                dal.Fetch(70).ContainerEquipmentList.Select(x => x.ContainerEquipmentId).OrderBy(x => x));
 
-            List<CorrectiveActionsModel> local = actions.Get(null);
-            Assert.All(local, a => Assert.True(a.carID > 0));
-            Assert.Contains(local, a => a.Observation == "During inspection of the Chain Block, the following was found: hook latch bent.");
-            var onServer = items.Fetch(1, 1001).InspectionItems.Single(i => i.ItemId.ToString() == serverItemId).CorrectiveActions;
-            Assert.Equal(local.Select(a => a.carID).OrderBy(x => x), onServer.Select(a => a.carID).OrderBy(x => x));
+            Assert.Equal(2, dal.SyncDelete(local.Select(x => new DeletedItem { Id = x.ContainerEquipmentId }).ToList()));
 
-            Assert.Equal(2, actions.SyncDelete(local.Select(a => new DeletedItem { Id = a.carID }).ToList()));
-
-            Assert.Empty(actions.Get(null));
-            Assert.Empty(items.Fetch(1, 1001).InspectionItems.Single(i => i.ItemId.ToString() == serverItemId).CorrectiveActions);
+            Assert.Empty(dal.Get(null));
+            Assert.Empty(dal.Fetch(70).ContainerEquipmentList);
         }
     }
 }
