@@ -20,11 +20,8 @@ namespace LiftingGear.Tests
     /// </summary>
     public class ApiStandInTests : IClassFixture<ApiServerFixture>
     {
-        private readonly ApiServerFixture _server;
-
         public ApiStandInTests(ApiServerFixture server)
         {
-            _server = server;
             TestDb.Fresh();
             Globals.BASE_URL = server.BaseUrl;
         }
