@@ -2,7 +2,6 @@
  * Code-behind for the helidecks view. Everything it shows is laid out in the XAML, which the
  * constructor loads.
  */
-using LiftingGear_Windows.Repository;
 using LiftingGear_Windows.ViewModels;
 using LiftingGear_Windows.Models;
 using Newtonsoft.Json;

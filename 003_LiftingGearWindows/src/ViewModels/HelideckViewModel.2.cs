@@ -1,9 +1,7 @@
 using DORVERIX.Entities;
-using De.TorstenMandelkow.MetroChart;
 using LiftingGear_Windows.Classes;
 using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.DataModel;
-using LiftingGear_Windows.Libraries.PdfExportMethod;
 using LiftingGear_Windows.Models;
 using Microsoft.Win32;
 using System;
@@ -22,8 +20,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
-using LiftingGear_Windows.Classes.TempExceptionLogFile;
-using Log = LiftingGear_Windows.Library.User_Login_Service.Methods.Log;
 
 namespace LiftingGear_Windows.ViewModels
 {

@@ -40,8 +40,8 @@ namespace LiftingGear_Windows.ViewModels
                 var allItemTypes = new DAL.ItemType().GetOrderedByName() ?? new List<ItemTypeModel>();
                 foreach(var it in allItemTypes) NormalizeItemTypeIds(it);
                 _allItemTypes = allItemTypes;
-        ApplyItemTypeFilterForInspectType(force: false);
-        RefreshFacilityNames(force: false);
+        ApplyItemTypeFilterForInspectType(clearSelectionIfInvalid: false);
+        RefreshFacilityNames(clearNameIfNotInList: false);
 
         var helicopterTypes = new HelicopterTypeDAL().Get(null) ?? new List<HelicopterTypeModel>();
         AllHelicopterTypes = new ObservableCollection<HelicopterTypeModel>(helicopterTypes.Where(x => !x.IsDeleted).OrderBy(x => x.TypeName));
@@ -98,7 +98,7 @@ namespace LiftingGear_Windows.ViewModels
             ChecklistViewModel = null;
             CurrentModel = new HLLItemInspectionModel { JobNo = FetchDataParam.jobNo, RigId = FetchDataParam.rigId };
             CurrentItem = new InspectionItemModel { JobNo = FetchDataParam.jobNo };
-            EnsureInspectTypeSelected(preferHeliportDefault: false);
+            EnsureInspectTypeSelected(preferHeliport: false);
             InspDate = DateTime.Today;
             SelectedItemType = null;
             SelectedHelicopterTypes = new ObservableCollection<HelicopterTypeModel>();
@@ -130,7 +130,7 @@ namespace LiftingGear_Windows.ViewModels
 
       if(CurrentModel != null)
       {
-        var copy = CommonMethods.CopyTo(CurrentModel) as HLLItemInspectionModel ?? new HLLItemInspectionModel();
+        var copy = CommonMethods.CopyTo<HLLItemInspectionModel>(CurrentModel) as HLLItemInspectionModel ?? new HLLItemInspectionModel();
         // Clearing both the local and server keys makes the copy a new record. IsUpdated with
         // IsSynced false marks it for the next sync.
         copy.mHLLId = 0;
@@ -146,7 +146,7 @@ namespace LiftingGear_Windows.ViewModels
 
       if(CurrentItem != null)
       {
-        var copy = CommonMethods.CopyTo(CurrentItem) as InspectionItemModel ?? new InspectionItemModel();
+        var copy = CommonMethods.CopyTo<InspectionItemModel>(CurrentItem) as InspectionItemModel ?? new InspectionItemModel();
         // Clearing Id, ItemId, CertId and SyncId detaches the copied item from the source item and
         // its certificate.
         copy.Id = 0;

@@ -29,7 +29,7 @@ namespace LiftingGear_Windows.ViewModels
         private void ExecuteAddNewLocationCommand(object obj)
         {
             _locationPopup = new frmAddEditLocation();
-            var vm = new LocationViewModel(isAddUpdate: true);
+            var vm = new LocationViewModel(add: true);
             vm.IsAddNew = true;
             vm.OnCompleted += (sender, e) =>
             {
@@ -95,7 +95,7 @@ namespace LiftingGear_Windows.ViewModels
 
             var inspectionDal = new InspectionItem();
             // A serial already used under the same subcategory and job blocks the add.
-            if (inspectionDal.SerialNoTaken(name, subCategoryId, FetchDataParam.jobNo))
+            if (inspectionDal.SerialNoTaken(name, subCategoryId, FetchDataParam.jobNo, 0))
             {
                 ShowValidation("This " + FacilityNameLabel + " already exists.");
                 return;
@@ -221,7 +221,7 @@ namespace LiftingGear_Windows.ViewModels
             var rows = itemTypeDal.GetOrderedByName() ?? new List<ItemTypeModel>();
             foreach (var itemType in rows) NormalizeItemTypeIds(itemType);
             _allItemTypes = rows;
-            ApplyItemTypeFilterForInspectType(showAllOnMiss: false);
+            ApplyItemTypeFilterForInspectType(clearSelectionIfInvalid: false);
         }
 
         private void ReloadLocations()
@@ -328,8 +328,8 @@ namespace LiftingGear_Windows.ViewModels
             // view-model state.
             string facilityLabel = FacilityNameLabel;
 
-            Task.Factory.StartNew(() => SaveInBackground(progress, subCategoryId, hllSnapshot, itemSnapshot,
-                heloSnapshot, pictureSnapshot, facilityLabel));
+            Task.Factory.StartNew(() => RunHelideckSave(itemSnapshot, subCategoryId, progress, facilityLabel,
+                pictureSnapshot, hllSnapshot, heloSnapshot));
         }
 
         /// <summary>
@@ -337,8 +337,8 @@ namespace LiftingGear_Windows.ViewModels
         /// HLLItemInspectionModel as the command parameter. The delete is
         /// refused while a corrective action is still linked; otherwise the
         /// HLL row is hard-deleted, the parent InspectionItem is soft-deleted
-        /// (or removed when it was never synced), and rows known to the server
-        /// are queued through Delete_Sync for the next sync.
+        /// (or removed when it was never synced). The server learns of it when the
+        /// next sync sends the soft-deleted parent item to DeleteInspectionItems.
         /// </summary>
         private void ExecuteDeleteCommand(object obj)
         {
@@ -451,8 +451,8 @@ namespace LiftingGear_Windows.ViewModels
                         OnItemSaved?.Invoke(this, null);
                     }
 
-                    // If the ID existed on the server, also stage a row for the
-                    // next sync to forward as a DELETE action.
+                    // SyncDelete only removes local rows carrying this server HLLId; it
+                    // calls no API.
                     if (hardDeleteResult > 0 && row.HLLId > 0)
                     {
                         dal.SyncDelete(new List<DeletedItem>

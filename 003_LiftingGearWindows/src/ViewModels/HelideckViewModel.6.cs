@@ -438,7 +438,7 @@ namespace LiftingGear_Windows.ViewModels
 
                     var titleFont = FontFactory.GetFont("Helvetica-Bold", 14);
                     var subFont = FontFactory.GetFont("Helvetica", 9);
-                    var headerFont = FontFactory.GetFont("Helvetica-Bold", 8, BaseColor.WHITE);
+                    var headerFont = FontFactory.GetFont("Helvetica-Bold", 8, BaseColor.White);
                     var cellFont = FontFactory.GetFont("Helvetica", 8);
 
                     var headerTable = new PdfPTable(3) { WidthPercentage = 100 };

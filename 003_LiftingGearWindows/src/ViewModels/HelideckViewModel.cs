@@ -12,7 +12,6 @@ using DORVERIX.Entities;
 using System.Data;
 using System.Collections.Specialized;
 using System.ComponentModel;
-using LiftingGear_Windows.ViewModels.LiftingGearInspection;
 using System.Windows.Threading;
 using LiftingGear_Windows.ViewModels.ItemInspection;
 

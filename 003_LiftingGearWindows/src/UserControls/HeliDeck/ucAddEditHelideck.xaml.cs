@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using LiftingGear_Windows.MyMaterialDialog;
 using LiftingGear_Windows.Models;
 using System.Text.RegularExpressions;
 using DORVERIX.Entities;

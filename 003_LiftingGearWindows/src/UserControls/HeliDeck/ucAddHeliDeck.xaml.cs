@@ -2,10 +2,8 @@ using LiftingGear_Windows.ViewModels;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using LiftingGear_Windows.MyMaterialDialog;
 using LiftingGear_Windows.Models;
 using System.Windows.Automation;
-using MaterialDesignThemes.Wpf;
 
 namespace LiftingGear_Windows.UserControls.HeliDeck
 {
