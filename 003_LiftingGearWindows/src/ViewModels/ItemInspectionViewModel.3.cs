@@ -29,9 +29,10 @@ namespace LiftingGear_Windows.ViewModels
     private DateTime _lastUnsavedWarningAt = DateTime.MinValue;
     private string _lastUnsavedWarningAction = string.Empty;
 
-    private frmAddEditItemType ItemTypePopup = new frmAddEditItemType();
-    private frmAddEditLocation locationPopup = new frmAddEditLocation();
-
+    /// <summary>
+    /// This is separate from DetailViewModel.CurrentCategory, which the tab setter writes.
+    /// Nothing shown here keeps the two in step.
+    /// </summary>
     public int CurrentCategory
     {
       get { return _currentCategory; }

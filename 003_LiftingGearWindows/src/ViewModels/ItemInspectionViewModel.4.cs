@@ -27,15 +27,6 @@ namespace LiftingGear_Windows.ViewModels
 {
     public partial class ItemInspectionViewModel : BaseViewModel, IDisposable
     {
-        private ItemInspectionDataModel _currentItem;
-        public ItemDetailViewModel DetailViewModel { get; set; }
-        public string Message { get; set; }
-        public ObservableCollection<ItemTypeModel> ItemTypes { get; set; }
-        public ObservableCollection<AssetInventoryModel> AssetInventoryList { get; set; }
-        public ListCollectionView GroupedAssetInventoryList { get; set; }
-        public ObservableCollection<AssetInventoryModel> KitBoxItems { get; set; }
-        public ObservableCollection<LocationModel> LocationsList { get; set; }
-        public List<CategoryModel> SelectedCategories { get; set; }
         /// <summary>
         /// Builds the picker list with one synthetic header row per kit box (KitBoxId &gt; 0),
         /// followed by every loose asset (KitBoxId null or 0). Kit box members are not listed
@@ -72,9 +63,6 @@ namespace LiftingGear_Windows.ViewModels
             GroupedAssetInventoryList = view;
         }
 
-        public ObservableCollection<ItemInspectionDataModel> ItemsCollection { get; set; }
-        public ItemInspectionDataModel CurrentModel { get; set; }
-        public CorrectiveActionDataModel PendingCorrectiveAction { get; set; }
         private void ExecuteAddSingleKitBoxItem(object parameter)
         {
             if (!(parameter is AssetInventoryModel asset))
@@ -278,7 +266,6 @@ namespace LiftingGear_Windows.ViewModels
             ItemTypePopup.ShowDialog();
         }
 
-        private frmAddEditCorrectiveAction corActionScreen;
         private frmAddEditItemType ItemTypePopup;
 
         /// <summary>
@@ -530,8 +517,6 @@ namespace LiftingGear_Windows.ViewModels
                 corActionScreen.Close();
             }         
         } 
-
-        public int CurrentCategory { get; set; }
 
         /// <summary>
         /// Writes the title through DirectContent at an absolute position, adds the logo at an

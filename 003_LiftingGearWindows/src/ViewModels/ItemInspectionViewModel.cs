@@ -79,19 +79,9 @@ namespace LiftingGear_Windows.ViewModels
 
         #region Public Properties
         /// <summary>
-        /// IsDORVERIXTracks, DetailViewModel, CurrentModel and CurrentCategory are plain auto-properties
-        /// and raise no change notification. SelectedTabIndex reads DetailViewModel and
-        /// CurrentModel without a null check, so both must be set before a tab is selected.
+        /// SelectedTabIndex reads DetailViewModel and CurrentModel without a null check, so both
+        /// must be set before a tab is selected.
         /// </summary>
-        public bool IsDORVERIXTracks { get; set; }
-
-        public ItemDetailViewModel DetailViewModel { get; set; }
-        public ItemInspectionDataModel CurrentModel { get; set; }
-        /// <summary>
-        /// This is separate from DetailViewModel.CurrentCategory, which the tab setter writes.
-        /// Nothing shown here keeps the two in step.
-        /// </summary>
-        public int CurrentCategory { get; set; }
         public bool IsEditing { get; set; } = false;
         public bool EnableDraft
         {

@@ -38,10 +38,6 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
         /// Selecting an item type for the quarantine or anomaly-visual tab reloads that tab's
         /// standards, and for quarantine also its manufacturers, in the setters below.
         /// </summary>
-        private ItemTypeModel _selectedItemTypeQuarantine;
-        private ItemTypeModel _selectedItemTypeAnomalyVisual;
-
-
         public ItemTypeModel SelectedItemTypeQuarantine
         {
             get => _selectedItemTypeQuarantine;
