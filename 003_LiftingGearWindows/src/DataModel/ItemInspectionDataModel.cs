@@ -465,15 +465,12 @@ namespace LiftingGear_Windows.DataModel
 
         public event EventHandler OnFailSelected;
         /// <summary>
-        /// OnPropertyChanged below raises this class's own PropertyChanged event. Condition,
-        /// IsModified and ManufacturersListRopeAccess notify through it, while the other properties
-        /// use BaseModel's SetProperty.
+        /// Condition, IsModified and ManufacturersListRopeAccess notify through this, on
+        /// BaseModel's PropertyChanged like every other property.
         /// </summary>
-        public event PropertyChangedEventHandler PropertyChanged;
-
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            RaisePropertyChanged(propertyName);
         }
 
 

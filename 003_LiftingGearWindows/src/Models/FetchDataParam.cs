@@ -18,6 +18,10 @@ namespace LiftingGear_Windows.Models
         public static int resumeInspectionItemsStartPage { get; set; }
         public static int resumeInspectionItemsTotalPages { get; set; }
         public static int resumeInspectionItemsLastSuccessfulPage { get; set; }
+        /// <summary>
+        /// The inspector the certificates name: the logged-in user's inspector id, 0 when none.
+        /// </summary>
+        public static int clientInspectorId => GetLoginParameter.SystemUser?.InspectorId ?? 0;
 
         /// <summary>
         /// Clears only the resume fields. rigId, jobNo, clientId, fetchSessionId,

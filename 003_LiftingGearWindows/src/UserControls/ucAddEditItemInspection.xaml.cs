@@ -4,7 +4,10 @@ using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.ViewModels.ItemInspection;
 using Microsoft.Win32;
 using LiftingGear_Windows.ViewModels.VisualInspection;
+using System;
 using System.Windows;
+using DORVERIX.Entities;
+using LiftingGear_Windows.ViewModels;
 using System.Windows.Controls;
 using Zentanor.CodeBlocks.SQLiteManager;
 namespace LiftingGear_Windows.UserControls
@@ -19,13 +22,29 @@ namespace LiftingGear_Windows.UserControls
             InitializeComponent();
         }
 
+        ItemInspectionViewModel vm;
+
         /// <summary>
-        /// Wired to Loaded in the XAML; it does nothing, so the control needs no setup when it
-        /// loads.
+        /// Loaded runs again each time the control re-enters the tree, so the handler is removed
+        /// before it is added.
         /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            vm = this.DataContext as ItemInspectionViewModel;
+            if (vm == null) return;
+            vm.GotoChecklist -= Vm_GotoChecklist;
+            vm.GotoChecklist += Vm_GotoChecklist;
+        }
 
+        /// <summary>
+        /// A saved item whose type has prompts: its checklist replaces the tabs.
+        /// </summary>
+        private void Vm_GotoChecklist(object sender, EventArgs e)
+        {
+            vm.ChecklistViewModel = new InspectionChecklistViewModel(sender as InspectionItemModel);
+            checklist.DataContext = vm.ChecklistViewModel;
+            tabs.Visibility = Visibility.Collapsed;
+            checklist.Visibility = Visibility.Visible;
         }
     }
 }

@@ -97,12 +97,12 @@ namespace LiftingGear_Windows.ViewModels
         {
             if (string.IsNullOrWhiteSpace(CurrentModel.AssetName))
             {
-                new frmMessageBox { Message = "Please enter an Asset Name.", Title = "Validation", SubmitText = "OK", CancelText = "" }.ShowDialog();
+                new frmMessageBox { Message = "Please enter an Asset Name.", BoxTitle = "Validation", SubmitText = "OK", CancelText = "" }.ShowDialog();
                 return;
             }
             if (string.IsNullOrWhiteSpace(CurrentModel.SerialNumber))
             {
-                new frmMessageBox { Message = "Please enter Serial Number.", Title = "Validation", SubmitText = "OK", CancelText = "" }.ShowDialog();
+                new frmMessageBox { Message = "Please enter Serial Number.", BoxTitle = "Validation", SubmitText = "OK", CancelText = "" }.ShowDialog();
                 return;
             }
 
@@ -113,7 +113,7 @@ namespace LiftingGear_Windows.ViewModels
             // For example, a new serial "ab12" clashes with a stored "AB12".
             if (existingAsset != null)
             {
-                new frmMessageBox { Message = "This Serial Number already exists.", Title = "Duplicate Serial Number", SubmitText = "OK", CancelText = "" }.ShowDialog();
+                new frmMessageBox { Message = "This Serial Number already exists.", BoxTitle = "Duplicate Serial Number", SubmitText = "OK", CancelText = "" }.ShowDialog();
                 return;
             }
             
@@ -151,7 +151,7 @@ namespace LiftingGear_Windows.ViewModels
             }
             else
             {
-                new frmMessageBox { Message = "Asset could not be saved. Please check the log file.", Title = "Error", SubmitText = "OK", CancelText = "" }.ShowDialog();
+                new frmMessageBox { Message = "Asset could not be saved. Please check the log file.", BoxTitle = "Error", SubmitText = "OK", CancelText = "" }.ShowDialog();
             }
         }
     }

@@ -726,9 +726,9 @@ namespace LiftingGear_Windows.ViewModels
 
         private void ExecuteRefreshCommand(object obj)
         {
-            // Refresh cannot be cancelled from the unsaved-changes prompt, and it always returns
-            // to page 1.
-            if (!EnsureNoUnsavedChanges("refresh", canCancel: false)) return;
+            // The unsaved-changes prompt is not throttled here, and refresh always returns to
+            // page 1.
+            if (!EnsureNoUnsavedChanges("refresh", throttleMessage: false)) return;
 
             LoadData("", 1);
         }

@@ -228,7 +228,7 @@ namespace LiftingGear_Windows.ViewModels
                         new frmMessageBox
                         {
                             Message = "Process Not Completed Successfully",
-                            Title = "Adding New ItemType",
+                            BoxTitle = "Adding New ItemType",
                             SubmitText = "OK",
                             CancelText = "Cancel"
                         }.ShowDialog();
@@ -287,7 +287,7 @@ namespace LiftingGear_Windows.ViewModels
                         new frmMessageBox
                         {
                             Message = "Process Not Completed Successfully",
-                            Title = "Adding New Location",
+                            BoxTitle = "Adding New Location",
                             SubmitText = "OK",
                             CancelText = "Cancel"
                         }.ShowDialog();

@@ -366,6 +366,15 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
             CAViewModel.OnSaved += (a, b) => CloseAllPopups();
         }
 
+        /// <summary>
+        /// Closes the corrective action popup when it is still open.
+        /// </summary>
+        void CloseAllPopups()
+        {
+            if (corActionScreen != null && corActionScreen.IsVisible)
+                corActionScreen.Close();
+        }
+
 
 
     }

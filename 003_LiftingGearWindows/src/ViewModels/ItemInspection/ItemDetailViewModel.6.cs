@@ -110,7 +110,7 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                     {
                         frmMessageBox objfrmMessageBox = new frmMessageBox();
                         objfrmMessageBox.Message = "Process Not Completed Successfully";
-                        objfrmMessageBox.Title = "Adding New ItemType";
+                        objfrmMessageBox.BoxTitle = "Adding New ItemType";
                         objfrmMessageBox.SubmitText = "OK";
                         objfrmMessageBox.CancelText = "Cancel";
                         objfrmMessageBox.ShowDialog();

@@ -275,7 +275,7 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                         frmMessageBox messageBox = new frmMessageBox()
                         {
                             Message = "Process Not Completed Successfully",
-                            Title = "Adding New Location",
+                            BoxTitle = "Adding New Location",
                             SubmitText = "OK",
                             CancelText = "Cancel"
                         };
@@ -363,6 +363,19 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                 case 6:
                     break;
             }
+        }
+
+        private InspectionUnit inspectionUnit;
+        private CustomUnitComparer comparer;
+
+        /// <summary>
+        /// The category's units, ordered by serial number as GetSortedUnits orders them.
+        /// </summary>
+        private List<InspectionUnitModel> FetchInsepctionUnit(int categoryId)
+        {
+            return inspectionUnit.Get(new InspectionUnitModel { CategoryId = categoryId })
+                .OrderBy(u => u.UnitSerialNumber, comparer)
+                .ToList();
         }
 
         /// <summary>
