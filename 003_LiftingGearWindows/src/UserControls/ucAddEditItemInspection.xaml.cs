@@ -1,9 +1,7 @@
-using DORVERIX.Data.Entities;
 using LiftingGear_Windows.Classes;
 using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.ViewModels.ItemInspection;
 using Microsoft.Win32;
-using LiftingGear_Windows.ViewModels.VisualInspection;
 using System;
 using System.Windows;
 using DORVERIX.Entities;

@@ -5,7 +5,6 @@
  * selected. When the user leaves a tab, the handler walks that section's prompts and reads each
  * prompt's text and its result's comments, certificate number and date.
  */
-using LiftingGear_Windows.Repository;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -3,7 +3,6 @@
  * selected in its ItemInspectionViewModel. On load, the item-type combo box and all three item
  * panels start hidden. The rules below then reveal only the ones that apply.
  */
-using LiftingGear_Windows.Repository;
 using LiftingGear_Windows.ViewModels;
 using Newtonsoft.Json;
 using System.Linq;

@@ -1,11 +1,9 @@
-using DORVERIX.Schema.Core.DataAccess;
 using LiftingGear_Windows.Classes;
 using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.DataModel;
 using LiftingGear_Windows.Models;
 using LiftingGear_Windows.Views;
 using Microsoft.Win32;
-using NLog;
 using System;
 using System.Data.SQLite;
 using System.Diagnostics;

@@ -3,7 +3,6 @@ using iTextSharp.text;
 using iTextSharp.text.pdf;
 using LiftingGear_Windows.Classes;
 using LiftingGear_Windows.DAL;
-using LiftingGear_Windows.DataLoader;
 using LiftingGear_Windows.DataModel;
 using LiftingGear_Windows.Models;
 using LiftingGear_Windows.Views;

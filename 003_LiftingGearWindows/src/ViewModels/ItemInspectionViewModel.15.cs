@@ -13,7 +13,6 @@ using System.Windows;
 using LiftingGear_Windows.DAL;
 using Zentanor.CodeBlocks;
 using DORVERIX.Entities;
-using LiftingGear_Windows.Classes.Extensions;
 
 namespace LiftingGear_Windows.ViewModels
 {

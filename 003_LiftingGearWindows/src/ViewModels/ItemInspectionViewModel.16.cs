@@ -1,5 +1,4 @@
 using LiftingGear_Windows.Classes;
-using LiftingGear_Windows.Controls;
 using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.DataModel;
 using LiftingGear_Windows.Models;

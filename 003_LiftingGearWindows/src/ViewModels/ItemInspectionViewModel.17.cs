@@ -3,26 +3,15 @@ using System.Windows;
 using LiftingGear_Windows.Views;
 using LiftingGear_Windows.Models;
 using LiftingGear_Windows.DAL;
-using DORVERIX.Entities.RequestModels;
 using LiftingGear_Windows.Classes;
-using DORVERIX.Entities.ResultModels;
-using DORVERIX.Entities.Enums;
 using DORVERIX.Entities;
 using iTextSharp.text.pdf;
 using iTextSharp.text;
 using LiftingGear_Windows.DataModel;
 using System.IO.Packaging;
-using Ookii.Dialogs.Wpf;
-using LiftingGear_Windows.RelayCommands;
 using System.Windows.Controls;
-using DORVERIX.Entities.ResultModels.BimResultClass;
 using System.Net.Http;
-using MaterialDesignThemes.Wpf;
-using NLog;
-using Eclipse.ApiManager.Services;
-using LiftingGear_Windows.PrintableItems;
 using static LiftingGear_Windows.ViewModels.ItemInspectionViewModel;
-using De.TorstenMandelkow.MetroChart;
 using System.Windows.Threading;
 using static System.Net.Mime.MediaTypeNames;
 using Font = iTextSharp.text.Font;
@@ -33,8 +22,6 @@ using System.Windows.Media;
 using MessageBox = System.Windows.MessageBox;
 using Color = System.Windows.Media.Color;
 using Newtonsoft.Json;
-using DORVERIX.Entities.DTO;
-using static DORVERIX.Entities.Resources.EnumCollection;
 
 
 

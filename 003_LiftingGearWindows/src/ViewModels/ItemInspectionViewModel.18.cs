@@ -15,19 +15,10 @@ using System.Windows.Controls;
 using System.Threading.Tasks;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
-using Ookii.Dialogs.Wpf;
-using AppCommon.Common;
 using LiftingGear_Windows.Classes;
 using LiftingGear_Windows.DataModel;
 using LiftingGear_Windows.Views;
-using LiftingGear_Windows.Window;
-using MakeVisualReport;
-using MakeVisualReport_Legacy;
-using NLog;
 using Image = iTextSharp.text.Image;
-using ApiManager.PayLoadModel;
-using DORVERIX.Data.Enum;
-using ApiManager.EntityModel;
 
 namespace LiftingGear_Windows.ViewModels
 {

@@ -10,14 +10,9 @@ using System.Runtime.Remoting.Messaging;
 using System.Threading.Tasks;
 using System.Windows;
 using LiftingGear_Windows.Classes;
-using LiftingGear_Windows.Constant;
-using LiftingGear_Windows.DataAccess;
 using LiftingGear_Windows.DataModel;
 using LiftingGear_Windows.Views;
-using LiveCharts;
 using Microsoft.Win32;
-using Ookii.Dialogs.Wpf;
-using NLog;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 

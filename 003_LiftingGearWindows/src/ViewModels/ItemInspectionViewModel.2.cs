@@ -1,19 +1,10 @@
-using De.TorstenMandelkow.MetroChart;
 using LiftingGear_Windows.Classes;
 using LiftingGear_Windows.DataModel;
-using LiftingGear_Windows.DBOperations;
-using LiftingGear_Windows.EntityOperations;
-using LiftingGear_Windows.Methods;
 using LiftingGear_Windows.Models;
-using LiftingGear_Windows.Utilities;
 using LiftingGear_Windows.ViewModels.ItemInspection;
 using LiftingGear_Windows.Views;
-using LiftingGear_Windows.Views.RopeAccess;
-using LiftingGear_Windows.Views.RopeAccess2;
-using DORVERIX.Data;
 using DORVERIX.Entities;
 using Newtonsoft.Json;
-using NLog;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -24,7 +15,6 @@ using System.Net.NetworkInformation;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Input;
-using TrackingSystem_Windows.Methods;
 using Zentanor.CodeBlocks.SQLiteManager;
 
 namespace LiftingGear_Windows.ViewModels

@@ -1,14 +1,10 @@
 using DORVERIX.Entities;
-using DORVERIX.Entities.WorkScope;
 using LiftingGear_Windows.Classes;
 using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.DataModel;
 using LiftingGear_Windows.Models;
 using LiftingGear_Windows.ViewModels.ItemInspection;
 using LiftingGear_Windows.Views;
-using LiftingGear_Windows.Views.ItemInspection;
-using NLog;
-using Ookii.Dialogs.Wpf;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

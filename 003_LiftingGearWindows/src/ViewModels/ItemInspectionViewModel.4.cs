@@ -1,14 +1,11 @@
 using iTextSharp.text;
 using iTextSharp.text.pdf;
-using DORVERIX.Communication.API;
-using DORVERIX.Communication.DTOs;
 using DORVERIX.Entities;
 using LiftingGear_Windows.Classes;
 using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.ViewModels.ItemInspection;
 using LiftingGear_Windows.DataModel;
 using LiftingGear_Windows.Models;
-using LiftingGear_Windows.Models.Hse;
 using LiftingGear_Windows.Views.Popups;
 using System;
 using System.Collections.Generic;
@@ -21,7 +18,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using Zentanor.CodeBlocks.SQLiteManager;
 using LiftingGear_Windows.Views;
-using ModalDialog;
 
 namespace LiftingGear_Windows.ViewModels
 {

@@ -1,15 +1,7 @@
-using ApiManager.PaginationModel;
-using LiftingGear_Windows.Common;
 using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.DataModel;
-using LiftingGear_Windows.Extension;
 using LiftingGear_Windows.Models;
-using LiftingGear_Windows.Repository;
-using LiftingGear_Windows.StrategyPattern;
-using LiftingGear_Windows.View.Forms;
-using MaterialDesignThemes.Wpf;
 using Microsoft.Win32;
-using Ookii.Dialogs.Wpf;
 using System;
 using System.Data.SQLite;
 using System.Drawing;

@@ -3,7 +3,6 @@ using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.DataModel;
 using LiftingGear_Windows.Models;
 using LiftingGear_Windows.Views;
-using MaterialDesignThemes.Wpf;
 using Newtonsoft.Json;
 using System;
 using System.Diagnostics;

@@ -10,18 +10,12 @@ using Zentanor.CodeBlocks.SQLiteManager;
 using LiftingGear_Windows.Classes;
 using DORVERIX.Entities;
 using LiftingGear_Windows.DAL;
-using MaterialDesignThemes.Wpf;
-using MaterialDesignColors;
 using System.Windows.Media.Effects;
-using MaterialDesignColors.WpfExtensions;
 using LiftingGear_Windows.DataModel;
 using System.Threading;
-using LiftingGear_Windows.Interfaces;
 using LiftingGear_Windows.enums;
 using LiftingGear_Windows.ViewModels.ItemInspection;
-using static DORVERIX.Entities.HelpersModel;
 
-using LiftingGear_Windows.Views.Pages;
 using LiftingGear_Windows.Views.Popups;
 
 namespace LiftingGear_Windows.ViewModels

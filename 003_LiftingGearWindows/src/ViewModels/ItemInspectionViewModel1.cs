@@ -8,25 +8,15 @@
  */
 using System;
 using System.IO;
-using Ookii.Dialogs.Wpf;
-using AppCommon.Common;
 using LiftingGear_Windows.Classes;
 using LiftingGear_Windows.DataModel;
-using NLog;
-using ApiManager.PayLoadModel;
-using ApiManager.RequestModel;
-using DORVERIX.Data.Enum;
 using LiftingGear_Windows.Views;
-using LiftingGear_Windows.Window;
-using ApiManager.EntityModel;
 using System.Threading.Tasks;
 using iTextSharp.text.pdf;
 using iTextSharp.text;
 using System.Windows.Controls;
 using Image = iTextSharp.text.Image;
 using System.Windows;
-using MakeVisualReport;
-using MakeVisualReport_Legacy;
 
 
 namespace LiftingGear_Windows.ViewModels

@@ -1,4 +1,3 @@
-using LiftingGear_Windows.DialogBoxes;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,15 +1,10 @@
-using De.TorstenMandelkow.MetroChart;
 using DORVERIX.Entities;
 using LiftingGear_Windows.Classes;
 using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.DataModel;
 using LiftingGear_Windows.ViewModels.ItemInspection;
 using LiftingGear_Windows.Views;
-using LiftingGear_Windows.Views.Dialogs;
 using LiftingGear_Windows.Views.Popups;
-using MaterialDesignThemes.Wpf;
-using NLog;
-using Ookii.Dialogs.Wpf;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,16 +1,11 @@
-using De.TorstenMandelkow.MetroChart;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using DORVERIX.Entities;
-using LiftingGear_Windows.Config;
 using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.DataModel;
-using LiftingGear_Windows.Helpers;
 using LiftingGear_Windows.Models;
 using LiftingGear_Windows.Properties;
 using Microsoft.Win32;
-using NLog;
-using Ookii.Dialogs.Wpf;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

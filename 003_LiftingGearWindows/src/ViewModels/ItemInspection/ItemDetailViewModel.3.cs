@@ -3,31 +3,16 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
-using Core.Logging.NLog;
-using DORVERIX.Data.SqLite;
 using DORVERIX.Entities;
 using LiftingGear_Windows.DataModel;
-using LiftingGear_Windows.DataModel.Charts;
 using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.enums;
-using MaterialDesignThemes.Wpf;
 using Newtonsoft.Json;
 using Org.BouncyCastle.Crypto.Engines;
-using LiftingGear_Windows.CommonFunctions;
 using Zentanor.CodeBlocks;
-using Ookii.Dialogs.Wpf;
-using LiftingGear_Windows.Dashboard;
-using LiftingGear_Windows.Command;
-using LiftingGear_Windows.Views.ItemInspection;
-using DORVERIX.Data;
 using System.Net.Http;
-using DORVERIX.Data.Infrastructure;
 using System.Windows;
-using ApiManager.Request;
-using ApiManager.Request.Call;
-using ApiManager.Request.Response;
 using RestSharp;
-using LiftingGear_Windows.Controls.OptimzeAssets;
 
 
 namespace LiftingGear_Windows.ViewModels.ItemInspection

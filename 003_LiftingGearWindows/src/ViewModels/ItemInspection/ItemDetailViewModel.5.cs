@@ -6,9 +6,7 @@ using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.DataModel;
 using LiftingGear_Windows.Models;
 using LiftingGear_Windows.Views;
-using LiftingGear_Windows.Views.ChildForms.InspectionItemDetailForms;
 using LiftingGear_Windows.Views.Popups;
-using LiftingGear_Windows.Views.ReportGeneration;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -16,7 +14,6 @@ using System.Linq;
 using System.Net.NetworkInformation;
 using System.Windows;
 using System.Windows.Controls;
-using UserModel = DORVERIX.Entities.UserModel;
 
 #endregion Using Directives
 

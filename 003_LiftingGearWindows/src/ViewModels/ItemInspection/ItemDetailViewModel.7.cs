@@ -11,9 +11,6 @@ using System.Windows;
 using LiftingGear_Windows.Classes;
 using System.Collections.ObjectModel;
 using System.Windows.Data;
-using ApiManager.PCL;
-using ApiManager.PCL.Services;
-using static LiftingGear_Windows.Classes.enums;
 using Zentanor.CodeBlocks;
 
 namespace LiftingGear_Windows.ViewModels.ItemInspection

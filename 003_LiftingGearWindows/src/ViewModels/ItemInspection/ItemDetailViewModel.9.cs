@@ -1,16 +1,9 @@
 using DORVERIX.Entities;
-using DORVERIX.Entities.Response_Objects;
 using LiftingGear_Windows.Classes;
 using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.DataModel;
 using LiftingGear_Windows.Models;
-using LiftingGear_Windows.ViewModels.Authentication;
 using LiftingGear_Windows.Views;
-using LiftingGear_Windows.Views.Authentication;
-using LiftingGear_Windows.Views.ItemInspection;
-using LiftingGear_Windows.Views.RopeAccess;
-using LiftingGear_Windows.ViewModels.RopeAccess;
-using LiftingGear_Windows.Views.ToolInspection;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -18,20 +11,10 @@ using System.Data.SQLite;
 using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
-using LiftingGear_Windows.Classes.Crane;
 using Zentanor.CodeBlocks;
-using TypesDT = LiftingGear_Windows.DAL.TypesDT;
-using InspectorDT = LiftingGear_Windows.DAL.InspectorDT;
-using SuspectAreasDT = LiftingGear_Windows.DAL.SuspectAreasDT;
-using MD = MaterialDesignThemes.Wpf;
 using LiftingGear_Windows;
-using Ookii.Dialogs.Wpf;
 using System.Data;
 using System.Drawing.Imaging;
-using LiftingGear_Windows.Classes.Master;
-using ApiManager.JobManager;
-using static LiftingGear_Windows.Models.JobModels;
-using LiftingGear_Windows.Models.CraneLifting;
 using System.Threading.Tasks;
 
 namespace LiftingGear_Windows.ViewModels.ItemInspection

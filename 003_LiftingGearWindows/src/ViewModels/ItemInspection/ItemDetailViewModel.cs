@@ -1,21 +1,13 @@
-using Ookii.Dialogs.Wpf;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using LiftingGear_Windows.DataModel;
-using LiftingGear_Windows.Modules.EvaluationModel;
-using LiftingGear_Windows.Modules.Storage;
-using LiftingGear_Windows.StaticClasses;
 using LiftingGear_Windows.Views;
 using LiftingGear_Windows.Views.Popups;
 using DORVERIX.Entities;
 using System.Net.Http;
-using LiftingGear_Windows.Modules;
-using LiftingGear_Windows.Services;
-using Ookii.Dialogs;
-using NLog;
 using LiftingGear_Windows.Models;
 
 namespace LiftingGear_Windows.ViewModels.ItemInspection

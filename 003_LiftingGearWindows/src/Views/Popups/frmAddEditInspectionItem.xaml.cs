@@ -2,7 +2,6 @@ using LiftingGear_Windows.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
 
-using MaterialDesignThemes.Wpf;
 
 namespace LiftingGear_Windows.Views.Popups
 {

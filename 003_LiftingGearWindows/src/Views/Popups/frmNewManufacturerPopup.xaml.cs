@@ -27,7 +27,7 @@ namespace LiftingGear_Windows.Views.Popups
             if (this.DataContext != null)
             {
                 ViewModels.ItemTypeManufacturerViewModel viewModel = (ViewModels.ItemTypeManufacturerViewModel)this.DataContext;
-                MaterialDesignThemes.Wpf.Chip chip = (MaterialDesignThemes.Wpf.Chip)sender;
+                Button chip = (Button)sender;
                 // The chip's Tag carries the item type id; a null Tag converts to 0.
                 viewModel.RemoveItemType(Convert.ToInt32(chip.Tag));
             }
