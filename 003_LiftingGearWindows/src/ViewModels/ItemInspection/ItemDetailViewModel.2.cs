@@ -262,7 +262,7 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
             {
                 if (SetProperty(ref _showAllStandards, value))
                 {
-                    UpdateStandardList();
+                    UpdateStandardList(SelectedItemTypeTestVisual);
                 }
             }
 
