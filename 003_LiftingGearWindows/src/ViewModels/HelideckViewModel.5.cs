@@ -29,7 +29,7 @@ namespace LiftingGear_Windows.ViewModels
         private void ExecuteAddNewLocationCommand(object obj)
         {
             _locationPopup = new frmAddEditLocation();
-            var vm = new LocationViewModel(add: true);
+            var vm = new LocationViewModel(isAddUpdate: true);
             vm.IsAddNew = true;
             vm.OnCompleted += (sender, e) =>
             {
