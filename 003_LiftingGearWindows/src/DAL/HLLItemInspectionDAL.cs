@@ -502,6 +502,11 @@ namespace LiftingGear_Windows.DAL
             }
         }
 
+        /// <summary>
+        /// Runs the action on the UI thread. Kept out of Sync so that Sync itself names no WPF type.
+        /// </summary>
+        private static void OnUiThread(Action action) => System.Windows.Application.Current.Dispatcher.Invoke(action);
+
         public int Sync(List<HLLItemInspectionModel> list, bool showLog = false)
         {
             int count = 0;
@@ -656,7 +661,7 @@ namespace LiftingGear_Windows.DAL
                         {
                             // The dialog must be created on the UI thread, and Invoke blocks this
                             // sync until the user closes it.
-                            Application.Current.Dispatcher.Invoke(() =>
+                            OnUiThread(() =>
                             {
                                 new frmMessageBox()
                                 {

@@ -203,6 +203,11 @@ namespace LiftingGear_Windows.DAL
             return response;
         }
 
+        /// <summary>
+        /// Runs the action on the UI thread. Kept out of Sync so that Sync itself names no WPF type.
+        /// </summary>
+        private static void OnUiThread(Action action) => System.Windows.Application.Current.Dispatcher.Invoke(action);
+
         public int Sync(List<HelicopterTypeModel> list, bool showLog = false)
         {
             int result = 0;
@@ -244,7 +249,7 @@ namespace LiftingGear_Windows.DAL
                         {
                             // WPF windows must be created on the UI thread. Invoke blocks until
                             // the dialog closes, so the sync waits on each error shown.
-                            Application.Current.Dispatcher.Invoke(() =>
+                            OnUiThread(() =>
                             {
                                 var alert = new Views.frmMessageBox()
                                 {

@@ -705,6 +705,11 @@ namespace LiftingGear_Windows.DAL
         }
 
         /// <summary>
+        /// Runs the action on the UI thread. Kept out of Sync so that Sync itself names no WPF type.
+        /// </summary>
+        private static void OnUiThread(Action action) => System.Windows.Application.Current.Dispatcher.Invoke(action);
+
+        /// <summary>
         /// Pushes unsynced link rows to the server.
         /// Only rows where both HelicopterId > 0 AND HLLId > 0 are sent.
         /// </summary>
@@ -765,7 +770,7 @@ namespace LiftingGear_Windows.DAL
                         {
                             // The message box must be created on the WPF UI thread. Invoke blocks
                             // this sync until the dialog is closed.
-                            System.Windows.Application.Current.Dispatcher.Invoke(() =>
+                            OnUiThread(() =>
                             {
                                 frmMessageBox messageBox = new frmMessageBox
                                 {

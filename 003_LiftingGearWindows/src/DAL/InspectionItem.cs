@@ -534,6 +534,11 @@ AND LOWER(TRIM(SerialNo)) = LOWER(TRIM(@name))";
         }
 
         /// <summary>
+        /// Runs the action on the UI thread. Kept out of Sync so that Sync itself names no WPF type.
+        /// </summary>
+        private static void OnUiThread(Action action) => System.Windows.Application.Current.Dispatcher.Invoke(action);
+
+        /// <summary>
         /// Posts items to the server and writes the returned server ids into ItemMaster and its
         /// child tables. Returns the number of rows the server accepted.
         /// </summary>
@@ -604,7 +609,7 @@ AND LOWER(TRIM(SerialNo)) = LOWER(TRIM(@name))";
                         {
                             // The dialog runs on the UI thread. ShowDialog blocks, so each failed
                             // row pauses the loop until the dialog is closed.
-                            Application.Current.Dispatcher.Invoke((Action)delegate ()
+                            OnUiThread(delegate ()
                             {
                                 new Views.frmMessageBox() { Message = item.ErrorMessage, BoxTitle = "Inspection Management System", SubmitText = "Ok", CancelText = "Cancel" }.ShowDialog();
                             });
