@@ -2,9 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using ApiManager.Classes;
-using ApiManager.Enums;
-using ApiManager.Protocol;
 using ApiManager.Response;
 using DORVERIX.Entities;
 using LiftingGear_Windows.Classes;
@@ -14,8 +11,6 @@ using LiftingGear_Windows.Models;
 using LiftingGear_Windows.ViewModels;
 using LiftingGear_Windows.Views;
 
-using NLog;
-using Ookii.Dialogs.Wpf;
 using RestSharp;
 using Settings = LiftingGear_Windows.Properties.Settings;
 using System.Reflection;

@@ -2,7 +2,6 @@ using DORVERIX.Entities;
 using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.DataModel;
 using LiftingGear_Windows.Models;
-using LiftingGear_Windows.Services;
 using LiftingGear_Windows.ViewModels;
 using System;
 using System.Collections.Generic;

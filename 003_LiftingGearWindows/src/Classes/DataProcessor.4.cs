@@ -1,21 +1,10 @@
-using ApiManager.Handlers;
 using ApiManager.Requests;
-using ApiManager.Responses;
-using De.TorstenMandelkow.MetroChart;
-using DORVERIX.Data;
-using DORVERIX.Data.DynamicEntities.Common;
-using DORVERIX.Data.DynamicEntities.DataModel;
-using DORVERIX.Data.DynamicEntities.DataTypes;
-using DORVERIX.Data.DynamicEntities.LookupDataAccess;
 using DORVERIX.Entities;
 using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.DataModel;
-using LiftingGear_Windows.Memory;
 using LiftingGear_Windows.Models;
 using LiftingGear_Windows.ViewModels;
 using LiftingGear_Windows.Views;
-using LiveCharts;
-using MaterialDesignThemes.Wpf;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -55,6 +44,7 @@ namespace LiftingGear_Windows.Classes
                             CancelText = "",
                         }.ShowDialog();
                     }));
+                    OnCompleted?.Invoke(null, null);
                 }
                 return;
             }
@@ -75,6 +65,9 @@ namespace LiftingGear_Windows.Classes
                             CancelText = "",
                         }.ShowDialog();
                     }));
+                    // A manual run that cannot start still completes, so the caller enables its
+                    // controls again.
+                    OnCompleted?.Invoke(null, null);
                 }
                 return;
             }
@@ -682,11 +675,22 @@ namespace LiftingGear_Windows.Classes
                         new Alerts().ShowNotification(unsyncDMeeting.Count.ToString() + " Daily Meeting Synced Successfully.", true);
                     }));
 
+                    // Meeting pictures go after their meetings, whose sync gave them the server
+                    // DailyMeetingId. As with item pictures, only new or edited ones are sent.
+                    List<DailyMeetingPicturesModel> unsyncDMeetingPictures = this.GetRecordsForSync(this.GetUnsyncForCurrentMode<DailyMeetingPicturesModel>("Daily_Meeting_Pictures"))
+                        .Where(x => x.IsUpdated == 1 || string.IsNullOrWhiteSpace(x.SyncId)).ToList();
+                    if (unsyncDMeetingPictures.Count > 0)
+                    {
+                        int syncedCount = this.ExecuteSyncBatches<DailyMeetingPicturesModel>("Syncing Daily Meeting Pictures", SyncStep.DailyMeetings, unsyncDMeetingPictures, 5, update, currentBatch => new DailyMeetingPictures().Sync(currentBatch));
+                        OnSynced?.Invoke("Daily Meeting Pictures", null);
+                        CompleteSyncStep(SyncStep.DailyMeetings, "Daily Meeting Pictures synced", unsyncDMeetingPictures.Count, syncedCount);
+                    }
+
                     update = update + i;
                     UpdateProgress(update);
                     App.Current.Dispatcher.Invoke(new System.Action(() =>
                     {
-                        new Alerts().ShowNotification(unsyncInspectionItemPictures.Count.ToString() + " Daily Meeting Pictures Synced Successfully.", true);
+                        new Alerts().ShowNotification(unsyncDMeetingPictures.Count.ToString() + " Daily Meeting Pictures Synced Successfully.", true);
                     }));
 
                     #endregion
@@ -995,7 +999,8 @@ namespace LiftingGear_Windows.Classes
                     }));
 
 
-                    // Raised only when every stage ran without throwing.
+                    // Raised when every stage ran without throwing; a manual run raises it on
+                    // failure too (below).
                     OnCompleted?.Invoke(null, null);
                 }
                 catch (Exception ex)
@@ -1035,6 +1040,9 @@ namespace LiftingGear_Windows.Classes
                             SyncDataParam.lastSyncStatusMessage = "Auto sync failed. It will retry later.";
                         }
                     }));
+
+                    if (!isAutoSync)
+                        OnCompleted?.Invoke(null, null);
                 }
                 finally
                 {

@@ -9,6 +9,7 @@ using LiftingGear_Windows.Views;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Data.SQLite;
 using System.Windows;
 using Zentanor.CodeBlocks.SQLiteManager;
@@ -372,7 +373,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Sub Categories",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.SubCategory().Fetch(1, 10000));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Sub Categories", () => new LiftingGear_Windows.DAL.SubCategory().Fetch(1, 10000));
+                            if (response?.SubCategoryList?.Count > 0) new LiftingGear_Windows.DAL.SubCategory().BulkInsertUpdate(response.SubCategoryList);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -381,7 +386,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Corrective Action Status",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.CorrectiveActionStatus().Fetch(1, 10000));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Corrective Action Status", () => new LiftingGear_Windows.DAL.CorrectiveActionStatus().Fetch(1, 10000));
+                            if (response?.CorrectiveActionStatuses?.Count > 0) new LiftingGear_Windows.DAL.CorrectiveActionStatus().BulkInsertUpdate(response.CorrectiveActionStatuses);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -390,7 +399,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Inspection Result Options",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.InspectionResultOption().Fetch(1, 10000));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Inspection Result Options", () => new LiftingGear_Windows.DAL.InspectionResultOption().Fetch(1, 10000));
+                            if (response?.InspectionPromptResultOptForMobileList?.Count > 0) new LiftingGear_Windows.DAL.InspectionResultOption().BulkInsertUpdate(response.InspectionPromptResultOptForMobileList);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -399,7 +412,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Rigs",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.Rigs().Fetch(1, 10000));
+                        () =>
+                        {
+                            var response = ExecuteCriticalFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Rigs", () => new LiftingGear_Windows.DAL.Rigs().Fetch(GetLoginParameter.UserId, 1, 10000, 0));
+                            if (response.Rigs?.Count > 0) new LiftingGear_Windows.DAL.Rigs().BulkInsertUpdate(response.Rigs);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -408,7 +425,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Job Equipment",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.JobContainerEquipment().Fetch(1, 10000, FetchDataParam.clientId, FetchDataParam.rigId));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Job Equipment", () => new LiftingGear_Windows.DAL.JobEquipmentDAL().Fetch(FetchDataParam.jobNo, 1, 10000));
+                            if (response?.JobEquipmentsList?.Count > 0) new LiftingGear_Windows.DAL.JobEquipmentDAL().BulkInsertUpdate(response.JobEquipmentsList);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -417,7 +438,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Jobs",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.Jobs().Fetch(1, 10000, FetchDataParam.clientId, FetchDataParam.rigId));
+                        () =>
+                        {
+                            var response = ExecuteCriticalFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Jobs", () => new LiftingGear_Windows.DAL.Jobs().Fetch(GetLoginParameter.UserId, 1, 10000));
+                            if (response.Jobs?.Count > 0) new LiftingGear_Windows.DAL.Jobs().BulkInsertUpdate(response.Jobs);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -426,7 +451,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Clients",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.Clients().Fetch(1, 10000));
+                        () =>
+                        {
+                            var response = ExecuteCriticalFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Clients", () => new LiftingGear_Windows.DAL.Clients().Fetch(GetLoginParameter.UserId, 1, 10000, 0));
+                            if (response.Clients?.Count > 0) new LiftingGear_Windows.DAL.Clients().BulkInsertUpdate(response.Clients);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -435,7 +464,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Inspection Units",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.InspectionUnit().Fetch(1, 10000));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Inspection Units", () => new LiftingGear_Windows.DAL.InspectionUnit().Fetch(1, 10000, 0, null, ""));
+                            if (response?.InspectionUnitList?.Count > 0) new LiftingGear_Windows.DAL.InspectionUnit().BulkInsertUpdate(response.InspectionUnitList);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -444,7 +477,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Category Types",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.CategoryType().Fetch(1, 10000));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Category Types", () => new LiftingGear_Windows.DAL.CategoryType().Fetch(1, 10000));
+                            if (response?.CategoryTypMobileList?.Count > 0) new LiftingGear_Windows.DAL.CategoryType().BulkInsertUpdate(response.CategoryTypMobileList);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -453,7 +490,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Categories",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.Category().Fetch(1, 10000));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Categories", () => new LiftingGear_Windows.DAL.Category().Fetch(1, 10000));
+                            if (response?.CategoryList?.Count > 0) new LiftingGear_Windows.DAL.Category().BulkInsertUpdate(response.CategoryList);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -462,7 +503,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Item Types",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.ItemType().Fetch(1, 10000));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Item Types", () => new LiftingGear_Windows.DAL.ItemType().Fetch(1, 10000, 0, null, "CreatedOn", "DESC", ""));
+                            if (response?.ItemTypes?.Count > 0) new LiftingGear_Windows.DAL.ItemType().BulkInsertUpdate(response.ItemTypes);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -471,7 +516,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Item Type Categories",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.ItemTypeCategory().GetAllAsync());
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Item Type Categories", () => new LiftingGear_Windows.DAL.ItemTypeCategory().Fetch(0, 0));
+                            if (response?.Count > 0) new LiftingGear_Windows.DAL.ItemTypeCategory().BulkInsertUpdate(response);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -480,7 +529,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Inspection Prompts",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.InspectionPrompt().Fetch(1, 10000));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Inspection Prompts", () => new LiftingGear_Windows.DAL.InspectionPrompts().Fetch(1, 10000));
+                            if (response?.InspectionPromptList?.Count > 0) new LiftingGear_Windows.DAL.InspectionPrompts().BulkInsertUpdate(response.InspectionPromptList);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -489,7 +542,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Criticality List",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.Criticality().Fetch(1, 10000));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Criticality List", () => new LiftingGear_Windows.DAL.Criticality().Fetch(1, 10000));
+                            if (response?.CriticalityList?.Count > 0) new LiftingGear_Windows.DAL.Criticality().BulkInsertUpdate(response.CriticalityList);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -498,7 +555,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Sections",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.Sections().Fetch(1, 10000));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Sections", () => new LiftingGear_Windows.DAL.Sections().Fetch());
+                            if (response?.SectionDatalist?.Count > 0) new LiftingGear_Windows.DAL.Sections().BulkInsertUpdate(response.SectionDatalist);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -507,7 +568,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Manufacturers",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.Manufacturer().Fetch(1, 10000));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Manufacturers", () => new LiftingGear_Windows.DAL.Manufacturer().Fetch(1, 10000, 0, "ManufactureId", "ASC"));
+                            if (response?.ManufactureList?.Count > 0) new LiftingGear_Windows.DAL.Manufacturer().BulkInsertUpdate(response.ManufactureList);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -516,7 +581,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Item Type Manufacturers",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.ItemTypeManufacturer().Fetch(1, 10000));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Item Type Manufacturers", () => new LiftingGear_Windows.DAL.ItemTypeManufacturer().Fetch(1, 10000));
+                            if (response?.ItemType_M_List?.Count > 0) new LiftingGear_Windows.DAL.ItemTypeManufacturer().BulkInsertUpdate(response.ItemType_M_List);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -525,7 +594,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Pipe Details",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.PipeDetail().Fetch(1, 10000));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Pipe Details", () => new LiftingGear_Windows.DAL.PipeDetail().Fetch(1, 10000, 0, null, "", "DESC"));
+                            if (response?.PipeDetailsList?.Count > 0) new LiftingGear_Windows.DAL.PipeDetail().BulkInsertUpdate(response.PipeDetailsList);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -534,7 +607,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Pipe Inspection Tools",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.PipeInspectionTool().Fetch(1, 10000));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Pipe Inspection Tools", () => new LiftingGear_Windows.DAL.PipeInspectionTool().Fetch("", 1, 10000));
+                            if (response?.PipeInspectionToolList?.Count > 0) new LiftingGear_Windows.DAL.PipeInspectionTool().BulkInsertUpdate(response.PipeInspectionToolList);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -543,7 +620,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Standard Types",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.StandardType().Fetch(1, 10000));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Standard Types", () => new LiftingGear_Windows.DAL.StandardType().Fetch(1, 10000, 0, null, ""));
+                            if (response?.StandardTypes?.Count > 0) new LiftingGear_Windows.DAL.StandardType().BulkInsertUpdate(response.StandardTypes);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -552,7 +633,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Standards",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.Standard().Fetch(1, 10000));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Standards", () => new LiftingGear_Windows.DAL.Standards().Fetch(1, 10000, 0, null, ""));
+                            if (response?.Standards?.Count > 0) new LiftingGear_Windows.DAL.Standards().BulkInsertUpdate(response.Standards);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -563,8 +648,10 @@ namespace LiftingGear_Windows.Classes
                         dataFillEnabled,
                         () =>
                         {
-                            new LiftingGear_Windows.DAL.Inspectors().Fetch(1, 10000);
-                            new LiftingGear_Windows.DAL.JobInspectors().Fetch(1, 10000, FetchDataParam.clientId, FetchDataParam.rigId);
+                            var inspectors = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Inspectors", () => new LiftingGear_Windows.DAL.Inspector().Fetch(FetchDataParam.jobNo, 1, 10000));
+                            if (inspectors?.inspectorList?.Count > 0) new LiftingGear_Windows.DAL.Inspector().BulkInsertUpdate(inspectors.inspectorList);
+                            var jobInspectors = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Job Inspectors", () => new LiftingGear_Windows.DAL.JobInspector().Fetch(FetchDataParam.rigId, FetchDataParam.jobNo, 1, 10000));
+                            if (jobInspectors?.JobInspectorList?.Count > 0) new LiftingGear_Windows.DAL.JobInspector().BulkInsertUpdate(jobInspectors.JobInspectorList);
                         });
 
                     RunFetchStep(
@@ -574,7 +661,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Asset Inventory",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.AssetInventory().Fetch(FetchDataParam.rigId));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Asset Inventory", () => new LiftingGear_Windows.DAL.AssetInventoryDAL().Fetch(1, 10000));
+                            if (response?.AssetInventoryList?.Count > 0) new LiftingGear_Windows.DAL.AssetInventoryDAL().BulkInsertUpdate(response.AssetInventoryList);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -583,7 +674,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching RA Category",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.RACategory().Fetch(1, 10000));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching RA Category", () => new LiftingGear_Windows.DAL.RACategoryDAL().Fetch(1, 10000));
+                            if (response?.RACategories?.Count > 0) new LiftingGear_Windows.DAL.RACategoryDAL().BulkInsertUpdate(response.RACategories);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -592,7 +687,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching RA Equip Type",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.RAEquipType().Fetch(1, 10000));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching RA Equip Type", () => new LiftingGear_Windows.DAL.RAEquipTypeDAL().Fetch(1, 10000));
+                            if (response?.RAEquipTypes?.Count > 0) new LiftingGear_Windows.DAL.RAEquipTypeDAL().BulkInsertUpdate(response.RAEquipTypes);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -601,10 +700,12 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Crane Lifting Media",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.CraneLiftingMedia().Fetch(FetchDataParam.clientId, FetchDataParam.rigId, 1, 10000));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Crane Lifting Media", () => new LiftingGear_Windows.DAL.CraneLifingMediaDAL().Fetch(1, 10000));
+                            if (response?.CraneLiftingMediaList?.Count > 0) new LiftingGear_Windows.DAL.CraneLifingMediaDAL().BulkInsertUpdate(response.CraneLiftingMediaList);
+                        });
 
-                    // This is the only step that passes 100000 rather than 10000. It also takes
-                    // the job number and client id.
                     RunFetchStep(
                         fetchSessionId,
                         ref currentFetchStage,
@@ -612,7 +713,34 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Inspection Items",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.InspectionItem().Fetch(FetchDataParam.rigId, FetchDataParam.jobNo, 1, 100000, FetchDataParam.clientId));
+                        () =>
+                        {
+                            // Pages of 500 are fetched and saved one by one, each saved page becoming the resume
+                            // point. A resume starts after the last saved page, with the total pages it had.
+                            int lastSuccessfulPage = IsInspectionItemsResumeRequested() ? FetchDataParam.resumeInspectionItemsLastSuccessfulPage : 0;
+                            int totalPages = IsInspectionItemsResumeRequested() ? FetchDataParam.resumeInspectionItemsTotalPages : 0;
+                            int savedItems = 0, savedPictures = 0, savedContainerEquipment = 0, savedResults = 0, savedActions = 0, savedActionPictures = 0, savedMedia = 0;
+                            int startPage = GetInspectionItemsStartPage();
+                            int lastPage = totalPages > 0 ? totalPages : startPage;
+                            for (int page = startPage; page <= lastPage; page++)
+                            {
+                                BulkItemsListResponse response = FetchInspectionItemsPageOrThrow(fetchSessionId, ref currentFetchStage, page, InspectionItemsFetchPageSize, totalPages, lastSuccessfulPage);
+                                if (totalPages <= 0)
+                                {
+                                    // The first page tells the total; at least one page is assumed.
+                                    totalPages = Math.Max(1, CalculateTotalPages(response.TotalRecords, InspectionItemsFetchPageSize));
+                                    lastPage = totalPages;
+                                }
+
+                                SaveInspectionItemsPage(fetchSessionId, ref currentFetchStage, page, totalPages, lastSuccessfulPage, response,
+                                    ref savedItems, ref savedPictures, ref savedContainerEquipment, ref savedResults, ref savedActions, ref savedActionPictures, ref savedMedia);
+                                ThrowIfFetchCancellationRequested();
+
+                                lastSuccessfulPage = page;
+                                FetchDataParam.resumeInspectionItemsLastSuccessfulPage = page;
+                                UpdateFetchSessionStage(fetchSessionId, ref currentFetchStage, "Inspection Items page " + page + " saved successfully", page, totalPages, lastSuccessfulPage);
+                            }
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -621,7 +749,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Well",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.Package().FetchWell(FetchDataParam.rigId));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Well", () => new LiftingGear_Windows.DAL.Well().Fetch(FetchDataParam.rigId, 1, 10000));
+                            if (response?.WellList?.Count > 0) new LiftingGear_Windows.DAL.Well().BulkInsertUpdate(response.WellList);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -630,7 +762,15 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Organization Settings",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.OrganizationSetting().Fetch());
+                        () =>
+                        {
+                            // The helideck screens need the organisation, so this stage is critical.
+                            var response = ExecuteCriticalFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Organization Settings", () => new LiftingGear_Windows.DAL.OrganizationSetting().Fetch());
+                            if ((response.OrganizationSettings?.Count ?? 0) <= 0)
+                                throw new Exception("Organization Settings API returned no data. Helideck screens require organization settings after Fetch.");
+                            new LiftingGear_Windows.DAL.OrganizationSetting().BulkInsertUpdate(response.OrganizationSettings);
+                            Globals.CurrentOrganization = response.OrganizationSettings.FirstOrDefault();
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -639,7 +779,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Locations",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.Locations().Fetch(FetchDataParam.rigId, 1, 10000));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Locations", () => new LiftingGear_Windows.DAL.Locations().Fetch(FetchDataParam.rigId, 1, 10000));
+                            if (response?.LocationList?.Count > 0) new LiftingGear_Windows.DAL.Locations().BulkInsertUpdate(response.LocationList);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -650,15 +794,16 @@ namespace LiftingGear_Windows.Classes
                         dataFillEnabled,
                         () =>
                         {
-                            // One meetings response feeds two tables, meetings and their pictures.
-                            // If Fetch returns null, reading MeetingList throws and the step
-                            // fails.
-                            var dailyMeetingResponse = new LiftingGear_Windows.DAL.DailyMeeting().Fetch(FetchDataParam.clientId, FetchDataParam.rigId, FetchDataParam.jobNo, 1, 10000);
-                            new LiftingGear_Windows.DAL.DailyMeeting().BulkInsertUpdate(dailyMeetingResponse.MeetingList);
-                            new LiftingGear_Windows.DAL.DailyMeetingPictures().BulkInsertUpdate(dailyMeetingResponse.MeetingPicturesList);
+                            var meetingResponse = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Daily Meetings", () => new DailyMeetingDAL().Fetch(FetchDataParam.jobNo, 1, 10000, null, "CreatedOn", "DESC"));
+                            List<DailyMeetingModel> meetings = meetingResponse?.DailyMeetingList ?? new List<DailyMeetingModel>();
+                            // Each meeting carries its own pictures.
+                            List<DailyMeetingPicturesModel> pictures = meetings.Where(x => x.DailyMeetingPictures != null).SelectMany(x => x.DailyMeetingPictures).ToList();
+                            SaveListInBatches(meetings, 250, batch => new DailyMeetingDAL().BulkInsertUpdate(batch));
+                            SaveListInBatches(pictures, 100, batch => new LiftingGear_Windows.DAL.DailyMeetingPictures().BulkInsertUpdate(batch));
 
-                            var workScopeResponse = new WorkScope().Fetch(FetchDataParam.clientId, FetchDataParam.rigId, FetchDataParam.jobNo, 1, 10000);
-                            new LiftingGear_Windows.DAL.WorkScope().BulkInsertUpdate(workScopeResponse.WorkScopeList);
+                            var workScopeResponse = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Project Planning Work Scope", () => new WorkScopeDAL().Fetch(FetchDataParam.jobNo));
+                            if (workScopeResponse?.DailyWorkScopeList?.Count > 0)
+                                SaveListInBatches(workScopeResponse.DailyWorkScopeList, 250, batch => new WorkScopeDAL().BulkInsertUpdate(batch));
                         });
 
                     RunFetchStep(
@@ -670,70 +815,9 @@ namespace LiftingGear_Windows.Classes
                         dataFillEnabled,
                         () =>
                         {
-                            List<BulkUTMItemResponse> BulkUTMResponses = new LiftingGear_Windows.DAL.UTMInspection().FetchUTM(FetchDataParam.rigId, FetchDataParam.jobNo, "1");
-
-                            // This builds one head record per server response. ClientId and RigId
-                            // come from the current fetch parameters, not from the response. A
-                            // response whose UTMHeadRecord is null throws here and fails the step.
-                            List<UTMInspectionModel> UTMInspections = BulkUTMResponses.ConvertAll(temp => new UTMInspectionModel
-                            {
-                                Classification = temp.UTMHeadRecord.Classification,
-                                ClassificationDate = temp.UTMHeadRecord.ClassificationDate,
-                                ClassificationType = temp.UTMHeadRecord.ClassificationType,
-                                CreatedBy = temp.UTMHeadRecord.CreatedBy,
-                                CreatedOn = temp.UTMHeadRecord.CreatedOn,
-                                ModifiedOn = temp.UTMHeadRecord.ModifiedOn,
-                                InspectionId = temp.UTMHeadRecord.InspectionId,
-                                IsDeleted = temp.UTMHeadRecord.IsDeleted,
-                                IsUpdated = temp.UTMHeadRecord.IsUpdated,
-                                LTIRCJob = temp.UTMHeadRecord.LTIRCJob,
-                                SyncId = temp.UTMHeadRecord.SyncId,
-                                ResultReading = temp.UTMHeadRecord.ResultReading,
-                                ResultReading2 = temp.UTMHeadRecord.ResultReading2,
-                                ResultReading3 = temp.UTMHeadRecord.ResultReading3,
-                                ResultReading4 = temp.UTMHeadRecord.ResultReading4,
-                                ResultReading5 = temp.UTMHeadRecord.ResultReading5,
-                                ResultReading6 = temp.UTMHeadRecord.ResultReading6,
-                                ClientId = FetchDataParam.clientId,
-                                RigId = FetchDataParam.rigId,
-                                ModifiedBy = temp.UTMHeadRecord.ModifiedBy,
-                                JobNo = temp.UTMHeadRecord.JobNo,
-                                UTM = temp.UTM,
-                                Pipe_Thickness = temp.Pipe_Thickness
-                            });
-
-                            // Heads are written before the items below.
-                            new LiftingGear_Windows.DAL.UTMInspection().BulkInsertUpdate(UTMInspections);
-
-                            // Each response also carries one UTMItems record. A null UTMItems
-                            // throws here and fails the step.
-                            var UTMItems = BulkUTMResponses
-                                .ConvertAll(temp => new UTMModel
-                                {
-                                    CMLNumber = temp.UTMItems.CMLNumber,
-                                    CreatedBy = temp.UTMItems.CreatedBy,
-                                    CreatedOn = temp.UTMItems.CreatedOn,
-                                    ModifiedOn = temp.UTMItems.ModifiedOn,
-                                    IsUpdated = temp.UTMItems.IsUpdated,
-                                    IsDeleted = temp.UTMItems.IsDeleted,
-                                    HitPoint = temp.UTMItems.HitPoint,
-                                    UTMHeadId = temp.UTMItems.UTMHeadId,
-                                    ModifiedBy = temp.UTMItems.ModifiedBy,
-                                    InspectionItemReading = temp.UTMItems.InspectionItemReading,
-                                    SyncId = temp.UTMItems.SyncId,
-                                    UTMId = temp.UTMItems.UTMId,
-                                    AllowedTML = temp.UTMItems.AllowedTML,
-                                    Qty = temp.UTMItems.Qty
-                                })
-                                .FindAll(x => x != null);
-
-                            // When the server returned no UTM responses, nothing is written and
-                            // UpdateMissingSuperiors is not called.
-                            if (UTMItems.Count > 0)
-                            {
-                                new LiftingGear_Windows.DAL.UTMItems().BulkInsertUpdate(UTMItems);
-                                new LiftingGear_Windows.DAL.UTMInspection().UpdateMissingSuperiors();
-                            }
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching UTM Inspections", () => new UTMInspectionDAL().Fetch(FetchDataParam.rigId, FetchDataParam.jobNo));
+                            if (response?.UTM_Item_InspectionsList?.Count > 0)
+                                new UTMInspectionDAL().BulkInsertUpdate(MapToUTMInspectionModel(response.UTM_Item_InspectionsList));
                         });
 
                     RunFetchStep(
@@ -745,8 +829,13 @@ namespace LiftingGear_Windows.Classes
                         dataFillEnabled,
                         () =>
                         {
-                            new SOP().Fetch(FetchDataParam.organizationId, 1, 10000);
-                            new ReportingOfficeOption().Fetch(FetchDataParam.organizationId, 1, 10000);
+                            // SOPs are used only by organisations other than DORVERIX tracks.
+                            if (IsDORVERIXTracks)
+                                return;
+                            var sopResponse = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching SOP", () => new SOPDAL().Fetch(FetchDataParam.jobNo));
+                            if (sopResponse?.sopList?.Count > 0) new SOPDAL().BulkInsertUpdate(sopResponse.sopList);
+                            var officeOptions = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Reporting Office Options", () => new OptionSetDAL().Fetch(10000));
+                            if (officeOptions?.Count > 0) new OptionSetDAL().BulkInsertUpdate(officeOptions);
                         });
 
                     RunFetchStep(
@@ -756,7 +845,16 @@ namespace LiftingGear_Windows.Classes
                         "Fetching IRATA Hours",
                         startStep,
                         dataFillEnabled,
-                        () => new IRATAHours().Fetch(FetchDataParam.rigId, FetchDataParam.jobNo, 1, 10000));
+                        () =>
+                        {
+                            // Hours are fetched for each inspector the Inspectors step saved.
+                            foreach (InspectorModel inspector in new LiftingGear_Windows.DAL.Inspector().Get(null) ?? new List<InspectorModel>())
+                            {
+                                var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching IRATA Hours for " + inspector.InspectorName, () => new IRATAHoursDAL().Fetch(inspector.InspectorId));
+                                if (response?.InspIRATAExpList?.Count > 0)
+                                    SaveListInBatches(response.InspIRATAExpList, 250, batch => new IRATAHoursDAL().BulkInsertUpdate(batch));
+                            }
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -765,7 +863,11 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Internal Rig Locations",
                         startStep,
                         dataFillEnabled,
-                        () => new InternalRigLocation().Fetch(1, 10000));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Internal Rig Locations", () => new LiftingGear_Windows.DAL.InternalRigLocation().Fetch(FetchDataParam.rigId));
+                            if (response?.InternalRigLocationList?.Count > 0) new LiftingGear_Windows.DAL.InternalRigLocation().BulkInsertUpdate(response.InternalRigLocationList);
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -774,7 +876,13 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Helicopter Types",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.HelicopterType().Fetch(FetchDataParam.rigId, 1, 10000));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Helicopter Types", () => new HelicopterTypeDAL().Fetch(1, 10000));
+                            if (response?.HelicopterTypeList?.Count > 0) new HelicopterTypeDAL().BulkInsertUpdate(response.HelicopterTypeList);
+                            // Local helicopter links are pointed at the types now saved.
+                            new HelideckInspHeloTypeDAL().RelinkLocalHelicopterIds();
+                        });
 
                     RunFetchStep(
                         fetchSessionId,
@@ -783,7 +891,40 @@ namespace LiftingGear_Windows.Classes
                         "Fetching Helideck Inspections",
                         startStep,
                         dataFillEnabled,
-                        () => new LiftingGear_Windows.DAL.HLLItemInspection().Fetch(FetchDataParam.rigId, FetchDataParam.jobNo, 1, 10000));
+                        () =>
+                        {
+                            var response = ExecuteFetchStep(fetchSessionId, ref currentFetchStage, "Fetching Helideck Inspections", () => new HLLItemInspectionDAL().Fetch(FetchDataParam.rigId, FetchDataParam.jobNo, 1, 10000));
+                            var inspections = response?.HLLList ?? response?.HelideckInspectionList;
+                            if (inspections == null || inspections.Count == 0)
+                                return;
+
+                            HLLItemInspectionDAL.EnsureSchema();
+                            foreach (var inspection in inspections)
+                                HLLItemInspectionDAL.NormalizeRoundTripFields(inspection);
+                            // Only inspections that carry survey data are saved, then linked to their local items.
+                            var toSave = inspections.Where(HasHelideckSurveyPayload).ToList();
+                            if (toSave.Count > 0)
+                            {
+                                new HLLItemInspectionDAL().BulkInsertUpdate(toSave);
+                                new HLLItemInspectionDAL().LinkLocalItemMasterIds();
+                            }
+
+                            var heloLinkDal = new HelideckInspHeloTypeDAL();
+                            foreach (var inspection in inspections)
+                            {
+                                if (inspection == null || inspection.HLLId <= 0) continue;
+                                try
+                                {
+                                    List<HelicopterTypeModel> heloList = inspection.HelideckInspHeloTypeList ?? inspection.HelicopterTypeList;
+                                    if (heloList == null || heloList.Count == 0) continue;
+                                    heloLinkDal.ApplyFetch(inspection.HLLId, new HelideckInspHeloTypeResponseModel { HelideckInspHeloTypeList = heloList });
+                                }
+                                catch (Exception heloEx)
+                                {
+                                    CommonMethods.LogError(heloEx.Message, "DataProcessor.FetchData.HelideckHeloLinks", false);
+                                }
+                            }
+                        });
 
                     // The text depends on the warning count gathered during the steps. A run with
                     // warnings still counts as completed.

@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using DORVERIX.Entities;
 using System.Windows.Media;
 using LiftingGear_Windows.Views;
-using ApiManager.Responses;
 using LiftingGear_Windows.Models;
 
 namespace LiftingGear_Windows.ViewModels
