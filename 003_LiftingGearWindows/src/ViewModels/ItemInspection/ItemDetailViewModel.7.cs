@@ -11,9 +11,6 @@ using System.Windows;
 using LiftingGear_Windows.Classes;
 using System.Collections.ObjectModel;
 using System.Windows.Data;
-using ApiManager.PCL;
-using ApiManager.PCL.Services;
-using static LiftingGear_Windows.Classes.enums;
 using Zentanor.CodeBlocks;
 
 namespace LiftingGear_Windows.ViewModels.ItemInspection
@@ -275,7 +272,7 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                         frmMessageBox messageBox = new frmMessageBox()
                         {
                             Message = "Process Not Completed Successfully",
-                            Title = "Adding New Location",
+                            BoxTitle = "Adding New Location",
                             SubmitText = "OK",
                             CancelText = "Cancel"
                         };
@@ -363,6 +360,19 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                 case 6:
                     break;
             }
+        }
+
+        private InspectionUnit inspectionUnit;
+        private CustomUnitComparer comparer;
+
+        /// <summary>
+        /// The category's units, ordered by serial number as GetSortedUnits orders them.
+        /// </summary>
+        private List<InspectionUnitModel> FetchInsepctionUnit(int categoryId)
+        {
+            return inspectionUnit.Get(new InspectionUnitModel { CategoryId = categoryId })
+                .OrderBy(u => u.UnitSerialNumber, comparer)
+                .ToList();
         }
 
         /// <summary>
