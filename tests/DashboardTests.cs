@@ -1,9 +1,14 @@
 using DORVERIX.Entities;
+using LiftingGear_Windows;
+using LiftingGear_Windows.Classes;
 using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.DataModel;
 using LiftingGear_Windows.Models;
+using LiftingGear_Windows.ViewModels;
 using System;
+using System.Collections.Generic;
 using System.Data;
+using System.Data.SQLite;
 using System.Linq;
 using Xunit;
 using Zentanor.CodeBlocks.SQLiteManager;
@@ -14,9 +19,13 @@ namespace LiftingGear.Tests
     /// The dashboard's figures and the equipment-colour editor. DashboardViewModel builds brushes and hands every
     /// result to the WPF dispatcher, so its figures are checked through the DAL and SQL calls its refresh runs, in order.
     /// </summary>
-    public class DashboardTests
+    public class DashboardTests : IClassFixture<ApiServerFixture>
     {
-        public DashboardTests() => TestDb.Fresh();
+        public DashboardTests(ApiServerFixture server)
+        {
+            TestDb.Fresh();
+            Globals.BASE_URL = server.BaseUrl;
+        }
 
         [Fact]
         public void DashboardFiguresComeFromTheLocalDatabase()
@@ -69,6 +78,37 @@ namespace LiftingGear.Tests
             // PopulateCorrectiveActionsData: non-deleted actions of any status per criticality.
             Assert.Equal(new[] { 2, 2, 3 }, new Criticality().Get(null).OrderBy(c => c.CriticalityId).Select(crit =>
                 Convert.ToInt32(SQLiteHelper.ExecuteScalar($"SELECT COUNT(*) FROM corrective_actions WHERE IFNULL(IsDeleted,0) = 0 AND criticalityid = {crit.CriticalityId}"))));
+        }
+
+        [Fact]
+        public void EquipmentColoursAreSavedToTheJobRowAndSyncedToTheServer()
+        {
+            AuthSessionManager.Login(ApiServerFixture.UserName, ApiServerFixture.Password);
+            var jobs = new Jobs();
+            jobs.BulkInsertUpdate(jobs.Fetch("any-user", 1, 10).Jobs);
+            var vm = new EditEquipmentColorsViewModel { JobNo = 1001 };
+            vm.LoadColors();
+            Assert.Equal("#2E7D32", vm.CertifiedEquipmentColor);
+            vm.CertifiedEquipmentColor = "Green";
+            vm.QuarantinedEquipmentColor = "Yellow";
+            vm.RejectedEquipmentColor = null;
+
+            // ExecuteSave (it ends in a message box): the Job row is updated, then the colours go to the server.
+            Func<int, int> update = jobNo => SQLiteHelper.ExecuteQuery(
+                "UPDATE Job\r\n                      SET CertifiedEquipmentColor   = @cert,\r\n                          QuarantinedEquipmentColor = @quar,\r\n                          RejectedEquipmentColor    = @rej,\r\n                          IsUpdated                 = 1\r\n                      WHERE JobNo = @jobNo",
+                false, true, new List<SQLiteParameter> { new SQLiteParameter("@cert", (object)vm.CertifiedEquipmentColor ?? DBNull.Value),
+                    new SQLiteParameter("@quar", (object)vm.QuarantinedEquipmentColor ?? DBNull.Value),
+                    new SQLiteParameter("@rej", (object)vm.RejectedEquipmentColor ?? DBNull.Value), new SQLiteParameter("@jobNo", jobNo) });
+            Assert.Equal(0, update(999));
+            Assert.Equal(1, update(vm.JobNo));
+            Assert.Equal(1, jobs.Sync(new List<JobModel> { new JobModel { JobNo = vm.JobNo, CertifiedEquipmentColor = vm.CertifiedEquipmentColor ?? "",
+                QuarantinedEquipmentColor = vm.QuarantinedEquipmentColor ?? "", RejectedEquipmentColor = vm.RejectedEquipmentColor ?? "" } }));
+
+            var reloaded = new EditEquipmentColorsViewModel { JobNo = 1001 };
+            reloaded.LoadColors();
+            Assert.Equal(new[] { "Green", "Yellow", "" }, new[] { reloaded.CertifiedEquipmentColor, reloaded.QuarantinedEquipmentColor, reloaded.RejectedEquipmentColor });
+            var onServer = jobs.Fetch("any-user", 1, 10).Jobs.Single();
+            Assert.Equal(new[] { "Green", "Yellow", "" }, new[] { onServer.CertifiedEquipmentColor, onServer.QuarantinedEquipmentColor, onServer.RejectedEquipmentColor });
         }
     }
 }
