@@ -93,6 +93,9 @@ namespace LiftingGear_Windows.DAL
                     // Insert returns the new Id; only a positive Id counts as success.
                     model.Id = SQLite.Insert(TABLE_NAME, model, true);
                     ret = model.Id > 0 ? ret + 1 : ret;
+                    // SyncId was built from the pre-insert Id ("0"); the sync writes the server id
+                    // back to the row whose SyncId is the local Id, so it is rewritten to that.
+                    if (model.Id > 0 && model.SyncId == "0") { model.SyncId = model.Id.ToString(); SQLite.Update(TABLE_NAME, model); }
                 }
 
                 // Re-apply the requested AI flag with an explicit update after Update()/Insert().

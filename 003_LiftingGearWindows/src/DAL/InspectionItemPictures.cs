@@ -168,6 +168,9 @@ namespace LiftingGear_Windows.DAL
                     model.Id = SQLite.Insert("Inspection_Item_Pictures", model, true);
                     // Counts the insert only when a positive Id comes back.
                     i = model.Id > 0 ? ++i : i;
+                    // SyncId was built from the pre-insert Id ("0"); the sync writes the server id
+                    // back to the row whose SyncId is the local Id, so it is rewritten to that.
+                    if (model.Id > 0 && model.SyncId == "0") { model.SyncId = model.Id.ToString(); SQLite.Update("Inspection_Item_Pictures", model); }
                 }
             }
             catch (Exception ex)
