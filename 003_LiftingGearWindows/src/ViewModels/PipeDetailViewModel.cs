@@ -10,7 +10,6 @@ using System.Collections.ObjectModel;
 using LiftingGear_Windows.DAL;
 using ApiManager;
 using ApiManager.Requests;
-using ApiManager.Responses;
 using System;
 
 namespace LiftingGear_Windows.ViewModels
@@ -91,7 +90,7 @@ namespace LiftingGear_Windows.ViewModels
             SaveCommand = new RelayCommand(ExecuteSaveCommand);
             BackCommand = new RelayCommand(ExecuteBackCommand);
             ItemsCollection = new ObservableCollection<PipeDetailModel>();
-            ItemsList = new PipeDetail().Get();
+            ItemsList = new PipeDetail().Get(null);
 
             foreach (var item in ItemsList)
             {
