@@ -185,7 +185,7 @@ namespace LiftingGear_Windows.ViewModels
                 System.Windows.Threading.DispatcherPriority.Background);
             }
         }
-        public LocationViewModel(bool add = false)
+        public LocationViewModel(bool isAddUpdate = false)
         {
             ItemsList = new List<LocationModel>();
             ItemsCollection = new ObservableCollection<LocationModel>();
@@ -211,7 +211,7 @@ namespace LiftingGear_Windows.ViewModels
             AvailableLocations.AddRange(available);
             LoadData();
             EditMode = false;
-            IsAddNew = add;
+            IsAddNew = isAddUpdate;
         }
 
         // Pagination execute methods...
@@ -306,10 +306,29 @@ namespace LiftingGear_Windows.ViewModels
 
         private void ExecuteEditCommand(object obj)
         {
+            CurrentModel = (LocationModel)obj;
+            IsAddNew = false;
+            ShowAddEditForm();
         }
 
         private void ExecuteAddCommand(object obj)
         {
+            CurrentModel = new LocationModel();
+            IsAddNew = true;
+            ShowAddEditForm();
+        }
+
+        /// <summary>
+        /// Opens the form on this view model and closes it when the save reports back, as the popup
+        /// callers do.
+        /// </summary>
+        private void ShowAddEditForm()
+        {
+            var form = new LiftingGear_Windows.Views.frmAddEditLocation { DataContext = this };
+            EventHandler close = (s, e) => form.Dispatcher.Invoke(form.Close);
+            OnCompleted += close;
+            form.ShowDialog();
+            OnCompleted -= close;
         }
 
         private void ExecuteSaveCommand(object obj)

@@ -11,9 +11,6 @@ using System.Windows;
 using LiftingGear_Windows.Classes;
 using System.Collections.ObjectModel;
 using System.Windows.Data;
-using ApiManager.PCL;
-using ApiManager.PCL.Services;
-using static LiftingGear_Windows.Classes.enums;
 using Zentanor.CodeBlocks;
 
 namespace LiftingGear_Windows.ViewModels.ItemInspection
@@ -267,15 +264,15 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                     // close the popup :
                     locationPopup.Close();
 
-                    // A null sender means the location was not saved. Any other sender reloads the
+                    // A false sender means the location was not saved. Any other sender reloads the
                     // list for the current rig, leaving out negative location ids and sorting by
                     // name.
-                    if (sender == null)
+                    if (sender is false)
                     {
                         frmMessageBox messageBox = new frmMessageBox()
                         {
                             Message = "Process Not Completed Successfully",
-                            Title = "Adding New Location",
+                            BoxTitle = "Adding New Location",
                             SubmitText = "OK",
                             CancelText = "Cancel"
                         };
@@ -363,6 +360,19 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                 case 6:
                     break;
             }
+        }
+
+        private InspectionUnit inspectionUnit;
+        private CustomUnitComparer comparer;
+
+        /// <summary>
+        /// The category's units, ordered by serial number as GetSortedUnits orders them.
+        /// </summary>
+        private List<InspectionUnitModel> FetchInsepctionUnit(int categoryId)
+        {
+            return inspectionUnit.Get(new InspectionUnitModel { CategoryId = categoryId })
+                .OrderBy(u => u.UnitSerialNumber, comparer)
+                .ToList();
         }
 
         /// <summary>
