@@ -433,8 +433,7 @@ namespace LiftingGear_Windows.DataModel
         /// <summary>
         /// With FormLoaded false this switches validation off and returns false. With true it
         /// raises change notices for the two checked fields so bound views re-read the indexer,
-        /// which is what sets IsValidForm. Without a listener on this class's PropertyChanged, the
-        /// previous IsValidForm is returned.
+        /// then sets IsValidForm from both checked fields and returns it.
         /// </summary>
         public bool Validate(bool FormLoaded = false, DailyMeetingModel model = null)
         {
@@ -444,24 +443,18 @@ namespace LiftingGear_Windows.DataModel
                 OnPropertyChanged("MeetingDate");
                 OnPropertyChanged("Activity");
 
-                return IsValidForm;
+                return IsValidForm = this["MeetingDate"] == null && this["Activity"] == null;
             }
             else
                 return false;
         }
 
-        public event PropertyChangedEventHandler PropertyChanged;
         /// <summary>
-        /// Raises the event declared on this class. The property setters notify through SetProperty
-        /// and RaisePropertyChanged instead.
+        /// Raises BaseModel's PropertyChanged, the same event the property setters raise.
         /// </summary>
         protected virtual void OnPropertyChanged(string propertyName)
         {
-            if (PropertyChanged != null)
-            {
-                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
-            }
-
+            RaisePropertyChanged(propertyName);
         }
 
         /// <summary>

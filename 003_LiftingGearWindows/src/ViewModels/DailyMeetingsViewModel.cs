@@ -8,7 +8,6 @@
  * grid. The PDF register exports the most recently loaded, filtered list.
  */
 #nullable disable
-using Ookii.Dialogs.Wpf;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -442,7 +441,7 @@ namespace LiftingGear_Windows.ViewModels
                         var thumb = item.DailyMeetingPictures?
                             .FirstOrDefault()?.ThumbnailPath;
 
-                        item.ThumbnailPicture = CommonMethods.GetBitmapImage_New(thumb, canShowImage: true);
+                        item.ThumbnailPicture = CommonMethods.GetBitmapImage_New(thumb, view: true);
                         ItemsCollection.Add(item);
                     }
                     ShowLoader = false;
@@ -922,11 +921,9 @@ namespace LiftingGear_Windows.ViewModels
         /// </summary>
         void ExecuteSaveCommand(object obj)
         {            
-            CurrentModel.Validate();
-
-            // CurrentModel.Validate sets IsValidForm. When it is false nothing is written and the
-            // required-fields dialog appears.
-            if (CurrentModel.IsValidForm)
+            // Validate(true) marks the required fields in the form and sets IsValidForm. When it
+            // is false nothing is written and the required-fields dialog appears.
+            if (CurrentModel.Validate(true))
             {
                 // Session details supply the JobId written onto the request.
                 var param = new FetchDataDetailsSession().GetDetail(); 
@@ -962,6 +959,14 @@ namespace LiftingGear_Windows.ViewModels
                                 new DailyMeetingDAL().InsertUpdate(request);
                             }
                             request.SyncId = request.LocalDailyMeetingId.ToString();
+                            // Photos put in the slots since the last save are kept under the
+                            // meeting's local id (and its server id once it has one).
+                            foreach (var pic in CurrentModel.DailyMeetingPictures.Where(x => x.IsUpdated == 1 && !string.IsNullOrEmpty(x.PicturePath)))
+                            {
+                                pic.LocalDailyMeetingId = request.LocalDailyMeetingId;
+                                pic.DailyMeetingId = request.DailyMeetingId;
+                                new DailyMeetingPictures().InsertUpdate(pic);
+                            }
                             OnItemSaved?.Invoke(this, null);
                             Application.Current.Dispatcher.Invoke(() =>
                             {                           
@@ -975,6 +980,12 @@ namespace LiftingGear_Windows.ViewModels
                             retval += new DailyMeetingDAL().Sync(new List<DailyMeetingModel> { request });
                             if (retval >= 2)
                             {
+                                // The meeting sync has linked its pictures to the server id, so the
+                                // meeting's unsynced pictures go up now.
+                                var unsyncedPictures = Zentanor.CodeBlocks.SQLiteManager.SQLite.GetUnsync<DailyMeetingPicturesModel>("Daily_Meeting_Pictures")
+                                    .Where(x => x.LocalDailyMeetingId == request.LocalDailyMeetingId).ToList();
+                                if (unsyncedPictures.Count > 0)
+                                    new DailyMeetingPictures().Sync(unsyncedPictures);
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
                                     progressBar.Progress = 100;
@@ -1318,13 +1329,13 @@ namespace LiftingGear_Windows.ViewModels
                 infoTable.WidthPercentage = 100;
                 // DATE is the export day from DateTime.Now, not a meeting date. The 0 passed as
                 // align is Element.ALIGN_LEFT.
-                infoTable.AddCell(Cell("DATE:", headerFont, 0, 1, 20, BaseColor.LIGHT_GRAY));
+                infoTable.AddCell(Cell("DATE:", headerFont, 0, 1, 20, BaseColor.LightGray));
                 infoTable.AddCell(Cell(DateTime.Now.ToString("MM/dd/yyyy"), normalFont, 0, 1, 20));
-                infoTable.AddCell(Cell("CLIENT AND SITE:", headerFont, 0, 1, 20, BaseColor.LIGHT_GRAY));
+                infoTable.AddCell(Cell("CLIENT AND SITE:", headerFont, 0, 1, 20, BaseColor.LightGray));
                 infoTable.AddCell(Cell(clientAndSite, normalFont, 0, 1, 20));
-                infoTable.AddCell(Cell("SUPERVISOR:", headerFont, 0, 1, 20, BaseColor.LIGHT_GRAY));
+                infoTable.AddCell(Cell("SUPERVISOR:", headerFont, 0, 1, 20, BaseColor.LightGray));
                 infoTable.AddCell(Cell(supervisorName, normalFont, 0, 1, 20));
-                infoTable.AddCell(Cell("JOB NUMBER:", headerFont, 0, 1, 20, BaseColor.LIGHT_GRAY));
+                infoTable.AddCell(Cell("JOB NUMBER:", headerFont, 0, 1, 20, BaseColor.LightGray));
                 infoTable.AddCell(Cell(jobInfo?.JobNumber ?? "", normalFont, 0, 1, 20));
 
                 doc.Add(infoTable);
@@ -1340,9 +1351,9 @@ namespace LiftingGear_Windows.ViewModels
                 table.HeaderRows = 1;
 
                 
-                table.AddCell(Cell("Meeting date", headerFont, 0, 1, 24, BaseColor.LIGHT_GRAY));
-                table.AddCell(Cell("Activity", headerFont, 0, 1, 24, BaseColor.LIGHT_GRAY));
-                table.AddCell(Cell("Description", headerFont, 0, 1, 24, BaseColor.LIGHT_GRAY));
+                table.AddCell(Cell("Meeting date", headerFont, 0, 1, 24, BaseColor.LightGray));
+                table.AddCell(Cell("Activity", headerFont, 0, 1, 24, BaseColor.LightGray));
+                table.AddCell(Cell("Description", headerFont, 0, 1, 24, BaseColor.LightGray));
 
                 foreach (var item in items)
                 {

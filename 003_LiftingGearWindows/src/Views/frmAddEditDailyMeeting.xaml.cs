@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using LiftingGear_Windows.Utilities;
 using LiftingGear_Windows.ViewModels;
 
 namespace LiftingGear_Windows.Views

@@ -1,5 +1,3 @@
-using LiftingGear_Windows.DialogBoxes;
-using LiftingGear_Windows.Utilities;
 using System.Windows;
 using System.Windows.Controls;
 
