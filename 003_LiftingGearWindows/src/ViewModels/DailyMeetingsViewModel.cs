@@ -959,14 +959,7 @@ namespace LiftingGear_Windows.ViewModels
                                 new DailyMeetingDAL().InsertUpdate(request);
                             }
                             request.SyncId = request.LocalDailyMeetingId.ToString();
-                            // Photos put in the slots since the last save are kept under the
-                            // meeting's local id (and its server id once it has one).
-                            foreach (var pic in CurrentModel.DailyMeetingPictures.Where(x => x.IsUpdated == 1 && !string.IsNullOrEmpty(x.PicturePath)))
-                            {
-                                pic.LocalDailyMeetingId = request.LocalDailyMeetingId;
-                                pic.DailyMeetingId = request.DailyMeetingId;
-                                new DailyMeetingPictures().InsertUpdate(pic);
-                            }
+                            SavePictures(request);
                             OnItemSaved?.Invoke(this, null);
                             Application.Current.Dispatcher.Invoke(() =>
                             {                           
@@ -980,12 +973,7 @@ namespace LiftingGear_Windows.ViewModels
                             retval += new DailyMeetingDAL().Sync(new List<DailyMeetingModel> { request });
                             if (retval >= 2)
                             {
-                                // The meeting sync has linked its pictures to the server id, so the
-                                // meeting's unsynced pictures go up now.
-                                var unsyncedPictures = Zentanor.CodeBlocks.SQLiteManager.SQLite.GetUnsync<DailyMeetingPicturesModel>("Daily_Meeting_Pictures")
-                                    .Where(x => x.LocalDailyMeetingId == request.LocalDailyMeetingId).ToList();
-                                if (unsyncedPictures.Count > 0)
-                                    new DailyMeetingPictures().Sync(unsyncedPictures);
+                                SyncPictures(request);
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
                                     progressBar.Progress = 100;
@@ -1053,6 +1041,31 @@ namespace LiftingGear_Windows.ViewModels
                     msg.ShowDialog();                   
                 });
             }
+        }
+
+        /// <summary>
+        /// Keeps the photos put in the slots since the last save under the saved meeting's local id
+        /// (and its server id once it has one).
+        /// </summary>
+        public void SavePictures(DailyMeetingModel meeting)
+        {
+            foreach (var pic in CurrentModel.DailyMeetingPictures.Where(x => x.IsUpdated == 1 && !string.IsNullOrEmpty(x.PicturePath)))
+            {
+                pic.LocalDailyMeetingId = meeting.LocalDailyMeetingId;
+                pic.DailyMeetingId = meeting.DailyMeetingId;
+                new DailyMeetingPictures().InsertUpdate(pic);
+            }
+        }
+
+        /// <summary>
+        /// Uploads the meeting's unsynced pictures. Called after the meeting's sync, which has
+        /// linked them to its server id.
+        /// </summary>
+        public int SyncPictures(DailyMeetingModel meeting)
+        {
+            var pictures = Zentanor.CodeBlocks.SQLiteManager.SQLite.GetUnsync<DailyMeetingPicturesModel>("Daily_Meeting_Pictures")
+                .Where(x => x.LocalDailyMeetingId == meeting.LocalDailyMeetingId).ToList();
+            return pictures.Count > 0 ? new DailyMeetingPictures().Sync(pictures) : 0;
         }
 
         /// <summary>

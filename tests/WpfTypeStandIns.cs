@@ -1,0 +1,46 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Reflection.Emit;
+
+namespace LiftingGear.Tests
+{
+    /// <summary>
+    /// Mono has no WPF, so a class whose fields are of a WPF type (DailyMeetingModel's BitmapImage, a
+    /// view model's Window field) cannot even load there. Register answers the load of those WPF
+    /// assemblies with empty classes of the listed names: such classes load, and any WPF member that
+    /// is actually called still throws. It is registered when the test assembly loads, before any
+    /// test can make Mono give up on those assemblies for good.
+    /// </summary>
+    public static class WpfTypeStandIns
+    {
+        static readonly Dictionary<string, string[]> Types = new Dictionary<string, string[]>
+        {
+            ["PresentationCore"] = new[] { "System.Windows.Media.Imaging.BitmapImage" },
+            ["PresentationFramework"] = new[] { "System.Windows.Window" },
+        };
+        static readonly Dictionary<string, Assembly> Built = new Dictionary<string, Assembly>();
+
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        public static void Register()
+        {
+            AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
+            {
+                var name = new AssemblyName(e.Name);
+                if (!Types.TryGetValue(name.Name, out var types)) return null;
+                if (Built.TryGetValue(name.Name, out var done)) return done;
+                var assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName(name.Name) { Version = name.Version }, AssemblyBuilderAccess.Run);
+                var module = assembly.DefineDynamicModule(name.Name);
+                foreach (var type in types) module.DefineType(type, TypeAttributes.Public | TypeAttributes.Class).CreateType();
+                return Built[name.Name] = assembly;
+            };
+        }
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    /// <summary>net48 lacks it; the compiler only needs the name.</summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    sealed class ModuleInitializerAttribute : Attribute { }
+}
