@@ -1,4 +1,3 @@
-using ApiManager.Requests;
 using ApiManager.Response;
 using DORVERIX.Entities;
 using LiftingGear_Windows;
@@ -190,38 +189,16 @@ namespace LiftingGear.Tests
             Assert.Null(sessions.GetLatestIncomplete(Client, Rig, Job));
         }
 
-        /// <summary>
-        /// InspectionItem.Sync's request and write-back; Sync names a WPF type (its refused-row message box). The
-        /// items go to another job, so the fetch tests do not meet them.
-        /// </summary>
-        private static void SyncItems(List<InspectionItemModel> items)
-        {
-            List<InspectionItemRequestModel> request = items.CopyToList<InspectionItemRequestModel>();
-            for (int i = 0; i < items.Count; i++)
-            {
-                request[i].Id = items[i].Id; request[i].ItemId = items[i].ItemId; request[i].ItemType = items[i].ItemType;
-                request[i].SubCategoryId = items[i].SubCategoryId; request[i].JobNo = OtherJob.ToString(); request[i].RigId = Rig; request[i].SyncId = items[i].Id.ToString();
-            }
-            foreach (SyncResult result in ApiHelper.Execute<List<SyncResult>>("api/inspectionItems/saveInspectionItems", Method.POST,
-                JsonConvert.SerializeObject(new Dictionary<string, object> { ["InspectionItemList"] = request })))
-            {
-                SQLite.UpdateSyncResult("ItemMaster", "ItemId", result.EntityId, result.SyncId);
-                SQLiteHelper.ExecuteQuery("Update Inspection_Item_Pictures Set ItemId = " + result.EntityId + " where ItemMasterId = " + result.SyncId + ";"
-                    + "UPDATE Inspection_Results SET ItemId = " + result.EntityId + " WHERE ItemId = 0 AND ItemMasterId = " + result.SyncId + ";"
-                    + "Update Corrective_Actions Set ItemID = " + result.EntityId + " where LocalItemId = " + result.SyncId + ";");
-            }
-        }
-
         [Fact]
         public void ASyncUploadsNewAndEditedRowsWritesTheServerIdsBackAndLeavesNothingPending()
         {
-            new InspectionItem().BulkInsertUpdate(new List<InspectionItemModel> { new InspectionItemModel { ItemId = 900, SerialNo = "OLD-1", SubCategoryId = 3, ItemType = 3 } });
+            new InspectionItem().BulkInsertUpdate(new List<InspectionItemModel> { new InspectionItemModel { ItemId = 900, SerialNo = "OLD-1", SubCategoryId = 3, ItemType = 3, JobNo = OtherJob } });
             InspectionItemModel edited = new InspectionItem().Get(new InspectionItemModel { ItemId = 900 }).Single();
             edited.Description = "Re-inspected";
             new InspectionItem().InsertUpdate(edited);
             string photo = Globals.BASE_DIR + "photo.png";
             System.IO.File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg=="));
-            var item = new InspectionItemModel { SerialNo = "NEW-1", SubCategoryId = 3, ItemType = 3 };
+            var item = new InspectionItemModel { SerialNo = "NEW-1", SubCategoryId = 3, ItemType = 3, JobNo = OtherJob };
             new InspectionItem().InsertUpdate(item);
             new InspectionResults().InsertUpdate(new InspectionResultModel { ItemMasterId = item.Id, InspectionPromptId = 1 });
             new InspectionItemPictures().InsertUpdate(new InspectionItemPicturesModel { ItemMasterId = item.Id, PicturePath = photo, IsUpdated = 1 });
@@ -232,8 +209,8 @@ namespace LiftingGear.Tests
             int meeting = SQLiteHelper.ExecuteQuery("INSERT INTO DailyMeeting (Activity, SyncId, IsUpdated) VALUES ('Toolbox talk', '0', 1)", true);
             new DailyMeetingPictures().InsertUpdate(new DailyMeetingPicturesModel { LocalDailyMeetingId = meeting, PicturePath = photo, IsUpdated = 1 });
 
-            // SyncData's stages, in order.
-            SyncItems(SQLite.GetUnsync<InspectionItemModel>("ItemMaster"));
+            // SyncData's stages, in order; the items go to another job, so the fetch tests do not meet them.
+            new InspectionItem().Sync(SQLite.GetUnsync<InspectionItemModel>("ItemMaster"));
             new InspectionResults().Sync(SQLite.GetUnsync<InspectionResultModel>("Inspection_Results"));
             new InspectionItemPictures().Sync(SQLite.GetUnsync<InspectionItemPicturesModel>("Inspection_Item_Pictures").Where(x => x.IsUpdated == 1 || string.IsNullOrWhiteSpace(x.SyncId)).ToList());
             SyncResult meetingResult = ApiHelper.Execute<List<SyncResult>>("api/dailyMeeting/saveDailyMeetings", Method.POST,

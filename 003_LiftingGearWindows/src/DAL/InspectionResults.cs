@@ -63,9 +63,9 @@ namespace LiftingGear_Windows.DAL
         }
 
         /// <summary>
-        /// Results with Id &gt; 0 are updated and flagged IsUpdated. New ones are inserted without
-        /// setting IsUpdated here, and their SyncId is "0" because Id is still 0 when it is
-        /// derived. A null Comments falls back to CertNumber.
+        /// Results with Id &gt; 0 are updated and flagged IsUpdated. New ones are inserted, then
+        /// given their Id as SyncId and flagged IsUpdated, so the sync still sends them. A null
+        /// Comments falls back to CertNumber.
         /// </summary>
         public int InsertUpdate(DORVERIX.Entities.InspectionResultModel model)
         {
@@ -92,8 +92,9 @@ namespace LiftingGear_Windows.DAL
 
                     ret = model.Id > 0 ? ret + 1 : ret;
                     // SyncId was built from the pre-insert Id ("0"); the sync writes the server id
-                    // back to the row whose SyncId is the local Id, so it is rewritten to that.
-                    if (model.Id > 0 && model.SyncId == "0") { model.SyncId = model.Id.ToString(); SQLite.Update(TABLE_NAME, model); }
+                    // back to the row whose SyncId is the local Id, so it is rewritten to that, and
+                    // the row is flagged so that it still reads as not yet sent.
+                    if (model.Id > 0 && model.SyncId == "0") { model.SyncId = model.Id.ToString(); model.IsUpdated = 1; SQLite.Update(TABLE_NAME, model); }
                 }
             }
             catch (Exception ex)
