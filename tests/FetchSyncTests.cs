@@ -16,9 +16,9 @@ using Zentanor.CodeBlocks.SQLiteManager;
 namespace LiftingGear.Tests
 {
     /// <summary>
-    /// Fetch and sync against the stand-in API. DataProcessor (its progress-window field), FetchViewModel and
-    /// MainViewModel cannot load under Mono, so the tests make the DAL, session and helper calls that
-    /// DataProcessor.FetchData and SyncData make, in their order, on the same data.
+    /// Fetch and sync against the stand-in API. DataProcessor, FetchViewModel and MainViewModel open WPF windows
+    /// and cannot run under Mono, so the tests make the DAL, session and helper calls that DataProcessor.FetchData
+    /// and SyncData make, in their order, on the same data.
     /// </summary>
     public class FetchSyncTests : IClassFixture<ApiServerFixture>
     {
@@ -63,8 +63,13 @@ namespace LiftingGear.Tests
                 Globals.CurrentOrganization = response.OrganizationSettings.FirstOrDefault();
             },
             [FetchStep.Locations] = () => new Locations().BulkInsertUpdate(new Locations().Fetch(Rig, 1, 10000).LocationList),
-            // DailyMeetingModel names a WPF type, so only the step's work scope half can run here.
-            [FetchStep.DailyMeetings] = () => new WorkScopeDAL().BulkInsertUpdate(new WorkScopeDAL().Fetch(Job).DailyWorkScopeList ?? new List<WorkScopeModel>()),
+            [FetchStep.DailyMeetings] = () =>
+            {
+                List<DailyMeetingModel> meetings = new DailyMeetingDAL().Fetch(Job, 1, 10000, null, "CreatedOn", "DESC").DailyMeetingList ?? new List<DailyMeetingModel>();
+                new DailyMeetingDAL().BulkInsertUpdate(meetings);
+                new DailyMeetingPictures().BulkInsertUpdate(meetings.Where(m => m.DailyMeetingPictures != null).SelectMany(m => m.DailyMeetingPictures).ToList());
+                new WorkScopeDAL().BulkInsertUpdate(new WorkScopeDAL().Fetch(Job).DailyWorkScopeList ?? new List<WorkScopeModel>());
+            },
             [FetchStep.IRATAHours] = () => new Inspector().Get(null).ForEach(i => new IRATAHoursDAL().BulkInsertUpdate(new IRATAHoursDAL().Fetch(i.InspectorId).InspIRATAExpList ?? new List<IRATAHoursModel>())),
             [FetchStep.InternalRigLocations] = () => new InternalRigLocation().BulkInsertUpdate(new InternalRigLocation().Fetch(Rig).InternalRigLocationList),
             [FetchStep.HelicopterTypes] = () =>
@@ -205,18 +210,15 @@ namespace LiftingGear.Tests
             var action = new CorrectiveActionsModel { Observation = "Worn sling", LocalItemId = item.Id };
             new CorrectiveActions().InsertUpdate(action);
             new CorrectiveActionsPictures().InsertUpdate(new CorrectiveActionsPicturesModel { LocalCarId = action.Id, PicturePath = photo });
-            // DailyMeetingModel names a WPF type, so the meeting row is written and sent as DailyMeetingDAL does it.
-            int meeting = SQLiteHelper.ExecuteQuery("INSERT INTO DailyMeeting (Activity, SyncId, IsUpdated) VALUES ('Toolbox talk', '0', 1)", true);
-            new DailyMeetingPictures().InsertUpdate(new DailyMeetingPicturesModel { LocalDailyMeetingId = meeting, PicturePath = photo, IsUpdated = 1 });
+            var meeting = new DailyMeetingModel { Activity = "Toolbox talk", JobId = OtherJob };
+            new DailyMeetingDAL().InsertUpdate(meeting);
+            new DailyMeetingPictures().InsertUpdate(new DailyMeetingPicturesModel { LocalDailyMeetingId = meeting.LocalDailyMeetingId, PicturePath = photo, IsUpdated = 1 });
 
             // SyncData's stages, in order; the items go to another job, so the fetch tests do not meet them.
             new InspectionItem().Sync(SQLite.GetUnsync<InspectionItemModel>("ItemMaster"));
             new InspectionResults().Sync(SQLite.GetUnsync<InspectionResultModel>("Inspection_Results"));
             new InspectionItemPictures().Sync(SQLite.GetUnsync<InspectionItemPicturesModel>("Inspection_Item_Pictures").Where(x => x.IsUpdated == 1 || string.IsNullOrWhiteSpace(x.SyncId)).ToList());
-            SyncResult meetingResult = ApiHelper.Execute<List<SyncResult>>("api/dailyMeeting/saveDailyMeetings", Method.POST,
-                JsonConvert.SerializeObject(new { DailyMeetingList = new[] { new { DailyMeetingId = 0, JobId = OtherJob, Activity = "Toolbox talk", SyncId = meeting.ToString() } } })).Single();
-            SQLite.UpdateSyncResult("DailyMeeting", "DailyMeetingId", meetingResult.EntityId, meetingResult.SyncId);
-            SQLiteHelper.ExecuteQuery("Update Daily_Meeting_Pictures Set DailyMeetingId = " + meetingResult.EntityId + " where LocalDailyMeetingId = " + meeting);
+            new DailyMeetingDAL().Sync(SQLite.GetUnsync<DailyMeetingModel>("DailyMeeting"));
             new DailyMeetingPictures().Sync(SQLite.GetUnsync<DailyMeetingPicturesModel>("Daily_Meeting_Pictures").Where(x => x.IsUpdated == 1 || string.IsNullOrWhiteSpace(x.SyncId)).ToList());
             new CorrectiveActions().Sync(SQLite.GetUnsync<CorrectiveActionsModel>("Corrective_Actions"));
             new CorrectiveActionsPictures().Sync(SQLite.GetUnsync<CorrectiveActionsPicturesModel>("Corrective_Actions_Pictures"));
@@ -226,9 +228,10 @@ namespace LiftingGear.Tests
             Assert.True(SQLite.GetAll<InspectionItemPicturesModel>("Inspection_Item_Pictures").Single().PictureId > 0);
             Assert.True(new CorrectiveActions().Get(new CorrectiveActionsModel { Id = action.Id }).Single().carID > 0);
             Assert.True(SQLite.GetAll<CorrectiveActionsPicturesModel>("Corrective_Actions_Pictures").Single().CarPicId > 0);
+            int serverMeetingId = SQLite.GetAll<DailyMeetingModel>("DailyMeeting").Single().DailyMeetingId;
             DailyMeetingPicturesModel meetingPicture = SQLite.GetAll<DailyMeetingPicturesModel>("Daily_Meeting_Pictures").Single();
-            Assert.True(meetingPicture.PictureId > 0);
-            Assert.Equal(meetingResult.EntityId, meetingPicture.DailyMeetingId.ToString());
+            Assert.True(serverMeetingId > 0 && meetingPicture.PictureId > 0);
+            Assert.Equal(serverMeetingId, meetingPicture.DailyMeetingId);
             // MainViewModel.HasPendingSyncData's test, so auto-sync has nothing left to repeat.
             SyncDetail info = CommonMethods.GetSyncInfo();
             Assert.Equal(new[] { info.TotalItems, info.TotalItemPictures, info.TotalCorrectiveActions, info.TotalCorrectiveActionPictures },
