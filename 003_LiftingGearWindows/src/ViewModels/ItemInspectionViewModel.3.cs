@@ -1,14 +1,10 @@
 using DORVERIX.Entities;
-using DORVERIX.Entities.WorkScope;
 using LiftingGear_Windows.Classes;
 using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.DataModel;
 using LiftingGear_Windows.Models;
 using LiftingGear_Windows.ViewModels.ItemInspection;
 using LiftingGear_Windows.Views;
-using LiftingGear_Windows.Views.ItemInspection;
-using NLog;
-using Ookii.Dialogs.Wpf;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -29,9 +25,10 @@ namespace LiftingGear_Windows.ViewModels
     private DateTime _lastUnsavedWarningAt = DateTime.MinValue;
     private string _lastUnsavedWarningAction = string.Empty;
 
-    private frmAddEditItemType ItemTypePopup = new frmAddEditItemType();
-    private frmAddEditLocation locationPopup = new frmAddEditLocation();
-
+    /// <summary>
+    /// This is separate from DetailViewModel.CurrentCategory, which the tab setter writes.
+    /// Nothing shown here keeps the two in step.
+    /// </summary>
     public int CurrentCategory
     {
       get { return _currentCategory; }

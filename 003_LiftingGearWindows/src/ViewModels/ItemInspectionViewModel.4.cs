@@ -1,14 +1,11 @@
 using iTextSharp.text;
 using iTextSharp.text.pdf;
-using DORVERIX.Communication.API;
-using DORVERIX.Communication.DTOs;
 using DORVERIX.Entities;
 using LiftingGear_Windows.Classes;
 using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.ViewModels.ItemInspection;
 using LiftingGear_Windows.DataModel;
 using LiftingGear_Windows.Models;
-using LiftingGear_Windows.Models.Hse;
 using LiftingGear_Windows.Views.Popups;
 using System;
 using System.Collections.Generic;
@@ -21,21 +18,11 @@ using System.Windows.Data;
 using System.Windows.Input;
 using Zentanor.CodeBlocks.SQLiteManager;
 using LiftingGear_Windows.Views;
-using ModalDialog;
 
 namespace LiftingGear_Windows.ViewModels
 {
     public partial class ItemInspectionViewModel : BaseViewModel, IDisposable
     {
-        private ItemInspectionDataModel _currentItem;
-        public ItemDetailViewModel DetailViewModel { get; set; }
-        public string Message { get; set; }
-        public ObservableCollection<ItemTypeModel> ItemTypes { get; set; }
-        public ObservableCollection<AssetInventoryModel> AssetInventoryList { get; set; }
-        public ListCollectionView GroupedAssetInventoryList { get; set; }
-        public ObservableCollection<AssetInventoryModel> KitBoxItems { get; set; }
-        public ObservableCollection<LocationModel> LocationsList { get; set; }
-        public List<CategoryModel> SelectedCategories { get; set; }
         /// <summary>
         /// Builds the picker list with one synthetic header row per kit box (KitBoxId &gt; 0),
         /// followed by every loose asset (KitBoxId null or 0). Kit box members are not listed
@@ -72,9 +59,6 @@ namespace LiftingGear_Windows.ViewModels
             GroupedAssetInventoryList = view;
         }
 
-        public ObservableCollection<ItemInspectionDataModel> ItemsCollection { get; set; }
-        public ItemInspectionDataModel CurrentModel { get; set; }
-        public CorrectiveActionDataModel PendingCorrectiveAction { get; set; }
         private void ExecuteAddSingleKitBoxItem(object parameter)
         {
             if (!(parameter is AssetInventoryModel asset))
@@ -240,7 +224,7 @@ namespace LiftingGear_Windows.ViewModels
                         new frmMessageBox
                         {
                             Message = "Process Not Completed Successfully",
-                            Title = "Adding New ItemType",
+                            BoxTitle = "Adding New ItemType",
                             SubmitText = "OK",
                             CancelText = "Cancel"
                         }.ShowDialog();
@@ -278,7 +262,6 @@ namespace LiftingGear_Windows.ViewModels
             ItemTypePopup.ShowDialog();
         }
 
-        private frmAddEditCorrectiveAction corActionScreen;
         private frmAddEditItemType ItemTypePopup;
 
         /// <summary>
@@ -300,7 +283,7 @@ namespace LiftingGear_Windows.ViewModels
                         new frmMessageBox
                         {
                             Message = "Process Not Completed Successfully",
-                            Title = "Adding New Location",
+                            BoxTitle = "Adding New Location",
                             SubmitText = "OK",
                             CancelText = "Cancel"
                         }.ShowDialog();
@@ -530,8 +513,6 @@ namespace LiftingGear_Windows.ViewModels
                 corActionScreen.Close();
             }         
         } 
-
-        public int CurrentCategory { get; set; }
 
         /// <summary>
         /// Writes the title through DirectContent at an absolute position, adds the logo at an
