@@ -5,8 +5,6 @@ using LiftingGear_Windows.ViewModels.ItemInspection;
 using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.Classes;
 using Microsoft.Win32;
-using LiftingGear_Windows.Logger;
-using DORVERIX.Data;
 using LiftingGear_Windows.DataModel;
 
 namespace LiftingGear_Windows.UserControls

@@ -2,13 +2,10 @@ using System.Windows;
 using System.Windows.Controls;
 using LiftingGear_Windows.ViewModels;
 using LiftingGear_Windows.ViewModels.ItemInspection;
-using LiftingGear_Windows.Logger;
 using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.DataModel;
-using LiftingGear_Windows.ViewModels.PipeTally;
 using LiftingGear_Windows.Classes;
 using Microsoft.Win32;
-using DORVERIX.Data;
 
 namespace LiftingGear_Windows.UserControls
 {

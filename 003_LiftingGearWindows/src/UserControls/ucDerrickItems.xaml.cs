@@ -2,7 +2,6 @@
  * Code-behind for the derrick items view. Its whole layout is defined in the XAML, which the
  * constructor loads.
  */
-using LiftingGear_Windows.Repository;
 using LiftingGear_Windows.ViewModels;
 using Newtonsoft.Json;
 using System.Windows;

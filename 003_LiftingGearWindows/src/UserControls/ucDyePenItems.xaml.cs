@@ -3,9 +3,7 @@
  * the matching XAML file.
  */
 using LiftingGear_Windows.Classes;
-using LiftingGear_Windows.Controls;
 using LiftingGear_Windows.DataModel;
-using LiftingGear_Windows.InspectionMethods.DyePen;
 using LiftingGear_Windows.Models;
 using LiftingGear_Windows.ViewModels;
 using System.Windows;

@@ -3,19 +3,12 @@
  * semi-transparent gridLoading overlay that spans both rows and starts collapsed; the constructor
  * builds it all from the markup.
  */
-using ApiManager.Constants;
-using ApiManager.PayLoadModel;
-using ApiManager.Services.HelidackInspectionServices;
-using ApiManager.Services.USerManagement;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using LiftingGear_Windows.DataModel;
 using LiftingGear_Windows.Models;
-using LiftingGear_Windows.ReportsGenerator;
-using Ookii.Dialogs.Wpf;
 using System.Windows;
 using System.Windows.Controls;
-using LiftingGear_Windows.CustomMessageBox;
 
 namespace LiftingGear_Windows.UserControls
 {

@@ -3,16 +3,9 @@
  * overlay, gridLoading, that spans both rows and stays collapsed until made visible; the
  * constructor builds all of it from the markup.
  */
-using ApiManager.Constants;
-using ApiManager.PayLoadModel;
-using ApiManager.Services.AccountApiServices;
-using ApiManager.Services.APIConfigurations;
-using ApiManager.Services.HelidackInspectionServices;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using LiftingGear_Windows.DataModel;
-using LiftingGear_Windows.ReportsGenerator;
-using Ookii.Dialogs.Wpf;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -5,17 +5,9 @@
  * path; on commit, the editor's value is compared with that snapshot. The open ComboBox reference
  * is shared by the dropdown events and a control-wide mouse handler.
  */
-using ApiManager.Constants;
-using ApiManager.PayLoadModel;
-using ApiManager.Services.AccountApiServices;
-using ApiManager.Services.APIConfigurations;
-using ApiManager.Services.ClaimApiServices;
-using ApiManager.Services.HelidackInspectionServices;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using LiftingGear_Windows.DataModel;
-using LiftingGear_Windows.ReportsGenerator;
-using Ookii.Dialogs.Wpf;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -23,7 +15,6 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using LiftingGear_Windows.CustomMessageBox;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Data;

@@ -1,11 +1,9 @@
-using DORVERIX.Data.FTP;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using LiftingGear_Windows.ViewModels;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using HeliDeckInspection.Usercontrols;
 
 namespace LiftingGear_Windows.UserControls
 {

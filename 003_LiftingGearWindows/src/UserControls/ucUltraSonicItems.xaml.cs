@@ -1,10 +1,6 @@
-using DORVERIX.Data.FTP;
 using LiftingGear_Windows.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
-using HeliDeckInspection.Usercontrols;
-using LiftingGear_Windows.UserControls.Popups;
-using HeliDeckInspection.ReportGeneration;
 
 namespace LiftingGear_Windows.UserControls
 {

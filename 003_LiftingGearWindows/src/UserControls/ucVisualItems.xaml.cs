@@ -1,5 +1,3 @@
-using HeliDeckInspection.ReportGeneration;
-using HeliDeckInspection.Usercontrols;
 using LiftingGear_Windows.ViewModels;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,3 @@
-using LiftingGear_Windows.UserControls.Popups;
 using LiftingGear_Windows.ViewModels.ItemInspection;
 using System.Windows;
 using System.Windows.Controls;

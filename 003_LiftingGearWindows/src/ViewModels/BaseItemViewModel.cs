@@ -1,5 +1,4 @@
 using LiftingGear_Windows.Classes;
-using NLog;
 using System.Windows.Media.Imaging;
 using LiftingGear_Windows.DataModel;
 

@@ -5,7 +5,6 @@ using LiftingGear_Windows.DataModel;
 using LiftingGear_Windows.Models;
 using LiftingGear_Windows.Views;
 using Microsoft.Win32;
-using Ookii.Dialogs.Wpf;
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;

@@ -6,12 +6,8 @@
  * writes NextExamDuration only once an inspection date exists, and keyboard input to the date
  * picker is blocked.
  */
-using LiftingGear_Windows.Utilities;
 using LiftingGear_Windows.ViewModels;
 using LiftingGear_Windows.ViewModels.ItemInspection;
-using LiftingGear_Windows.Views.Login;
-using LiftingGear_Windows.Views.Master;
-using LiveCharts.Configurations;
 using System;
 using System.Windows;
 using System.Windows.Controls;

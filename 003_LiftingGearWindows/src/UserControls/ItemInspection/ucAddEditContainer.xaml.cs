@@ -6,12 +6,8 @@
  * checklist tab is brought to the front.
  */
 using DORVERIX.Entities;
-using LiftingGear_Windows.Utilities;
 using LiftingGear_Windows.ViewModels;
 using LiftingGear_Windows.ViewModels.ItemInspection;
-using LiftingGear_Windows.Views.Login;
-using LiftingGear_Windows.Views.Master;
-using LiveCharts.Configurations;
 using System;
 using System.Linq;
 using System.Windows;

@@ -5,12 +5,8 @@
  * view model from the sender item and switches to the checklist tab.
  */
 using DORVERIX.Entities;
-using LiftingGear_Windows.Utilities;
 using LiftingGear_Windows.ViewModels;
 using LiftingGear_Windows.ViewModels.ItemInspection;
-using LiftingGear_Windows.Views.Login;
-using LiftingGear_Windows.Views.Master;
-using LiveCharts.Configurations;
 using System;
 using System.Linq;
 using System.Windows;

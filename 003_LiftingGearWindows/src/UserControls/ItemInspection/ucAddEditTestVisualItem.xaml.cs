@@ -7,13 +7,8 @@
  * Two handlers keep number boxes to integers by checking each typed or pasted piece of text, and
  * the constructor fixes this thread's short date pattern to dd-MM-yyyy.
  */
-using LiftingGear_Windows.UserControls.Common;
-using LiftingGear_Windows.Utilities;
 using LiftingGear_Windows.ViewModels;
 using LiftingGear_Windows.ViewModels.ItemInspection;
-using LiftingGear_Windows.Views.Login;
-using LiftingGear_Windows.Views.Master;
-using LiveCharts.Configurations;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -6,9 +6,6 @@
  */
 using LiftingGear_Windows.ViewModels;
 using LiftingGear_Windows.ViewModels.ItemInspection;
-using LiftingGear_Windows.Views.Login;
-using LiftingGear_Windows.Views.Master;
-using LiveCharts.Configurations;
 using System;
 using System.Windows;
 using System.Windows.Controls;

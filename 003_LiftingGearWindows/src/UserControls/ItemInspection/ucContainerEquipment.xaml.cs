@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using LiftingGear_Windows.ViewModels.ItemInspection;
 using DORVERIX.Entities;
-using DORVERIX.Entities.ViewModels;
 
 namespace LiftingGear_Windows.UserControls.ItemInspection
     {

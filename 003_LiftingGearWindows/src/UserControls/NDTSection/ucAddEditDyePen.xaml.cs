@@ -3,7 +3,6 @@
  * box reads and writes CurrentDyePenItem.SubCategoryId, picture slots forward clicks and drops by
  * slot number, and date pickers ignore keys.
  */
-using LiftingGear_Windows.Utilities.IO;
 using LiftingGear_Windows.ViewModels;
 using LiftingGear_Windows.ViewModels.ItemInspection;
 using System;

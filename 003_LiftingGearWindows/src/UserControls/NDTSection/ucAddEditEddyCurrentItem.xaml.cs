@@ -2,7 +2,6 @@
  * Eddy current item form logic: picture slots send clicks and dropped files, keyed by their Tag
  * number, to the ItemDetailViewModel in DataContext, and date pickers accept no keyboard input.
  */
-using LiftingGear_Windows.Utilities.IO;
 using LiftingGear_Windows.ViewModels;
 using LiftingGear_Windows.ViewModels.ItemInspection;
 using System;

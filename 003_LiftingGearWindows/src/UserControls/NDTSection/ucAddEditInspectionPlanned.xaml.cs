@@ -5,7 +5,6 @@
  * validity values join its ItemValidity list when the combo box loses focus. Date pickers reject
  * keyboard input.
  */
-using LiftingGear_Windows.Utilities.IO;
 using LiftingGear_Windows.ViewModels;
 using LiftingGear_Windows.ViewModels.ItemInspection;
 using System;

@@ -2,7 +2,6 @@
  * Code-behind for a rope access add/edit control that only builds its XAML-defined content; the
  * Loaded handler does nothing, so behaviour comes from markup and bindings.
  */
-using LiftingGear_Windows.Utilities.IO;
 using LiftingGear_Windows.ViewModels;
 using System.Windows;
 using System.Windows.Controls;

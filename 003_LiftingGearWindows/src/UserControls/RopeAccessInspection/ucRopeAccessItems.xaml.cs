@@ -2,7 +2,6 @@
  * Sends picture-slot clicks and file drops on rope access items to the ItemDetailViewModel held in
  * DataContext, using each image's Tag as the slot number, and blocks typing in date pickers.
  */
-using LiftingGear_Windows.Utilities.IO;
 using LiftingGear_Windows.ViewModels;
 using LiftingGear_Windows.ViewModels.ItemInspection;
 using System;

@@ -1,5 +1,3 @@
-using DORVERIX.Data.FTP;
-using HeliDeckInspection.Usercontrols;
 using LiftingGear_Windows.ViewModels;
 using System.Windows;
 using System.Windows.Controls;

@@ -4,11 +4,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using LiftingGear_Windows.ViewModels;
-using HeliDeckInspection.Usercontrols;
 using System.Threading;
 using LiftingGear_Windows.ViewModels.ItemInspection;
 using DORVERIX.Entities;
-using LiftingGear_Windows.UserControls.Popups;
 
 namespace LiftingGear_Windows.UserControls.WinchInspection
 {
