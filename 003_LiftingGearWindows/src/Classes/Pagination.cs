@@ -12,6 +12,7 @@ namespace LiftingGear_Windows.Classes
     public class PagedData
     {
         public List<ItemInspectionDataModel> Data { get; set; }
+        public List<UTMInspDataModel> UTMData { get; set; }
         public int Index { get; set; }
         public int PageSize { get; set; }
         public int TotalPages { get; set; }
@@ -46,5 +47,23 @@ namespace LiftingGear_Windows.Classes
         public static PagedData GetPreviousPage(PagedData page, List<ItemInspectionDataModel> list) => Paginate(list, page.PageSize, page.Index - 1);
         public static PagedData GetNextPage(PagedData page, List<ItemInspectionDataModel> list) => Paginate(list, page.PageSize, page.Index + 1);
         public static PagedData GetLastPage(PagedData page, List<ItemInspectionDataModel> list) => Paginate(list, page.PageSize, int.MaxValue);
+
+        /// <summary>
+        /// The UTM list's pages, as Paginate, in UTMData.
+        /// </summary>
+        public static PagedData UTMPaginate(List<UTMInspDataModel> list, int pageSize, int pageIndex = 1)
+        {
+            list = list ?? new List<UTMInspDataModel>();
+            int totalPages = Math.Max(1, (list.Count + pageSize - 1) / pageSize);
+            pageIndex = Math.Min(Math.Max(pageIndex, 1), totalPages);
+            int skip = (pageIndex - 1) * pageSize;
+            var data = list.Skip(skip).Take(pageSize).ToList();
+            return new PagedData { UTMData = data, Index = pageIndex, PageSize = pageSize, TotalPages = totalPages, FirstIndex = data.Count == 0 ? 0 : skip + 1, LastIndex = skip + data.Count };
+        }
+
+        public static PagedData GetUTMFirstPage(PagedData page, List<UTMInspDataModel> list) => UTMPaginate(list, page.PageSize, 1);
+        public static PagedData GetUTMPreviousPage(PagedData page, List<UTMInspDataModel> list) => UTMPaginate(list, page.PageSize, page.Index - 1);
+        public static PagedData GetUTMNextPage(PagedData page, List<UTMInspDataModel> list) => UTMPaginate(list, page.PageSize, page.Index + 1);
+        public static PagedData GetUTMLastPage(PagedData page, List<UTMInspDataModel> list) => UTMPaginate(list, page.PageSize, int.MaxValue);
     }
 }

@@ -583,7 +583,7 @@ namespace LiftingGear_Windows.ViewModels
                             OnItemSaved?.Invoke(this, null);
                             result += new UTMInspectionDAL().Sync(new List<UTMInspectionModel> { request }, false);
 
-                            if (result >= 1)
+                            if (result >= 2)
                             {
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
@@ -861,7 +861,7 @@ namespace LiftingGear_Windows.ViewModels
         private void MoveToNextPage(object obj)
         {
             if (CurrentPage == null) return;
-            if (CurrentPage.Data == null) return;
+            if (CurrentPage.UTMData == null) return;
             if (CurrentPage.Index == CurrentPage.TotalPages) return;
             ShowLoader = true;
             ItemsCollection = new ObservableCollection<UTMInspDataModel>();
@@ -895,7 +895,7 @@ namespace LiftingGear_Windows.ViewModels
         private void MoveToLastPage(object obj)
         {
             if (CurrentPage == null) return;
-            if (CurrentPage.Data == null) return;
+            if (CurrentPage.UTMData == null) return;
             if (CurrentPage.Index == CurrentPage.TotalPages) return;
             ShowLoader = true;
             ItemsCollection = new ObservableCollection<UTMInspDataModel>();
