@@ -253,6 +253,11 @@ namespace LiftingGear_Windows.DAL
         #region Sync
 
         /// <summary>
+        /// Shows a refused record's message. Kept out of Sync so that Sync itself names no WPF type.
+        /// </summary>
+        private static void ShowLog(string message) => MessageBox.Show(message);
+
+        /// <summary>
         /// Returns how many records the server accepted, or -1 on any exception. For each accepted
         /// item, the stored SyncResult list is narrowed to entries of the same entity with other
         /// SyncIds and saved back, and the item's EntityId is written to the local row. Rejected
@@ -296,7 +301,7 @@ namespace LiftingGear_Windows.DAL
                     {
                         if (showLog)
                         {
-                            MessageBox.Show(item.ErrorMessage);
+                            ShowLog(item.ErrorMessage);
                         }
                         item.Save();
                     }
