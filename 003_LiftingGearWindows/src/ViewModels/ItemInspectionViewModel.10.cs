@@ -190,7 +190,7 @@ namespace LiftingGear_Windows.ViewModels
                     // CreateCell returns a borderless cell, so the four borders are set back on
                     // for heading cells.
                     var hc = CreateCell(h, smallBold, Element.ALIGN_CENTER);
-                    hc.BackgroundColor = BaseColor.LIGHT_GRAY;
+                    hc.BackgroundColor = BaseColor.LightGray;
                     hc.Border = Rectangle.TOP_BORDER | Rectangle.BOTTOM_BORDER | Rectangle.LEFT_BORDER | Rectangle.RIGHT_BORDER;
                     mainTable.AddCell(hc);
                 }
@@ -420,7 +420,7 @@ namespace LiftingGear_Windows.ViewModels
                     foreach (var h in headers)
                     {
                         var hc = CreateCell(h, smallBold, Element.ALIGN_CENTER);
-                        hc.BackgroundColor = BaseColor.LIGHT_GRAY;
+                        hc.BackgroundColor = BaseColor.LightGray;
                         hc.Border = Rectangle.TOP_BORDER | Rectangle.BOTTOM_BORDER | Rectangle.LEFT_BORDER | Rectangle.RIGHT_BORDER;
                         table.AddCell(hc);
                     }
@@ -632,7 +632,7 @@ namespace LiftingGear_Windows.ViewModels
 
             await Task.Run(async () =>
             {
-                await InsertRopeAccessDataAsync();
+                await InsertRopeAccessDataAsync(doc, info, jobInfo, insInfo, p => progressBar.Dispatcher.Invoke(() => progressBar.Progress = p));
             });
 
             doc.Close();

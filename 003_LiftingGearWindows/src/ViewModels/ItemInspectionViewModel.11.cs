@@ -378,12 +378,12 @@ namespace LiftingGear_Windows.ViewModels
 
             // Define styles for the document
             BaseColor lightGrey = new BaseColor(240, 240, 240);
-            BaseColor borderColor = BaseColor.BLACK;
+            BaseColor borderColor = BaseColor.Black;
 
-            Font headerFont = FontFactory.GetFont("Helvetica-Bold", 10, BaseColor.BLACK);
-            Font valueFont = FontFactory.GetFont("Helvetica", 10, BaseColor.BLACK);
-            Font mainHeadingFont = FontFactory.GetFont("Helvetica-Bold", 16, BaseColor.BLACK);
-            Font footerFont = FontFactory.GetFont("Helvetica-Oblique", 8, BaseColor.GRAY);
+            Font headerFont = FontFactory.GetFont("Helvetica-Bold", 10, BaseColor.Black);
+            Font valueFont = FontFactory.GetFont("Helvetica", 10, BaseColor.Black);
+            Font mainHeadingFont = FontFactory.GetFont("Helvetica-Bold", 16, BaseColor.Black);
+            Font footerFont = FontFactory.GetFont("Helvetica-Oblique", 8, BaseColor.Gray);
 
             PdfWriter writer = PdfWriter.GetInstance(doc, new FileStream(filePath, FileMode.Create));
             writer.PageEvent = new CertificatePageEvent(logoUrl, "MAGNETIC PARTICLE TEST REPORT");
@@ -468,12 +468,12 @@ namespace LiftingGear_Windows.ViewModels
 
             // Define styles for the document
             BaseColor lightGrey = new BaseColor(240, 240, 240);
-            BaseColor borderColor = BaseColor.BLACK;
+            BaseColor borderColor = BaseColor.Black;
 
-            Font headerFont = FontFactory.GetFont("Helvetica-Bold", 8, BaseColor.BLACK);
-            Font valueFont = FontFactory.GetFont("Helvetica", 8, BaseColor.BLACK);
-            Font mainHeadingFont = FontFactory.GetFont("Helvetica-Bold", 16, BaseColor.BLACK);
-            Font footerFont = FontFactory.GetFont("Helvetica-Oblique", 6, BaseColor.GRAY);
+            Font headerFont = FontFactory.GetFont("Helvetica-Bold", 8, BaseColor.Black);
+            Font valueFont = FontFactory.GetFont("Helvetica", 8, BaseColor.Black);
+            Font mainHeadingFont = FontFactory.GetFont("Helvetica-Bold", 16, BaseColor.Black);
+            Font footerFont = FontFactory.GetFont("Helvetica-Oblique", 6, BaseColor.Gray);
 
             PdfWriter writer = PdfWriter.GetInstance(doc, new FileStream(dlg.FileName, FileMode.Create));
             // Unlike the other reports, the job context here is read on the calling thread before
@@ -735,7 +735,7 @@ namespace LiftingGear_Windows.ViewModels
             // Question cell
             PdfPCell questionCell = new PdfPCell(new Phrase(question, font))
             {
-                BorderColor = BaseColor.BLACK,
+                BorderColor = BaseColor.Black,
                 Padding = 4
             };
             table.AddCell(questionCell);
@@ -777,7 +777,7 @@ namespace LiftingGear_Windows.ViewModels
             // AddElement puts the cell in composite mode, so layout comes from the phrase rather
             // than from cell-level alignment.
             cell.AddElement(phrase);
-            cell.BorderColor = BaseColor.BLACK;
+            cell.BorderColor = BaseColor.Black;
             cell.Padding = 4;
         }
 
@@ -795,7 +795,7 @@ namespace LiftingGear_Windows.ViewModels
                 Padding = 5,
                 HorizontalAlignment = alignment,
                 BorderWidth = 1f,
-                BorderColor = BaseColor.BLACK,
+                BorderColor = BaseColor.Black,
                 Colspan = colspan
             };
             // With no colour given, the cell keeps iText's default of no background fill.
@@ -850,7 +850,7 @@ namespace LiftingGear_Windows.ViewModels
             var cell = new PdfPCell(phrase)
             {
                 BorderWidth = 1f,
-                BorderColor = iTextSharp.text.BaseColor.BLACK,
+                BorderColor = iTextSharp.text.BaseColor.Black,
                 Padding = 5,
                 HorizontalAlignment = Element.ALIGN_LEFT
             };

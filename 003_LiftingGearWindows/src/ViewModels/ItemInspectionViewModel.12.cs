@@ -71,7 +71,7 @@ namespace LiftingGear_Windows.ViewModels
 
             // Title
             PdfPCell titleCell = new PdfPCell(new Phrase(title,
-                new iTextSharp.text.Font(iTextSharp.text.Font.FontFamily.HELVETICA, 14, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.BLACK)));
+                new iTextSharp.text.Font(iTextSharp.text.Font.HELVETICA, 14, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black)));
             titleCell.HorizontalAlignment = Element.ALIGN_CENTER;
             titleCell.VerticalAlignment = Element.ALIGN_MIDDLE;
             titleCell.Border = Rectangle.NO_BORDER;
@@ -93,8 +93,8 @@ namespace LiftingGear_Windows.ViewModels
             PdfPTable leftTable = new PdfPTable(1);
             leftTable.WidthPercentage = 100;
 
-            var boldFont = new iTextSharp.text.Font(iTextSharp.text.Font.FontFamily.HELVETICA, 10, iTextSharp.text.Font.BOLD);
-            var normalFont = new iTextSharp.text.Font(iTextSharp.text.Font.FontFamily.HELVETICA, 10, iTextSharp.text.Font.NORMAL);
+            var boldFont = new iTextSharp.text.Font(iTextSharp.text.Font.HELVETICA, 10, iTextSharp.text.Font.BOLD);
+            var normalFont = new iTextSharp.text.Font(iTextSharp.text.Font.HELVETICA, 10, iTextSharp.text.Font.NORMAL);
 
             // Create each line with bold label and normal value
             Phrase rigLine = new Phrase();
@@ -200,7 +200,7 @@ namespace LiftingGear_Windows.ViewModels
             PdfPTable leftTable = new PdfPTable(1);
             leftTable.DefaultCell.Border = PdfPCell.NO_BORDER;
 
-            iTextSharp.text.Font baseFont = new iTextSharp.text.Font(iTextSharp.text.Font.FontFamily.HELVETICA, 8, iTextSharp.text.Font.NORMAL, iTextSharp.text.BaseColor.BLACK);
+            iTextSharp.text.Font baseFont = new iTextSharp.text.Font(iTextSharp.text.Font.HELVETICA, 8, iTextSharp.text.Font.NORMAL, iTextSharp.text.BaseColor.Black);
 
             PdfPCell rigCell = new PdfPCell(new Phrase("RigID:" + fetchData.Rig, baseFont));
             rigCell.HorizontalAlignment = Element.ALIGN_LEFT;
@@ -226,9 +226,9 @@ namespace LiftingGear_Windows.ViewModels
             PdfPCell titleCell = new PdfPCell();
             titleCell.HorizontalAlignment = Element.ALIGN_CENTER;
             titleCell.VerticalAlignment = Element.ALIGN_CENTER;
-            titleCell.BorderColor = iTextSharp.text.BaseColor.BLACK;
+            titleCell.BorderColor = iTextSharp.text.BaseColor.Black;
             titleCell.BorderWidth = 1.5f;
-            Phrase titlePhrase = new Phrase(title, new iTextSharp.text.Font(iTextSharp.text.Font.FontFamily.HELVETICA, 14, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.BLACK));
+            Phrase titlePhrase = new Phrase(title, new iTextSharp.text.Font(iTextSharp.text.Font.HELVETICA, 14, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black));
             titleCell.Phrase = titlePhrase;
             // Column spans must add up to the 5 columns: 1 + 3 + 1 here, then 5 for the blank row.
             // iText leaves out an incomplete row.

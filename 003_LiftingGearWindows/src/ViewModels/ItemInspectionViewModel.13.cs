@@ -153,7 +153,7 @@ namespace LiftingGear_Windows.ViewModels
                             // OriginalList order, and is kept apart from currentIndex, which feeds
                             // only the progress percentage.
                             int slnumber = 1;
-                            Font dataFontq = new Font(Font.FontFamily.HELVETICA, 9, Font.NORMAL);  // Adjust the size as needed
+                            Font dataFontq = new Font(Font.HELVETICA, 9, Font.NORMAL);  // Adjust the size as needed
                             // Add data rows
                             foreach (var item in OriginalList)
                             {
@@ -352,39 +352,39 @@ namespace LiftingGear_Windows.ViewModels
                             // points and Item Type gets 16/111 × 770 ≈ 111 points.
                             table.SetWidths(widths);
                             // Table headers with light grey background
-                            Font headerFont1 = new Font(Font.FontFamily.HELVETICA, 9, Font.BOLD);
-                            PdfPCell photoHeaderCell = new PdfPCell(new Phrase("Photo", headerFont1)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            Font headerFont1 = new Font(Font.HELVETICA, 9, Font.BOLD);
+                            PdfPCell photoHeaderCell = new PdfPCell(new Phrase("Photo", headerFont1)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(photoHeaderCell);
 
 
-                            PdfPCell certNoHeaderCell = new PdfPCell(new Phrase("Visual Certificate No.", headerFont1)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell certNoHeaderCell = new PdfPCell(new Phrase("Visual Certificate No.", headerFont1)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(certNoHeaderCell);
-                            PdfPCell serialNo = new PdfPCell(new Phrase("Serial No.", headerFont1)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell serialNo = new PdfPCell(new Phrase("Serial No.", headerFont1)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(serialNo);
 
-                            PdfPCell itemTypeHeaderCell = new PdfPCell(new Phrase("Item Type", headerFont1)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell itemTypeHeaderCell = new PdfPCell(new Phrase("Item Type", headerFont1)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(itemTypeHeaderCell);
 
-                            PdfPCell descriptionHeaderCell = new PdfPCell(new Phrase("Description", headerFont1)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell descriptionHeaderCell = new PdfPCell(new Phrase("Description", headerFont1)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(descriptionHeaderCell);
 
-                            PdfPCell locationHeaderCell = new PdfPCell(new Phrase("Location", headerFont1)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell locationHeaderCell = new PdfPCell(new Phrase("Location", headerFont1)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(locationHeaderCell);
 
-                            PdfPCell demagHeaderCell = new PdfPCell(new Phrase("Installation", headerFont1)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell demagHeaderCell = new PdfPCell(new Phrase("Installation", headerFont1)) { BackgroundColor = BaseColor.LightGray };
                             // This column is headed Installation and is filled from
                             // item.Installation, whatever the variable is called.
                             table.AddCell(demagHeaderCell);
 
-                            PdfPCell acceptCritHeaderCell = new PdfPCell(new Phrase("Acceptance Criteria", headerFont1)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell acceptCritHeaderCell = new PdfPCell(new Phrase("Acceptance Criteria", headerFont1)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(acceptCritHeaderCell);
 
 
 
-                            PdfPCell DateHeaderCell = new PdfPCell(new Phrase("Inspected On", headerFont1)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell DateHeaderCell = new PdfPCell(new Phrase("Inspected On", headerFont1)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(DateHeaderCell);
 
-                            PdfPCell resultHeaderCell = new PdfPCell(new Phrase("Result", headerFont1)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell resultHeaderCell = new PdfPCell(new Phrase("Result", headerFont1)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(resultHeaderCell);
 
                             // Add data rows with filtered data
@@ -393,7 +393,7 @@ namespace LiftingGear_Windows.ViewModels
                             int currentIndex = 0;
 
                             // Data row font
-                            Font dataFont = new Font(Font.FontFamily.HELVETICA, 9, Font.NORMAL);  // Adjust the size as needed
+                            Font dataFont = new Font(Font.HELVETICA, 9, Font.NORMAL);  // Adjust the size as needed
                                                                                                   // Add data rows
                                                                                                   //for downlode  the image from the server
                             var check = InternetChecker.CheckForInternetConnection();
@@ -486,7 +486,7 @@ namespace LiftingGear_Windows.ViewModels
                             // padding on each side.
                             table.SetWidths(widths);
                             // Table headers with light grey background
-                            Font headerFont = new Font(Font.FontFamily.HELVETICA, 9, Font.BOLD);
+                            Font headerFont = new Font(Font.HELVETICA, 9, Font.BOLD);
                             // The nine titles here must keep the same order as the nine cells
                             // added for each item below.
                             var columns = new[] { "Photo", "Visual Certificate No.", "Serial No.", "Item Type", "Description", "Location", "Demagnetisation", "Inspected On", "Result" };
@@ -495,7 +495,7 @@ namespace LiftingGear_Windows.ViewModels
                             {
                                 PdfPCell headerCell = new PdfPCell(new Phrase(col, headerFont))
                                 {
-                                    BackgroundColor = BaseColor.LIGHT_GRAY,
+                                    BackgroundColor = BaseColor.LightGray,
                                     HorizontalAlignment = Element.ALIGN_CENTER,
                                     VerticalAlignment = Element.ALIGN_MIDDLE
                                 };
@@ -507,7 +507,7 @@ namespace LiftingGear_Windows.ViewModels
                             int currentIndex = 0;
 
                             // Data row font
-                            Font dataFont = new Font(Font.FontFamily.HELVETICA, 9, Font.NORMAL);
+                            Font dataFont = new Font(Font.HELVETICA, 9, Font.NORMAL);
                             // Add data rows
                             //for downlode  the image from the server
                             var check = InternetChecker.CheckForInternetConnection();
@@ -597,7 +597,7 @@ namespace LiftingGear_Windows.ViewModels
                             // points.
                             table.SetWidths(widths);
                             // Table headers with light grey background
-                            Font headerFont = new Font(Font.FontFamily.HELVETICA, 8, Font.BOLD);
+                            Font headerFont = new Font(Font.HELVETICA, 8, Font.BOLD);
                             // The eight titles must line up with the photo plus seven text cells
                             // added for each item.
                             var columns = new[] { "Photo", "Certificate No.", "Serial No.", "Item Type", "Description", "Location", "Acceptance Criteria", "Inspected On" };
@@ -606,7 +606,7 @@ namespace LiftingGear_Windows.ViewModels
                             {
                                 PdfPCell headerCell = new PdfPCell(new Phrase(col, headerFont))
                                 {
-                                    BackgroundColor = BaseColor.LIGHT_GRAY,
+                                    BackgroundColor = BaseColor.LightGray,
                                     HorizontalAlignment = Element.ALIGN_CENTER,
                                     VerticalAlignment = Element.ALIGN_MIDDLE
                                 };
@@ -618,7 +618,7 @@ namespace LiftingGear_Windows.ViewModels
                             int currentIndex = 0;
 
                             // Data row font
-                            Font dataFont = new Font(Font.FontFamily.HELVETICA, 8, Font.NORMAL);
+                            Font dataFont = new Font(Font.HELVETICA, 8, Font.NORMAL);
                             // Add data rows
                             //for downlode  the image from the server
                             var check = InternetChecker.CheckForInternetConnection();
@@ -696,35 +696,35 @@ namespace LiftingGear_Windows.ViewModels
                             // 770 ≈ 115 points.
                             table.SetWidths(widths);
                             // Table headers with light grey background
-                            Font headerFont = new Font(Font.FontFamily.HELVETICA, 9, Font.BOLD);
-                            PdfPCell photoHeaderCell = new PdfPCell(new Phrase("Photo", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            Font headerFont = new Font(Font.HELVETICA, 9, Font.BOLD);
+                            PdfPCell photoHeaderCell = new PdfPCell(new Phrase("Photo", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(photoHeaderCell);
 
 
-                            PdfPCell certNoHeaderCell = new PdfPCell(new Phrase("MPI Certificate No.", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell certNoHeaderCell = new PdfPCell(new Phrase("MPI Certificate No.", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(certNoHeaderCell);
-                            PdfPCell serialNo = new PdfPCell(new Phrase("Serial No.", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell serialNo = new PdfPCell(new Phrase("Serial No.", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(serialNo);
 
-                            PdfPCell itemTypeHeaderCell = new PdfPCell(new Phrase("Item Type", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell itemTypeHeaderCell = new PdfPCell(new Phrase("Item Type", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(itemTypeHeaderCell);
 
-                            PdfPCell descriptionHeaderCell = new PdfPCell(new Phrase("Description", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell descriptionHeaderCell = new PdfPCell(new Phrase("Description", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(descriptionHeaderCell);
 
-                            PdfPCell locationHeaderCell = new PdfPCell(new Phrase("Location", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell locationHeaderCell = new PdfPCell(new Phrase("Location", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(locationHeaderCell);
 
-                            PdfPCell demagHeaderCell = new PdfPCell(new Phrase("Demagnetisation", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell demagHeaderCell = new PdfPCell(new Phrase("Demagnetisation", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(demagHeaderCell);
 
 
                             // The Area Of Testing column is filled from AcceptCriteria. This
                             // branch has no Inspected On column.
-                            PdfPCell areaOfTestingHeaderCell = new PdfPCell(new Phrase("Area Of Testing", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell areaOfTestingHeaderCell = new PdfPCell(new Phrase("Area Of Testing", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(areaOfTestingHeaderCell);
 
-                            PdfPCell resultHeaderCell = new PdfPCell(new Phrase("Result", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell resultHeaderCell = new PdfPCell(new Phrase("Result", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(resultHeaderCell);
 
                             // Add data rows with filtered data
@@ -733,7 +733,7 @@ namespace LiftingGear_Windows.ViewModels
                             int currentIndex = 0;
 
                             // Data row font
-                            Font dataFont = new Font(Font.FontFamily.HELVETICA, 9, Font.NORMAL);  // Adjust the size as needed
+                            Font dataFont = new Font(Font.HELVETICA, 9, Font.NORMAL);  // Adjust the size as needed
                                                                                                   // Add data rows
                                                                                                   //for downlode  the image from the server
                             var check = InternetChecker.CheckForInternetConnection();
@@ -810,29 +810,29 @@ namespace LiftingGear_Windows.ViewModels
                             // points.
                             table.SetWidths(widths);
                             // Table headers with light grey background
-                            Font headerFont = new Font(Font.FontFamily.HELVETICA, 9, Font.BOLD);
-                            PdfPCell photoHeaderCell = new PdfPCell(new Phrase("Photo", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            Font headerFont = new Font(Font.HELVETICA, 9, Font.BOLD);
+                            PdfPCell photoHeaderCell = new PdfPCell(new Phrase("Photo", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(photoHeaderCell);
 
 
-                            PdfPCell certNoHeaderCell = new PdfPCell(new Phrase("Visual Certificate No.", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell certNoHeaderCell = new PdfPCell(new Phrase("Visual Certificate No.", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(certNoHeaderCell);
-                            PdfPCell serialNo = new PdfPCell(new Phrase("Serial No.", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell serialNo = new PdfPCell(new Phrase("Serial No.", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(serialNo);
 
-                            PdfPCell itemTypeHeaderCell = new PdfPCell(new Phrase("Item Type", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell itemTypeHeaderCell = new PdfPCell(new Phrase("Item Type", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(itemTypeHeaderCell);
 
-                            PdfPCell descriptionHeaderCell = new PdfPCell(new Phrase("Description", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell descriptionHeaderCell = new PdfPCell(new Phrase("Description", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(descriptionHeaderCell);
 
-                            PdfPCell locationHeaderCell = new PdfPCell(new Phrase("Location", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell locationHeaderCell = new PdfPCell(new Phrase("Location", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(locationHeaderCell);
 
-                            PdfPCell Manufacturer = new PdfPCell(new Phrase("Manufacturer", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell Manufacturer = new PdfPCell(new Phrase("Manufacturer", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(Manufacturer);
 
-                            PdfPCell resultHeaderCell = new PdfPCell(new Phrase("Result", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell resultHeaderCell = new PdfPCell(new Phrase("Result", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(resultHeaderCell);
 
                             // Add data rows with filtered data
@@ -841,7 +841,7 @@ namespace LiftingGear_Windows.ViewModels
                             int currentIndex = 0;
 
                             // Data row font
-                            Font dataFont = new Font(Font.FontFamily.HELVETICA, 9, Font.NORMAL);  // Adjust the size as needed
+                            Font dataFont = new Font(Font.HELVETICA, 9, Font.NORMAL);  // Adjust the size as needed
                             // Add data rows
                             //for downlode  the image from the server
                             var check = InternetChecker.CheckForInternetConnection();
@@ -917,31 +917,31 @@ namespace LiftingGear_Windows.ViewModels
                             // 162 points for its stacked lines.
                             table.SetWidths(widths);
                             // Table headers with light grey background
-                            Font headerFont = new Font(Font.FontFamily.HELVETICA, 9, Font.BOLD);
-                            PdfPCell serialHeaderCell = new PdfPCell(new Phrase("Serial No.", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            Font headerFont = new Font(Font.HELVETICA, 9, Font.BOLD);
+                            PdfPCell serialHeaderCell = new PdfPCell(new Phrase("Serial No.", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(serialHeaderCell);
 
 
-                            PdfPCell manufacturerHeaderCell = new PdfPCell(new Phrase("Manufacturer", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell manufacturerHeaderCell = new PdfPCell(new Phrase("Manufacturer", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(manufacturerHeaderCell);
-                            PdfPCell heightHeaderCell = new PdfPCell(new Phrase("Height", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell heightHeaderCell = new PdfPCell(new Phrase("Height", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(heightHeaderCell);
 
                             // The lbs and knots units appear only in the header text. The cells
                             // print ProofLoad and WindVelocity exactly as stored, with no
                             // conversion.
-                            PdfPCell maxstatichookLoadHeaderCell = new PdfPCell(new Phrase("Max Static Hook Load (lbs)", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell maxstatichookLoadHeaderCell = new PdfPCell(new Phrase("Max Static Hook Load (lbs)", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(maxstatichookLoadHeaderCell);
 
-                            PdfPCell maxRatedWindVelocityHeaderCell = new PdfPCell(new Phrase("Max Rated Wind Velocity (knots)", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell maxRatedWindVelocityHeaderCell = new PdfPCell(new Phrase("Max Rated Wind Velocity (knots)", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(maxRatedWindVelocityHeaderCell);
 
                             // This column is headed Parameter and holds the flag list built for
                             // each row below.
-                            PdfPCell LocationHeaderCell = new PdfPCell(new Phrase("Parameter", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell LocationHeaderCell = new PdfPCell(new Phrase("Parameter", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(LocationHeaderCell);
 
-                            PdfPCell MastPositionHeaderCell = new PdfPCell(new Phrase("Mast Position", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell MastPositionHeaderCell = new PdfPCell(new Phrase("Mast Position", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(MastPositionHeaderCell);
 
                             // Variables for progress calculation
@@ -949,7 +949,7 @@ namespace LiftingGear_Windows.ViewModels
                             int currentIndex = 0;
 
                             // Data row font
-                            Font dataFont = new Font(Font.FontFamily.HELVETICA, 9, Font.NORMAL);  // Adjust the size as needed
+                            Font dataFont = new Font(Font.HELVETICA, 9, Font.NORMAL);  // Adjust the size as needed
                             // Add data rows
 
                             foreach (var item in OriginalList)
@@ -1014,41 +1014,41 @@ namespace LiftingGear_Windows.ViewModels
                             // Twelve equal parts give each column 770 / 12 ≈ 64 points.
                             table.SetWidths(widths);
                             // Table headers with light grey background
-                            Font headerFont = new Font(Font.FontFamily.HELVETICA, 9, Font.BOLD);
-                            PdfPCell serialHeaderCell = new PdfPCell(new Phrase("Serial No.", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            Font headerFont = new Font(Font.HELVETICA, 9, Font.BOLD);
+                            PdfPCell serialHeaderCell = new PdfPCell(new Phrase("Serial No.", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(serialHeaderCell);
 
 
-                            PdfPCell modelHeaderCell = new PdfPCell(new Phrase("Model", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell modelHeaderCell = new PdfPCell(new Phrase("Model", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(modelHeaderCell);
-                            PdfPCell LocationHeaderCell = new PdfPCell(new Phrase("Location", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell LocationHeaderCell = new PdfPCell(new Phrase("Location", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(LocationHeaderCell);
 
-                            PdfPCell manufacturerHeaderCell = new PdfPCell(new Phrase("Manufacturer", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell manufacturerHeaderCell = new PdfPCell(new Phrase("Manufacturer", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(manufacturerHeaderCell);
 
-                            PdfPCell SWLHeaderCell = new PdfPCell(new Phrase("SWL", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell SWLHeaderCell = new PdfPCell(new Phrase("SWL", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(SWLHeaderCell);
 
-                            PdfPCell wireRopeDiaHeaderCell = new PdfPCell(new Phrase("Wire Rope Dia", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell wireRopeDiaHeaderCell = new PdfPCell(new Phrase("Wire Rope Dia", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(wireRopeDiaHeaderCell);
 
-                            PdfPCell recommendedDueDateHeaderCell = new PdfPCell(new Phrase("Recommended Due Date", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell recommendedDueDateHeaderCell = new PdfPCell(new Phrase("Recommended Due Date", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(recommendedDueDateHeaderCell);
 
-                            PdfPCell mountedVehicleRegistrationHeaderCell = new PdfPCell(new Phrase("Mounted Vehicle Registration No.", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell mountedVehicleRegistrationHeaderCell = new PdfPCell(new Phrase("Mounted Vehicle Registration No.", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(mountedVehicleRegistrationHeaderCell);
 
-                            PdfPCell previousInspectionDateHeaderCell = new PdfPCell(new Phrase("Previous Inspection Date", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell previousInspectionDateHeaderCell = new PdfPCell(new Phrase("Previous Inspection Date", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(previousInspectionDateHeaderCell);
 
-                            PdfPCell referenceProcedureHeaderCell = new PdfPCell(new Phrase("Reference Procedure", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell referenceProcedureHeaderCell = new PdfPCell(new Phrase("Reference Procedure", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(referenceProcedureHeaderCell);
 
-                            PdfPCell binnialColorHeaderCell = new PdfPCell(new Phrase("Binnial Color", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell binnialColorHeaderCell = new PdfPCell(new Phrase("Binnial Color", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(binnialColorHeaderCell);
 
-                            PdfPCell inspectionResultHeaderCell = new PdfPCell(new Phrase("Inspection Result", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell inspectionResultHeaderCell = new PdfPCell(new Phrase("Inspection Result", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(inspectionResultHeaderCell);
 
 
@@ -1057,7 +1057,7 @@ namespace LiftingGear_Windows.ViewModels
                             int currentIndex = 0;
 
                             // Data row font
-                            Font dataFont = new Font(Font.FontFamily.HELVETICA, 9, Font.NORMAL);  // Adjust the size as needed
+                            Font dataFont = new Font(Font.HELVETICA, 9, Font.NORMAL);  // Adjust the size as needed
                                                                                                   // Add data rows
 
                             foreach (var item in OriginalList)
@@ -1120,22 +1120,22 @@ namespace LiftingGear_Windows.ViewModels
                             // These widths sum to 71. Location gets 16/71 × 770 ≈ 174 points.
                             table.SetWidths(widths);
                             // Table headers with light grey background
-                            Font headerFont = new Font(Font.FontFamily.HELVETICA, 9, Font.BOLD);
-                            PdfPCell serialHeaderCell = new PdfPCell(new Phrase("Serial No.", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            Font headerFont = new Font(Font.HELVETICA, 9, Font.BOLD);
+                            PdfPCell serialHeaderCell = new PdfPCell(new Phrase("Serial No.", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(serialHeaderCell);
 
-                            PdfPCell containetTypeHeaderCell = new PdfPCell(new Phrase("Container Type", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell containetTypeHeaderCell = new PdfPCell(new Phrase("Container Type", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(containetTypeHeaderCell);
-                            PdfPCell LocationHeaderCell = new PdfPCell(new Phrase("Location", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell LocationHeaderCell = new PdfPCell(new Phrase("Location", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(LocationHeaderCell);
 
-                            PdfPCell manufacturerHeaderCell = new PdfPCell(new Phrase("Manufacturer", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell manufacturerHeaderCell = new PdfPCell(new Phrase("Manufacturer", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(manufacturerHeaderCell);
 
-                            PdfPCell payLoadHeaderCell = new PdfPCell(new Phrase("Pay Load", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell payLoadHeaderCell = new PdfPCell(new Phrase("Pay Load", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(payLoadHeaderCell);
 
-                            PdfPCell ExaminationtypeHeaderCell = new PdfPCell(new Phrase("Examination Type", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell ExaminationtypeHeaderCell = new PdfPCell(new Phrase("Examination Type", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(ExaminationtypeHeaderCell);
 
 
@@ -1144,7 +1144,7 @@ namespace LiftingGear_Windows.ViewModels
                             int currentIndex = 0;
 
                             // Data row font
-                            Font dataFont = new Font(Font.FontFamily.HELVETICA, 9, Font.NORMAL);  // Adjust the size as needed
+                            Font dataFont = new Font(Font.HELVETICA, 9, Font.NORMAL);  // Adjust the size as needed
                                                                                                   // Add data rows
 
                             foreach (var item in OriginalList)
@@ -1200,21 +1200,21 @@ namespace LiftingGear_Windows.ViewModels
                             // the second and third columns are again the widest.
                             table.SetWidths(widths);
                             // Table headers with light grey background
-                            Font headerFont = new Font(Font.FontFamily.HELVETICA, 9, Font.BOLD);
-                            PdfPCell serialHeaderCell = new PdfPCell(new Phrase("Serial No.", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            Font headerFont = new Font(Font.HELVETICA, 9, Font.BOLD);
+                            PdfPCell serialHeaderCell = new PdfPCell(new Phrase("Serial No.", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(serialHeaderCell);
-                            PdfPCell modelHeaderCell = new PdfPCell(new Phrase("Model", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell modelHeaderCell = new PdfPCell(new Phrase("Model", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(modelHeaderCell);
 
-                            PdfPCell manufacturerHeaderCell = new PdfPCell(new Phrase("Manufacturer", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell manufacturerHeaderCell = new PdfPCell(new Phrase("Manufacturer", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(manufacturerHeaderCell);
 
-                            PdfPCell payLoadHeaderCell = new PdfPCell(new Phrase("SWL", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell payLoadHeaderCell = new PdfPCell(new Phrase("SWL", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(payLoadHeaderCell);
 
-                            PdfPCell ExeamtypeHeaderCell = new PdfPCell(new Phrase("Boom", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell ExeamtypeHeaderCell = new PdfPCell(new Phrase("Boom", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(ExeamtypeHeaderCell);
-                            PdfPCell typeHeaderCell = new PdfPCell(new Phrase("Boom Type", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell typeHeaderCell = new PdfPCell(new Phrase("Boom Type", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(typeHeaderCell);
 
 
@@ -1223,7 +1223,7 @@ namespace LiftingGear_Windows.ViewModels
                             int currentIndex = 0;
 
                             // Data row font
-                            Font dataFont = new Font(Font.FontFamily.HELVETICA, 9, Font.NORMAL);  // Adjust the size as needed
+                            Font dataFont = new Font(Font.HELVETICA, 9, Font.NORMAL);  // Adjust the size as needed
                                                                                                   // Add data rows
 
                             foreach (var item in OriginalList)
@@ -1276,35 +1276,35 @@ namespace LiftingGear_Windows.ViewModels
                             // 120 points.
                             table.SetWidths(widths);
                             // Table headers with light grey background
-                            Font headerFont = new Font(Font.FontFamily.HELVETICA, 9, Font.BOLD);
+                            Font headerFont = new Font(Font.HELVETICA, 9, Font.BOLD);
                             // The header text "Item Type." keeps its trailing period in the
                             // output.
-                            PdfPCell serialHeaderCell = new PdfPCell(new Phrase("Item Type.", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell serialHeaderCell = new PdfPCell(new Phrase("Item Type.", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(serialHeaderCell);
 
 
-                            PdfPCell ResultHeaderCell = new PdfPCell(new Phrase("Serial No.", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell ResultHeaderCell = new PdfPCell(new Phrase("Serial No.", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(ResultHeaderCell);
 
-                            PdfPCell modelHeaderCell = new PdfPCell(new Phrase("Model", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell modelHeaderCell = new PdfPCell(new Phrase("Model", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(modelHeaderCell);
 
-                            PdfPCell manufacturerHeaderCell = new PdfPCell(new Phrase("Manufacturer", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell manufacturerHeaderCell = new PdfPCell(new Phrase("Manufacturer", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(manufacturerHeaderCell);
 
 
-                            PdfPCell areaOfTestHeaderCell = new PdfPCell(new Phrase("InternalID", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell areaOfTestHeaderCell = new PdfPCell(new Phrase("InternalID", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(areaOfTestHeaderCell);
 
 
-                            PdfPCell residualMagHeaderCell = new PdfPCell(new Phrase("Invoice", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell residualMagHeaderCell = new PdfPCell(new Phrase("Invoice", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(residualMagHeaderCell);
 
 
-                            PdfPCell magneticHeaderCell = new PdfPCell(new Phrase("Norm", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell magneticHeaderCell = new PdfPCell(new Phrase("Norm", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(magneticHeaderCell);
 
-                            PdfPCell thicknessHeaderCell = new PdfPCell(new Phrase("Result", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell thicknessHeaderCell = new PdfPCell(new Phrase("Result", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(thicknessHeaderCell);
 
 
@@ -1313,7 +1313,7 @@ namespace LiftingGear_Windows.ViewModels
                             int currentIndex = 0;
 
                             // Data row font
-                            Font dataFont = new Font(Font.FontFamily.HELVETICA, 9, Font.NORMAL);  // Adjust the size as needed
+                            Font dataFont = new Font(Font.HELVETICA, 9, Font.NORMAL);  // Adjust the size as needed
                                                                                                   // Add data rows
 
                             foreach (var item in OriginalList)
@@ -1368,31 +1368,31 @@ namespace LiftingGear_Windows.ViewModels
                             float[] widths = new float[] { 15f, 10f, 15f, 16f, 10f, 10f }; // Adjust proportions if necessary
                             table.SetWidths(widths);
                             // Table headers with light grey background
-                            Font headerFont = new Font(Font.FontFamily.HELVETICA, 9, Font.BOLD);
-                            PdfPCell serialHeaderCell = new PdfPCell(new Phrase("Structure Name.", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            Font headerFont = new Font(Font.HELVETICA, 9, Font.BOLD);
+                            PdfPCell serialHeaderCell = new PdfPCell(new Phrase("Structure Name.", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(serialHeaderCell);
 
 
-                            PdfPCell ResultHeaderCell = new PdfPCell(new Phrase("Report Reference #", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell ResultHeaderCell = new PdfPCell(new Phrase("Report Reference #", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(ResultHeaderCell);
 
-                            PdfPCell modelHeaderCell = new PdfPCell(new Phrase("Location on Board", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell modelHeaderCell = new PdfPCell(new Phrase("Location on Board", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(modelHeaderCell);
 
-                            PdfPCell manufacturerHeaderCell = new PdfPCell(new Phrase("Inspection Date", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell manufacturerHeaderCell = new PdfPCell(new Phrase("Inspection Date", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(manufacturerHeaderCell);
 
-                            PdfPCell areaOfTestHeaderCell = new PdfPCell(new Phrase("Further Investigation", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell areaOfTestHeaderCell = new PdfPCell(new Phrase("Further Investigation", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(areaOfTestHeaderCell);
 
-                            PdfPCell residualMagHeaderCell = new PdfPCell(new Phrase("Item Where Problem Found", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell residualMagHeaderCell = new PdfPCell(new Phrase("Item Where Problem Found", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(residualMagHeaderCell);
                             // Variables for progress calculation
                             int totalCount = OriginalList.Count;
                             int currentIndex = 0;
 
                             // Data row font
-                            Font dataFont = new Font(Font.FontFamily.HELVETICA, 9, Font.NORMAL);  // Adjust the size as needed
+                            Font dataFont = new Font(Font.HELVETICA, 9, Font.NORMAL);  // Adjust the size as needed
                                                                                                   // Add data rows
 
                             foreach (var item in OriginalList)
@@ -1444,21 +1444,21 @@ namespace LiftingGear_Windows.ViewModels
                             float[] widths = new float[] { 15f, 10f, 15f, 16f, 10f }; // Adjust proportions if necessary
                             table.SetWidths(widths);
                             // Table headers with light grey background
-                            Font headerFont = new Font(Font.FontFamily.HELVETICA, 9, Font.BOLD);
-                            PdfPCell serialHeaderCell = new PdfPCell(new Phrase("Structure Name.", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            Font headerFont = new Font(Font.HELVETICA, 9, Font.BOLD);
+                            PdfPCell serialHeaderCell = new PdfPCell(new Phrase("Structure Name.", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(serialHeaderCell);
 
 
-                            PdfPCell ResultHeaderCell = new PdfPCell(new Phrase("CVI_ID #", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell ResultHeaderCell = new PdfPCell(new Phrase("CVI_ID #", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(ResultHeaderCell);
 
-                            PdfPCell modelHeaderCell = new PdfPCell(new Phrase("Location on Board", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell modelHeaderCell = new PdfPCell(new Phrase("Location on Board", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(modelHeaderCell);
 
-                            PdfPCell manufacturerHeaderCell = new PdfPCell(new Phrase("Inspection Date", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell manufacturerHeaderCell = new PdfPCell(new Phrase("Inspection Date", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(manufacturerHeaderCell);
 
-                            PdfPCell areaOfTestHeaderCell = new PdfPCell(new Phrase("Status if Ok/Not Ok", headerFont)) { BackgroundColor = BaseColor.LIGHT_GRAY };
+                            PdfPCell areaOfTestHeaderCell = new PdfPCell(new Phrase("Status if Ok/Not Ok", headerFont)) { BackgroundColor = BaseColor.LightGray };
                             table.AddCell(areaOfTestHeaderCell);
 
 
@@ -1467,7 +1467,7 @@ namespace LiftingGear_Windows.ViewModels
                             int currentIndex = 0;
 
                             // Data row font
-                            Font dataFont = new Font(Font.FontFamily.HELVETICA, 9, Font.NORMAL);  // Adjust the size as needed
+                            Font dataFont = new Font(Font.HELVETICA, 9, Font.NORMAL);  // Adjust the size as needed
                                                                                                   // Add data rows
 
                             foreach (var item in OriginalList)

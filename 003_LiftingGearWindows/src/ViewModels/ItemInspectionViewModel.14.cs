@@ -226,10 +226,10 @@ namespace LiftingGear_Windows.ViewModels
 
         private PdfPCell CreateHeaderCell(string text)
         {
-            var font = new Font(Font.FontFamily.HELVETICA, 9, Font.BOLD);
+            var font = new Font(Font.HELVETICA, 9, Font.BOLD);
             return new PdfPCell(new Phrase(text, font))
             {
-                BackgroundColor = BaseColor.LIGHT_GRAY,
+                BackgroundColor = BaseColor.LightGray,
                 NoWrap = false,
                 HorizontalAlignment = Element.ALIGN_CENTER,
                 VerticalAlignment = Element.ALIGN_MIDDLE,
@@ -239,7 +239,7 @@ namespace LiftingGear_Windows.ViewModels
 
         private PdfPCell CreateDataCell(string text)
         {
-            var font = new Font(Font.FontFamily.HELVETICA, 9, Font.NORMAL);
+            var font = new Font(Font.HELVETICA, 9, Font.NORMAL);
             return new PdfPCell(new Phrase(text, font))
             {
                 NoWrap = false,

@@ -752,9 +752,9 @@ namespace LiftingGear_Windows.ViewModels
                     CommonMethods.LogError(logoEx.Message, "PDF Logo Load", false);
                 }
 
-                _headingFont = FontFactory.GetFont("Helvetica-Bold", 12, BaseColor.BLACK);
-                _subHeadingFont = FontFactory.GetFont("Helvetica-Oblique", 9, BaseColor.GRAY);
-                _companyFont = FontFactory.GetFont("Helvetica", 8, BaseColor.DARK_GRAY);
+                _headingFont = FontFactory.GetFont("Helvetica-Bold", 12, BaseColor.Black);
+                _subHeadingFont = FontFactory.GetFont("Helvetica-Oblique", 9, BaseColor.Gray);
+                _companyFont = FontFactory.GetFont("Helvetica", 8, BaseColor.DarkGray);
             }
 
             public override void OnEndPage(PdfWriter writer, Document document)
@@ -829,10 +829,10 @@ namespace LiftingGear_Windows.ViewModels
             PdfPCell c = new PdfPCell(new Phrase(text, context.smallNormal))
             {
                 BorderWidth = 1f,
-                BorderColor = BaseColor.BLACK,
+                BorderColor = BaseColor.Black,
                 Padding = 5f,
                 Colspan = 2,
-                BackgroundColor = BaseColor.LIGHT_GRAY
+                BackgroundColor = BaseColor.LightGray
             };
             context.questionsTable.AddCell(c);
         }

@@ -36,7 +36,7 @@ namespace LiftingGear_Windows.ViewModels
             private void AddPageFooter(PdfWriter writer, Document document)
             {
                 PdfContentByte canvas = writer.DirectContent;
-                Font footerFont = FontFactory.GetFont("Helvetica", 8, BaseColor.GRAY);
+                Font footerFont = FontFactory.GetFont("Helvetica", 8, BaseColor.Gray);
                 // The number is the writer's current page at the time of the call.
                 Phrase footer = new Phrase($"Page {writer.PageNumber}", footerFont);
                 // The footer baseline sits 10 points below the bottom margin, e.g. a 36-point
@@ -74,7 +74,7 @@ namespace LiftingGear_Windows.ViewModels
                 // Drawing on the under-content layer puts the watermark beneath the page's text
                 // and tables, so it never hides them.
                 PdfContentByte cb = writer.DirectContentUnder;
-                Font font = new Font(Font.FontFamily.HELVETICA, 100, Font.NORMAL, BaseColor.LIGHT_GRAY);
+                Font font = new Font(Font.HELVETICA, 100, Font.NORMAL, BaseColor.LightGray);
                 Phrase p = new Phrase("DRAFT", font);
 
                 float width = document.PageSize.Width;

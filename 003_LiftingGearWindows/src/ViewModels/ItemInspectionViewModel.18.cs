@@ -60,11 +60,11 @@ namespace LiftingGear_Windows.ViewModels
                 // The fonts are created once and shared by every page: bold, with its custom
                 // colour, is used for labels, normal for values, heading for the test title,
                 // valueFont for signature placeholders and valueFont5 for the footer text.
-                var normal = FontFactory.GetFont("Arial", 9, Font.NORMAL, BaseColor.BLACK);
-                var heading = FontFactory.GetFont("Arial", 12, Font.BOLD, BaseColor.BLACK);
+                var normal = FontFactory.GetFont("Arial", 9, Font.NORMAL, BaseColor.Black);
+                var heading = FontFactory.GetFont("Arial", 12, Font.BOLD, BaseColor.Black);
                 var valueFont = FontFactory.GetFont("Arial", 10, Font.BOLD);
                 // 5pt font used only for the reportFooter paragraph at the bottom of each page.
-                var valueFont5 = FontFactory.GetFont("Arial", 5, Font.UNDEFINED, BaseColor.BLACK);
+                var valueFont5 = FontFactory.GetFont("Arial", 5, Font.UNDEFINED, BaseColor.Black);
 
                 // The progress window is created and shown here on the calling thread, before
                 // Task.Run, so it belongs to the UI thread; later updates must go through the

@@ -575,7 +575,7 @@ namespace LiftingGear_Windows.ViewModels
             bodyTable.TotalWidth = doc.PageSize.Width - doc.LeftMargin - doc.RightMargin;
 
             // Create font for the text
-            Font columnFont = new Font(Font.FontFamily.HELVETICA, 8, Font.NORMAL);
+            Font columnFont = new Font(Font.HELVETICA, 8, Font.NORMAL);
 
             // Create cells for the first row
             PdfPCell cell1 = new PdfPCell(new Phrase("ORDER NO # :1012", columnFont));
@@ -612,7 +612,7 @@ namespace LiftingGear_Windows.ViewModels
             bodyTable.DefaultCell.Border = Rectangle.NO_BORDER;
 
             // Create font for the text
-            Font columnFont = new Font(Font.FontFamily.HELVETICA, 8, Font.NORMAL);
+            Font columnFont = new Font(Font.HELVETICA, 8, Font.NORMAL);
 
             PdfPCell cell1 = new PdfPCell(new Phrase("JOB DESCRIPTION: AABB", columnFont));
             cell1.HorizontalAlignment = Element.ALIGN_LEFT;
@@ -642,7 +642,7 @@ namespace LiftingGear_Windows.ViewModels
             bodyTable.DefaultCell.Border = Rectangle.NO_BORDER;
 
             // Create font for the text
-            Font columnFont = new Font(Font.FontFamily.HELVETICA, 8, Font.NORMAL);
+            Font columnFont = new Font(Font.HELVETICA, 8, Font.NORMAL);
 
             PdfPCell cell1 = new PdfPCell(new Phrase($"LOCATION: LAHORE", columnFont));
             cell1.HorizontalAlignment = Element.ALIGN_LEFT;

@@ -66,36 +66,36 @@ namespace LiftingGear_Windows.ViewModels
 
             // Set the table content here
             // Add the header row
-            ITextFont boldFont = new ITextFont(ITextFont.FontFamily.HELVETICA, 7, ITextFont.BOLD);
+            ITextFont boldFont = new ITextFont(ITextFont.HELVETICA, 7, ITextFont.BOLD);
             PdfPCell headerIndexCell = new PdfPCell(new Phrase("SI.No", boldFont));
-            headerIndexCell.BackgroundColor = BaseColor.LIGHT_GRAY;
+            headerIndexCell.BackgroundColor = BaseColor.LightGray;
             table.AddCell(headerIndexCell);
             PdfPCell headerDetailsName = new PdfPCell(new Phrase("Details", boldFont));
-            headerDetailsName.BackgroundColor = BaseColor.LIGHT_GRAY;
+            headerDetailsName.BackgroundColor = BaseColor.LightGray;
             table.AddCell(headerDetailsName);
             PdfPCell headerDetailsSWL = new PdfPCell(new Phrase("RIW #", boldFont));
-            headerDetailsSWL.BackgroundColor = BaseColor.LIGHT_GRAY;
+            headerDetailsSWL.BackgroundColor = BaseColor.LightGray;
             table.AddCell(headerDetailsSWL);
             PdfPCell headerDetailsSerialNo = new PdfPCell(new Phrase("Role", boldFont));
-            headerDetailsSerialNo.BackgroundColor = BaseColor.LIGHT_GRAY;
+            headerDetailsSerialNo.BackgroundColor = BaseColor.LightGray;
             table.AddCell(headerDetailsSerialNo);
             // The line break splits the header over two lines to keep the narrow column readable
             // at 7pt.
             PdfPCell headerDetailsLocation = new PdfPCell(new Phrase("Start\r\n Time", boldFont));
-            headerDetailsLocation.BackgroundColor = BaseColor.LIGHT_GRAY;
+            headerDetailsLocation.BackgroundColor = BaseColor.LightGray;
             table.AddCell(headerDetailsLocation);
             PdfPCell headerDetailsType = new PdfPCell(new Phrase("Finish\r\n Time", boldFont));
-            headerDetailsType.BackgroundColor = BaseColor.LIGHT_GRAY;
+            headerDetailsType.BackgroundColor = BaseColor.LightGray;
             table.AddCell(headerDetailsType);
             PdfPCell SafeLoadCell = new PdfPCell(new Phrase("Meal\r\n Break", boldFont));
-            SafeLoadCell.BackgroundColor = BaseColor.LIGHT_GRAY;
+            SafeLoadCell.BackgroundColor = BaseColor.LightGray;
             table.AddCell(SafeLoadCell);
             PdfPCell TypeCell = new PdfPCell(new Phrase("Hours\r\n Claimed", boldFont));
-            TypeCell.BackgroundColor = BaseColor.LIGHT_GRAY;
+            TypeCell.BackgroundColor = BaseColor.LightGray;
             table.AddCell(TypeCell);
 
             // Add your ItemsCollection entries
-            ITextFont DetailFont = new ITextFont(ITextFont.FontFamily.HELVETICA, 7, ITextFont.NORMAL);
+            ITextFont DetailFont = new ITextFont(ITextFont.HELVETICA, 7, ITextFont.NORMAL);
             int rowIndex = 0;
             // Each item adds exactly eight cells, i.e. one full row. An empty ItemsCollection
             // leaves only the header row.
@@ -189,22 +189,22 @@ namespace LiftingGear_Windows.ViewModels
             // RigID, JobID, and ClientID table                  
             // Header section with custom table
             PdfPTable headerTable = new PdfPTable(3); // 3 columns
-            headerTable.DefaultCell.BorderColor = BaseColor.BLACK;
+            headerTable.DefaultCell.BorderColor = BaseColor.Black;
 
 
             // Empty cell in the first column
             PdfPCell draftCell = new PdfPCell(new Phrase(""));
             draftCell.HorizontalAlignment = Element.ALIGN_CENTER;
             draftCell.VerticalAlignment = Element.ALIGN_MIDDLE;
-            draftCell.BorderColor = BaseColor.BLACK;
+            draftCell.BorderColor = BaseColor.Black;
             draftCell.BorderWidth = 1.5f;
             headerTable.AddCell(draftCell);
 
             // Draft cell in the second column
-            PdfPCell draftCell1 = new PdfPCell(new Phrase("DRAFT COPY", new ITextFont(ITextFont.FontFamily.HELVETICA, 10, ITextFont.BOLD, BaseColor.BLACK)));
+            PdfPCell draftCell1 = new PdfPCell(new Phrase("DRAFT COPY", new ITextFont(ITextFont.HELVETICA, 10, ITextFont.BOLD, BaseColor.Black)));
             draftCell1.HorizontalAlignment = Element.ALIGN_CENTER;
             draftCell1.VerticalAlignment = Element.ALIGN_MIDDLE;
-            draftCell1.BorderColor = BaseColor.BLACK;
+            draftCell1.BorderColor = BaseColor.Black;
             draftCell1.BorderWidth = 1.5f;
             headerTable.AddCell(draftCell1);
 
@@ -216,28 +216,28 @@ namespace LiftingGear_Windows.ViewModels
 
             // Concatenating a null Rig, JobNo or Client with a string gives just the label, e.g.
             // "RigID:".
-            PdfPCell rigCell = new PdfPCell(new Phrase("RigID:" + data.Rig, new ITextFont(ITextFont.FontFamily.HELVETICA, 8, ITextFont.NORMAL, BaseColor.BLACK)));
+            PdfPCell rigCell = new PdfPCell(new Phrase("RigID:" + data.Rig, new ITextFont(ITextFont.HELVETICA, 8, ITextFont.NORMAL, BaseColor.Black)));
             rigCell.HorizontalAlignment = 0; //0=Left, 1=Centre, 2=Right
-            rigCell.BorderColor = BaseColor.BLACK;
+            rigCell.BorderColor = BaseColor.Black;
 
             innerTable.AddCell(rigCell);
 
 
             // JobID cell in the second row
-            PdfPCell jobCell = new PdfPCell(new Phrase("JobID:" + data.JobNo, new ITextFont(ITextFont.FontFamily.HELVETICA, 8, ITextFont.NORMAL, BaseColor.BLACK)));
+            PdfPCell jobCell = new PdfPCell(new Phrase("JobID:" + data.JobNo, new ITextFont(ITextFont.HELVETICA, 8, ITextFont.NORMAL, BaseColor.Black)));
             jobCell.HorizontalAlignment = 0; //0=Left, 1=Centre, 2=Right
-            jobCell.BorderColor = BaseColor.BLACK;
+            jobCell.BorderColor = BaseColor.Black;
             innerTable.AddCell(jobCell);
 
             // ClientID cell in the third row
-            PdfPCell clientCell = new PdfPCell(new Phrase("ClientID:" + data.Client, new ITextFont(ITextFont.FontFamily.HELVETICA, 8, ITextFont.NORMAL, BaseColor.BLACK)));
+            PdfPCell clientCell = new PdfPCell(new Phrase("ClientID:" + data.Client, new ITextFont(ITextFont.HELVETICA, 8, ITextFont.NORMAL, BaseColor.Black)));
             clientCell.HorizontalAlignment = 0; //0=Left, 1=Centre, 2=Right
-            clientCell.BorderColor = BaseColor.BLACK;
+            clientCell.BorderColor = BaseColor.Black;
             innerTable.AddCell(clientCell);
 
 
             PdfPCell combinedCell = new PdfPCell(innerTable);
-            combinedCell.BorderColor = BaseColor.BLACK;
+            combinedCell.BorderColor = BaseColor.Black;
             combinedCell.BorderWidth = 1.5f;
             headerTable.AddCell(combinedCell);
 
@@ -255,12 +255,12 @@ namespace LiftingGear_Windows.ViewModels
             additionalHeaderTable.DefaultCell.Border = 0;
 
             // Creating a new cell for the title inside the additional header table
-            PdfPCell titleCell = new PdfPCell(new Phrase("REPORT OF THOROUGH EXAMINATION AND / OR TEST OF LIFTING APPLICATION / ACCESSORY", new ITextFont(ITextFont.FontFamily.HELVETICA, 10, ITextFont.BOLD, BaseColor.BLACK)));
+            PdfPCell titleCell = new PdfPCell(new Phrase("REPORT OF THOROUGH EXAMINATION AND / OR TEST OF LIFTING APPLICATION / ACCESSORY", new ITextFont(ITextFont.HELVETICA, 10, ITextFont.BOLD, BaseColor.Black)));
             titleCell.Border = 0;
             titleCell.HorizontalAlignment = 1;
             additionalHeaderTable.AddCell(titleCell);
 
-            PdfPCell titleCell1 = new PdfPCell(new Phrase("This Report complies with the requirements of the Lifting Operations and Lifting Equipment Regulations 1998,LEEA,ASNT", new ITextFont(ITextFont.FontFamily.HELVETICA, 6, ITextFont.NORMAL, BaseColor.BLACK)));
+            PdfPCell titleCell1 = new PdfPCell(new Phrase("This Report complies with the requirements of the Lifting Operations and Lifting Equipment Regulations 1998,LEEA,ASNT", new ITextFont(ITextFont.HELVETICA, 6, ITextFont.NORMAL, BaseColor.Black)));
             titleCell1.Border = 0;
             titleCell1.HorizontalAlignment = 1;
             additionalHeaderTable.AddCell(titleCell1);
@@ -299,14 +299,14 @@ namespace LiftingGear_Windows.ViewModels
             foreach (var row in rowData)
             {               
                     // Create cells for columns 1 and 3
-                    PdfPCell cell1 = new PdfPCell(new Phrase(row[0], new ITextFont(ITextFont.FontFamily.HELVETICA, 8f)));
+                    PdfPCell cell1 = new PdfPCell(new Phrase(row[0], new ITextFont(ITextFont.HELVETICA, 8f)));
                     cell1.Border = PdfPCell.NO_BORDER;
                     tableLayoutTbl1.AddCell(cell1);
 
                     // Create spacer cell
                     tableLayoutTbl1.AddCell(createSpacerCell());
 
-                    PdfPCell cell2 = new PdfPCell(new Phrase(row[1], new ITextFont(ITextFont.FontFamily.HELVETICA, 8f)));
+                    PdfPCell cell2 = new PdfPCell(new Phrase(row[1], new ITextFont(ITextFont.HELVETICA, 8f)));
                     cell2.Border = PdfPCell.NO_BORDER;
                     // Border must be cleared before BorderWidthBottom is set. Setting a side width
                     // turns that side back on, so the value gets an underline like a fill-in line.
@@ -365,7 +365,7 @@ namespace LiftingGear_Windows.ViewModels
             foreach (var row in rowData)
             {
                 // Create cells for columns 1 and 3
-                PdfPCell cell1 = new PdfPCell(new Phrase(row[0], new ITextFont(ITextFont.FontFamily.HELVETICA, 8f)));
+                PdfPCell cell1 = new PdfPCell(new Phrase(row[0], new ITextFont(ITextFont.HELVETICA, 8f)));
                 cell1.Border = PdfPCell.NO_BORDER;
                 cell1.HorizontalAlignment = Element.ALIGN_LEFT;
                 cell1.VerticalAlignment = Element.ALIGN_MIDDLE;
@@ -374,7 +374,7 @@ namespace LiftingGear_Windows.ViewModels
                 // Create spacer cell
                 tableLayoutTbl1.AddCell(createSpacerCell());
 
-                PdfPCell cell2 = new PdfPCell(new Phrase(row[1], new ITextFont(ITextFont.FontFamily.HELVETICA, 8f)));
+                PdfPCell cell2 = new PdfPCell(new Phrase(row[1], new ITextFont(ITextFont.HELVETICA, 8f)));
                 cell2.Border = PdfPCell.NO_BORDER;
                 cell2.HorizontalAlignment = Element.ALIGN_LEFT;
                 cell2.VerticalAlignment = Element.ALIGN_MIDDLE;
@@ -409,7 +409,7 @@ namespace LiftingGear_Windows.ViewModels
             float cellFixedHeight = 20;
             float cellFixedHeight1 = 100;
             // Create fonts for header cells
-            ITextFont headerFont = new ITextFont(ITextFont.FontFamily.HELVETICA, 9, ITextFont.BOLD);
+            ITextFont headerFont = new ITextFont(ITextFont.HELVETICA, 9, ITextFont.BOLD);
 
             // Add headers
             PdfPCell headerInspectedCell = new PdfPCell(new Phrase("I.D.NUMBER", headerFont));
@@ -489,7 +489,7 @@ namespace LiftingGear_Windows.ViewModels
             {
                 // Style 1 is Font.BOLD, so the label prints in bold and the value in normal
                 // weight.
-                PdfPCell cell1 = new PdfPCell(new Phrase(row[0], new ITextFont(ITextFont.FontFamily.HELVETICA, 8f,1)));
+                PdfPCell cell1 = new PdfPCell(new Phrase(row[0], new ITextFont(ITextFont.HELVETICA, 8f,1)));
                 cell1.Border = PdfPCell.NO_BORDER;
                 cell1.HorizontalAlignment = Element.ALIGN_LEFT;
                 cell1.VerticalAlignment = Element.ALIGN_MIDDLE;
@@ -498,7 +498,7 @@ namespace LiftingGear_Windows.ViewModels
                 // Create spacer cell
                 tableLayoutTbl1.AddCell(createSpacerCell());
 
-                PdfPCell cell2 = new PdfPCell(new Phrase(row[1], new ITextFont(ITextFont.FontFamily.HELVETICA, 8f)));
+                PdfPCell cell2 = new PdfPCell(new Phrase(row[1], new ITextFont(ITextFont.HELVETICA, 8f)));
                 cell2.Border = PdfPCell.NO_BORDER;
                 cell2.HorizontalAlignment = Element.ALIGN_LEFT;
                 cell2.VerticalAlignment = Element.ALIGN_MIDDLE;
@@ -547,7 +547,7 @@ namespace LiftingGear_Windows.ViewModels
                 // IndexOutOfRangeException on row[i].
                 for (int i = 0; i < 5; i++)
                 {                    
-                    PdfPCell cell = new PdfPCell(new Phrase(row[i], new ITextFont(ITextFont.FontFamily.HELVETICA, 8f)));
+                    PdfPCell cell = new PdfPCell(new Phrase(row[i], new ITextFont(ITextFont.HELVETICA, 8f)));
                     cell.Border = PdfPCell.NO_BORDER;
                     cell.HorizontalAlignment = Element.ALIGN_LEFT;
                     cell.VerticalAlignment = Element.ALIGN_MIDDLE;
@@ -592,7 +592,7 @@ namespace LiftingGear_Windows.ViewModels
             {
                 for (int i = 0; i < 5; i++)
                 {
-                    PdfPCell cell = new PdfPCell(new Phrase(row[i], new ITextFont(ITextFont.FontFamily.HELVETICA, 8f)));
+                    PdfPCell cell = new PdfPCell(new Phrase(row[i], new ITextFont(ITextFont.HELVETICA, 8f)));
                     cell.Border = PdfPCell.NO_BORDER;
                     cell.HorizontalAlignment = Element.ALIGN_LEFT;
                     cell.VerticalAlignment = Element.ALIGN_MIDDLE;

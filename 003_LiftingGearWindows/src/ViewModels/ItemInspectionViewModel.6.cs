@@ -61,8 +61,8 @@ namespace LiftingGear_Windows.ViewModels
                 if (i < leftColumnData.Length)
                 {
                     Phrase phrase = new Phrase();
-                    phrase.Add(new Chunk(leftColumnData[i], new Font(Font.FontFamily.HELVETICA, 5f)));
-                    phrase.Add(new Chunk(" Yes ", new Font(Font.FontFamily.HELVETICA, 6f)));
+                    phrase.Add(new Chunk(leftColumnData[i], new Font(Font.HELVETICA, 5f)));
+                    phrase.Add(new Chunk(" Yes ", new Font(Font.HELVETICA, 6f)));
 
                     // The image is read from the Assets folder beside the executable for every
                     // row. A missing file makes GetInstance throw and no block is drawn.
@@ -74,7 +74,7 @@ namespace LiftingGear_Windows.ViewModels
                     // leading grow to the icon's height so it does not overlap the line above.
                     phrase.Add(new Chunk(checkboxImage, 0, 0, true));
 
-                    phrase.Add(new Chunk(" No ", new Font(Font.FontFamily.HELVETICA, 6f)));
+                    phrase.Add(new Chunk(" No ", new Font(Font.HELVETICA, 6f)));
 
                     var crosscheckpath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets", "crosscheck.png");
                     var crosscheck = Image.GetInstance(crosscheckpath);
@@ -93,15 +93,15 @@ namespace LiftingGear_Windows.ViewModels
                 if (i < rightColumnData.Length)
                 {
                     Phrase phrase = new Phrase();
-                    phrase.Add(new Chunk(rightColumnData[i], new Font(Font.FontFamily.HELVETICA, 6f)));
-                    phrase.Add(new Chunk("         Yes ", new Font(Font.FontFamily.HELVETICA, 6f)));
+                    phrase.Add(new Chunk(rightColumnData[i], new Font(Font.HELVETICA, 6f)));
+                    phrase.Add(new Chunk("         Yes ", new Font(Font.HELVETICA, 6f)));
 
                     var checkboxPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets", "check.png");
                     var checkboxImage = Image.GetInstance(checkboxPath);
                     checkboxImage.ScaleToFit(10, 10);
                     phrase.Add(new Chunk(checkboxImage, 0, 0, true));
 
-                    phrase.Add(new Chunk("             No ", new Font(Font.FontFamily.HELVETICA, 6f)));
+                    phrase.Add(new Chunk("             No ", new Font(Font.HELVETICA, 6f)));
 
                     var crosscheckpath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets", "crosscheck.png");
                     var crosscheck = Image.GetInstance(crosscheckpath);
@@ -118,7 +118,7 @@ namespace LiftingGear_Windows.ViewModels
             // Blank row
             PdfPCell blankCell = new PdfPCell(new Phrase(""));
             blankCell.FixedHeight = 120f;
-            blankCell.BorderColor = BaseColor.BLACK;
+            blankCell.BorderColor = BaseColor.Black;
             blankCell.BorderWidthLeft = 1;
             blankCell.BorderWidthRight = 1;
             questionsTable.AddCell(blankCell);
@@ -128,7 +128,7 @@ namespace LiftingGear_Windows.ViewModels
             // top, 5 points above where BodySection7 starts.
             tableCell.FixedHeight = 120f;
             tableCell.BorderWidth = 1;
-            tableCell.BorderColor = BaseColor.BLACK;
+            tableCell.BorderColor = BaseColor.Black;
 
             table.AddCell(tableCell);
 
@@ -197,7 +197,7 @@ namespace LiftingGear_Windows.ViewModels
             PdfPCell tableCell = new PdfPCell(questionsTable)
             {
                 BorderWidth = 1f,
-                BorderColor = BaseColor.BLACK,
+                BorderColor = BaseColor.Black,
                 Padding = 2f
             };
 
@@ -226,7 +226,7 @@ namespace LiftingGear_Windows.ViewModels
            };
             foreach (string[] rowData in tableData)
             {
-                PdfPCell cell = new PdfPCell(new Phrase(rowData[0], new Font(Font.FontFamily.HELVETICA, 8f)));
+                PdfPCell cell = new PdfPCell(new Phrase(rowData[0], new Font(Font.HELVETICA, 8f)));
                 cell.FixedHeight = 30f;
                 cell.HorizontalAlignment = Element.ALIGN_LEFT;
                 cell.VerticalAlignment = Element.ALIGN_MIDDLE;
@@ -259,7 +259,7 @@ namespace LiftingGear_Windows.ViewModels
             {
                 // The label and value are joined by a newline inside one 30-point cell. Text
                 // taller than that is cut off rather than growing the row.
-                PdfPCell cell = new PdfPCell(new Phrase(rowData[0] + "\n" + rowData[1], new Font(Font.FontFamily.HELVETICA, 7f)));
+                PdfPCell cell = new PdfPCell(new Phrase(rowData[0] + "\n" + rowData[1], new Font(Font.HELVETICA, 7f)));
                 cell.FixedHeight = 30f;
                 cell.HorizontalAlignment = Element.ALIGN_LEFT;
                 cell.VerticalAlignment = Element.ALIGN_MIDDLE;
@@ -294,10 +294,10 @@ namespace LiftingGear_Windows.ViewModels
                 cell.HorizontalAlignment = Element.ALIGN_LEFT;
                 cell.VerticalAlignment = Element.ALIGN_MIDDLE;
                 Phrase phrase = new Phrase();
-                phrase.Add(new Chunk(rowData[0], new Font(Font.FontFamily.HELVETICA, 8f)));
+                phrase.Add(new Chunk(rowData[0], new Font(Font.HELVETICA, 8f)));
                 // The runs of spaces push the Yes/No marks away from the question. Their width
                 // depends on font size, so changing the 8-point size moves the marks.
-                phrase.Add(new Chunk("           Yes ", new Font(Font.FontFamily.HELVETICA, 8f)));
+                phrase.Add(new Chunk("           Yes ", new Font(Font.HELVETICA, 8f)));
 
                 // Both icons are drawn for every row. No answer value from the data is read here.
                 var checkboxPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets", "check.png");
@@ -305,7 +305,7 @@ namespace LiftingGear_Windows.ViewModels
                 checkboxImage.ScaleToFit(10, 10);
                 phrase.Add(new Chunk(checkboxImage, 0, 0, true));
 
-                phrase.Add(new Chunk("                       No ", new Font(Font.FontFamily.HELVETICA, 8f)));
+                phrase.Add(new Chunk("                       No ", new Font(Font.HELVETICA, 8f)));
 
                 var crosscheckpath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets", "crosscheck.png");
                 var crosscheck = Image.GetInstance(crosscheckpath);
@@ -345,15 +345,15 @@ namespace LiftingGear_Windows.ViewModels
                 cell.HorizontalAlignment = Element.ALIGN_LEFT;
                 cell.VerticalAlignment = Element.ALIGN_MIDDLE;
                 Phrase phrase = new Phrase();
-                phrase.Add(new Chunk(rowData[0], new Font(Font.FontFamily.HELVETICA, 8f)));
-                phrase.Add(new Chunk("           Yes ", new Font(Font.FontFamily.HELVETICA, 8f)));
+                phrase.Add(new Chunk(rowData[0], new Font(Font.HELVETICA, 8f)));
+                phrase.Add(new Chunk("           Yes ", new Font(Font.HELVETICA, 8f)));
 
                 var checkboxPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets", "check.png");
                 var checkboxImage = Image.GetInstance(checkboxPath);
                 checkboxImage.ScaleToFit(10, 10);
                 phrase.Add(new Chunk(checkboxImage, 0, 0, true));
 
-                phrase.Add(new Chunk("                       No ", new Font(Font.FontFamily.HELVETICA, 8f)));
+                phrase.Add(new Chunk("                       No ", new Font(Font.HELVETICA, 8f)));
 
                 var crosscheckpath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets", "crosscheck.png");
                 var crosscheck = Image.GetInstance(crosscheckpath);
@@ -401,7 +401,7 @@ namespace LiftingGear_Windows.ViewModels
                 PdfPCell leftCell = new PdfPCell();
                 if (i < leftColumnData.Length)
                 {
-                    leftCell.AddElement(new Paragraph(leftColumnData[i], new Font(Font.FontFamily.HELVETICA, 8f)));
+                    leftCell.AddElement(new Paragraph(leftColumnData[i], new Font(Font.HELVETICA, 8f)));
                 }
                 leftCell.HorizontalAlignment = Element.ALIGN_LEFT;
                 leftCell.VerticalAlignment = Element.ALIGN_MIDDLE;
@@ -411,7 +411,7 @@ namespace LiftingGear_Windows.ViewModels
                 PdfPCell rightCell = new PdfPCell();
                 if (i < rightColumnData.Length)
                 {
-                    rightCell.AddElement(new Paragraph(rightColumnData[i], new Font(Font.FontFamily.HELVETICA, 8f)));
+                    rightCell.AddElement(new Paragraph(rightColumnData[i], new Font(Font.HELVETICA, 8f)));
 
                 }
                 rightCell.HorizontalAlignment = Element.ALIGN_LEFT;
@@ -424,7 +424,7 @@ namespace LiftingGear_Windows.ViewModels
             // only 12 points remain under it.
             tableCell.FixedHeight = 120f;
             tableCell.BorderWidth = 1;
-            tableCell.BorderColor = BaseColor.BLACK;
+            tableCell.BorderColor = BaseColor.Black;
             table.AddCell(tableCell);
             table.WriteSelectedRows(0, -1, doc.LeftMargin, doc.PageSize.Height - doc.TopMargin + y, writer.DirectContent);
         }
@@ -441,14 +441,14 @@ namespace LiftingGear_Windows.ViewModels
             var fetchdetailsession = new FetchDataDetailsSession();
             var getdetail = fetchdetailsession.GetDetail();
             PdfPTable table = new PdfPTable(1);
-            table.DefaultCell.BorderColor = BaseColor.BLACK;
+            table.DefaultCell.BorderColor = BaseColor.Black;
             Phrase phrase = new Phrase();
-            phrase.Add(new Chunk("DRAFT\nCERTIFICATE", new Font(Font.FontFamily.HELVETICA, 14f, 1, BaseColor.BLACK)));
-            phrase.Add(new Chunk("\nOf Test &Thorough Examination of Lifting Gears / Appliance", new Font(Font.FontFamily.HELVETICA, 14f, 1, BaseColor.BLACK)));
+            phrase.Add(new Chunk("DRAFT\nCERTIFICATE", new Font(Font.HELVETICA, 14f, 1, BaseColor.Black)));
+            phrase.Add(new Chunk("\nOf Test &Thorough Examination of Lifting Gears / Appliance", new Font(Font.HELVETICA, 14f, 1, BaseColor.Black)));
             PdfPCell cell = new PdfPCell(phrase);
             cell.HorizontalAlignment = Element.ALIGN_CENTER;
             cell.VerticalAlignment = Element.ALIGN_MIDDLE;
-            cell.BorderColor = BaseColor.BLACK;
+            cell.BorderColor = BaseColor.Black;
             cell.BorderWidth = 1.5f;
             cell.FixedHeight = 60f;
             table.AddCell(cell);
@@ -549,7 +549,7 @@ namespace LiftingGear_Windows.ViewModels
             table.WidthPercentage = 100;
             float fixedHeight = 20f;
             float heightset = 100f;
-            Font fontDescriptor = new Font(Font.FontFamily.HELVETICA, 9f, Font.BOLD);
+            Font fontDescriptor = new Font(Font.HELVETICA, 9f, Font.BOLD);
             PdfPTable questionsTable = new PdfPTable(new float[] { 2f, 1f,3f,2f,3f,2f });
             table.WidthPercentage = 100;
 
@@ -622,7 +622,7 @@ namespace LiftingGear_Windows.ViewModels
             table.WidthPercentage = 100;
             float fixedHeight = 20f;
             float heightset = 100f;
-            Font fontDescriptor = new Font(Font.FontFamily.HELVETICA, 9f, Font.BOLD);
+            Font fontDescriptor = new Font(Font.HELVETICA, 9f, Font.BOLD);
 
             PdfPCell SrNoCell = new PdfPCell(new Phrase("Date of Load Test", fontDescriptor));
             SrNoCell.FixedHeight = fixedHeight;
@@ -668,12 +668,12 @@ namespace LiftingGear_Windows.ViewModels
             table.WidthPercentage = 100;
             PdfPCell cell = new PdfPCell();
             cell.FixedHeight = 120f;
-            cell.AddElement(new Paragraph("Name & Qualification:\nAlex Morgan \n\nInspector", new Font(Font.FontFamily.HELVETICA, 10f, Font.NORMAL)));
+            cell.AddElement(new Paragraph("Name & Qualification:\nAlex Morgan \n\nInspector", new Font(Font.HELVETICA, 10f, Font.NORMAL)));
             table.AddCell(cell);
 
             PdfPCell cell1 = new PdfPCell();
             cell1.FixedHeight = 60f;
-            cell1.AddElement(new Paragraph("report footer statement. \nopyright & term condition details. \ndetails here to put at the certificates bottom.", new Font(Font.FontFamily.HELVETICA, 8f, Font.NORMAL)));
+            cell1.AddElement(new Paragraph("report footer statement. \nopyright & term condition details. \ndetails here to put at the certificates bottom.", new Font(Font.HELVETICA, 8f, Font.NORMAL)));
             table.AddCell(cell1);
 
 

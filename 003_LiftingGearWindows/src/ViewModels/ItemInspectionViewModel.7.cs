@@ -34,7 +34,7 @@ namespace LiftingGear_Windows.ViewModels
 
             Phrase headerTextPhrase = new Phrase();
             headerTextPhrase.Add(new Chunk("DRAFT\nLOAD TEST REPORT",
-               new iTextSharp.text.Font(iTextSharp.text.Font.FontFamily.HELVETICA, 18, iTextSharp.text.Font.BOLD, BaseColor.BLACK)));
+               new iTextSharp.text.Font(iTextSharp.text.Font.HELVETICA, 18, iTextSharp.text.Font.BOLD, BaseColor.Black)));
 
             PdfPCell headerTextCell = new PdfPCell(headerTextPhrase);
             headerTextCell.HorizontalAlignment = Element.ALIGN_CENTER;
@@ -149,7 +149,7 @@ namespace LiftingGear_Windows.ViewModels
             float headerCellHeight = 20f; // Adjust the header cell height as needed
             float dataCellHeight = 100f; // Adjust the data cell height as needed
 
-            iTextSharp.text.Font headerFont = new iTextSharp.text.Font(iTextSharp.text.Font.FontFamily.HELVETICA, 9, iTextSharp.text.Font.BOLD);
+            iTextSharp.text.Font headerFont = new iTextSharp.text.Font(iTextSharp.text.Font.HELVETICA, 9, iTextSharp.text.Font.BOLD);
             // Create the table with the headers
             float[] columnWidths = new float[] { 2f, 1f, 3f, 2f, 3f }; // Adjust the widths as per your requirement
             PdfPTable headerTable = new PdfPTable(columnWidths);
@@ -252,9 +252,9 @@ namespace LiftingGear_Windows.ViewModels
                             // 150 pt, so row height follows the tallest picture in the row.
                             image1.ScaleToFit(150, 150); // Resize image to fit the cell
 
-                            PdfPCell cell1 = new PdfPCell(image1);
-                            cell1.Padding = 5; // Add padding to the cell
-                            row.GetCells()[0] = cell1;
+                            PdfPCell picCell1 = new PdfPCell(image1);
+                            picCell1.Padding = 5; // Add padding to the cell
+                            row.GetCells()[0] = picCell1;
                         }
                     }
                     else
@@ -274,9 +274,9 @@ namespace LiftingGear_Windows.ViewModels
                             Image image2 = Image.GetInstance(imagePath2);
                             image2.ScaleToFit(150, 150); // Resize image to fit the cell
 
-                            PdfPCell cell2 = new PdfPCell(image2);
-                            cell2.Padding = 5; // Add padding to the cell
-                            row.GetCells()[1] = cell2;
+                            PdfPCell picCell2 = new PdfPCell(image2);
+                            picCell2.Padding = 5; // Add padding to the cell
+                            row.GetCells()[1] = picCell2;
                         }
                     }
                     else
@@ -307,7 +307,7 @@ namespace LiftingGear_Windows.ViewModels
             PdfPCell resultCell = new PdfPCell();
             resultCell.FixedHeight = 80; // Adjust the fixed height as needed
             resultCell.AddElement(new Paragraph("Inspection Result / Remarks:\nSatisfactory \n\nComments:\nFunction test performed",
-                new iTextSharp.text.Font(iTextSharp.text.Font.FontFamily.HELVETICA, 10, iTextSharp.text.Font.NORMAL)));
+                new iTextSharp.text.Font(iTextSharp.text.Font.HELVETICA, 10, iTextSharp.text.Font.NORMAL)));
             resultTable.AddCell(resultCell);
 
             resultTable.TotalWidth = doc.PageSize.Width - doc.LeftMargin - doc.RightMargin;
@@ -329,7 +329,7 @@ namespace LiftingGear_Windows.ViewModels
 
             // Create a nested table for the name and signature cells
             PdfPTable nestedTable = new PdfPTable(2);
-            iTextSharp.text.Font f = new iTextSharp.text.Font(iTextSharp.text.Font.FontFamily.HELVETICA, 10, iTextSharp.text.Font.NORMAL);
+            iTextSharp.text.Font f = new iTextSharp.text.Font(iTextSharp.text.Font.HELVETICA, 10, iTextSharp.text.Font.NORMAL);
             nestedTable.WidthPercentage = 100;
             float cellHeight1 = 70; // Adjust the cell height as needed
             // Left cell
@@ -367,7 +367,7 @@ namespace LiftingGear_Windows.ViewModels
             cell1.FixedHeight = 25; // Adjust the fixed height as needed
    
             cell1.AddElement(new Paragraph("Name & Address of the Employer   :    Northgate Business Park, Unit 7",
-                new iTextSharp.text.Font(iTextSharp.text.Font.FontFamily.HELVETICA, 9, iTextSharp.text.Font.NORMAL)));
+                new iTextSharp.text.Font(iTextSharp.text.Font.HELVETICA, 9, iTextSharp.text.Font.NORMAL)));
             imageTable.AddCell(cell1);
 
     
@@ -375,7 +375,7 @@ namespace LiftingGear_Windows.ViewModels
       
             cell2.FixedHeight = 40; // Adjust the fixed height as needed
             cell2.AddElement(new Paragraph("report footer statement.\ncopyright & term condition details.\ndetails here to put at the certificates bottom",
-                new iTextSharp.text.Font(iTextSharp.text.Font.FontFamily.HELVETICA, 7, iTextSharp.text.Font.NORMAL)));
+                new iTextSharp.text.Font(iTextSharp.text.Font.HELVETICA, 7, iTextSharp.text.Font.NORMAL)));
             imageTable.AddCell(cell2);
 
             // Set the width of the table

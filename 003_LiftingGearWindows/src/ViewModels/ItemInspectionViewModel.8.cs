@@ -144,31 +144,31 @@ namespace LiftingGear_Windows.ViewModels
                         inspectionDate = string.IsNullOrWhiteSpace(Item.InspectDate) ? "NA" : Item.InspectDate;
                     }
 
-                    AddCellWithBorderAndBg(topTable, "Customer:", bold, 0, BaseColor.LIGHT_GRAY, 1);
+                    AddCellWithBorderAndBg(topTable, "Customer:", bold, 0, BaseColor.LightGray, 1);
                     AddCellWithBorder(topTable, jobInfo.ClientName ?? "NA", normal, 0, 1);
 
-                    AddCellWithBorderAndBg(topTable, "Date of Inspection:", bold, 0, BaseColor.LIGHT_GRAY, 1);
+                    AddCellWithBorderAndBg(topTable, "Date of Inspection:", bold, 0, BaseColor.LightGray, 1);
                     AddCellWithBorder(topTable, inspectionDate ?? "", normal, 0, 1);
 
-                    AddCellWithBorderAndBg(topTable, "Work Order No.:", bold, 0, BaseColor.LIGHT_GRAY, 1);
+                    AddCellWithBorderAndBg(topTable, "Work Order No.:", bold, 0, BaseColor.LightGray, 1);
                     AddCellWithBorder(topTable, jobInfo.WONumber ?? "NA", normal, 0, 1);
 
 
-                    AddCellWithBorderAndBg(topTable, "Inspection Report No.:", bold, 0, BaseColor.LIGHT_GRAY, 1);
+                    AddCellWithBorderAndBg(topTable, "Inspection Report No.:", bold, 0, BaseColor.LightGray, 1);
                     AddCellWithBorder(topTable, jobInfo.JobNumber ?? "NA", normal, 0, 1);
 
-                    AddCellWithBorderAndBg(topTable, "Purchased Order No.:", bold, 0, BaseColor.LIGHT_GRAY, 1);
+                    AddCellWithBorderAndBg(topTable, "Purchased Order No.:", bold, 0, BaseColor.LightGray, 1);
                     AddCellWithBorder(topTable, jobInfo.PoNumber ?? "NA", normal, 0, 1);
 
 
-                    AddCellWithBorderAndBg(topTable, "Work Location:", bold, 0, BaseColor.LIGHT_GRAY, 1);
+                    AddCellWithBorderAndBg(topTable, "Work Location:", bold, 0, BaseColor.LightGray, 1);
                     AddCellWithBorder(topTable, jobInfo.RigName ?? "NA", normal, 0, 1);
                     doc.Add(topTable);
 
                     // Inspection Type row (full width below table)
                     PdfPTable inspTypeTable = new PdfPTable(2) { WidthPercentage = 100, SpacingBefore = 4f };
                     inspTypeTable.SetWidths(new float[] { 25f, 75f });
-                    AddCellWithBorderAndBg(inspTypeTable, "Type of Inspection: ", bold, 0, BaseColor.LIGHT_GRAY, 1);
+                    AddCellWithBorderAndBg(inspTypeTable, "Type of Inspection: ", bold, 0, BaseColor.LightGray, 1);
                     AddCellWithBorder(inspTypeTable, Item.Comments ?? "NONE", normal, 0, 1);
                     doc.Add(inspTypeTable);
 
@@ -182,26 +182,26 @@ namespace LiftingGear_Windows.ViewModels
                     {
                         table.AddCell(new PdfPCell(new Phrase(h, smallBold))
                         {
-                            BackgroundColor = BaseColor.LIGHT_GRAY,
+                            BackgroundColor = BaseColor.LightGray,
                             HorizontalAlignment = Element.ALIGN_CENTER,
                             Padding = 4,
-                            BorderColor = BaseColor.BLACK,
+                            BorderColor = BaseColor.Black,
                         });
                     }
 
                     // DATA ROW
                     PdfPCell cell1 = new PdfPCell(new Phrase(Item.SerialNo ?? "NA", normal))
-                    { Padding = 4, BorderColor = BaseColor.BLACK };
+                    { Padding = 4, BorderColor = BaseColor.Black };
                     table.AddCell(cell1);
 
                     PdfPCell cell2 = new PdfPCell(new Phrase(Item.Quantity?.ToString() ?? "NA", normal))
-                    { Padding = 4, HorizontalAlignment = Element.ALIGN_CENTER, BorderColor = BaseColor.BLACK };
+                    { Padding = 4, HorizontalAlignment = Element.ALIGN_CENTER, BorderColor = BaseColor.Black };
                     table.AddCell(cell2);
 
 
-                    PdfPCell cell3 = new PdfPCell() { Padding = 4, BorderColor = BaseColor.BLACK };
+                    PdfPCell cell3 = new PdfPCell() { Padding = 4, BorderColor = BaseColor.Black };
                     cell3.AddElement(new Phrase(Item.ItemTypeName + "\n" + Item.Description, normal));
-                    cell3.AddElement(Chunk.NEWLINE);
+                    cell3.AddElement(Chunk.Newline);
 
 
                     Phrase colorPhrase = new Phrase();
@@ -229,14 +229,14 @@ namespace LiftingGear_Windows.ViewModels
 
 
                     PdfPCell cell4 = new PdfPCell(new Phrase(repPUnit, normal))
-                    { Padding = 4, HorizontalAlignment = Element.ALIGN_CENTER, BorderColor = BaseColor.BLACK };
+                    { Padding = 4, HorizontalAlignment = Element.ALIGN_CENTER, BorderColor = BaseColor.Black };
                     table.AddCell(cell4);
 
 
 
                     string proofLoadValue = string.IsNullOrWhiteSpace(Item.ProofLoad) ? "NA" : Item.ProofLoad;
                     PdfPCell cell5 = new PdfPCell(new Phrase(proofLoadValue, normal))
-                    { Padding = 4, HorizontalAlignment = Element.ALIGN_CENTER, BorderColor = BaseColor.BLACK };
+                    { Padding = 4, HorizontalAlignment = Element.ALIGN_CENTER, BorderColor = BaseColor.Black };
                     table.AddCell(cell5);
 
                     doc.Add(table);
@@ -266,7 +266,7 @@ namespace LiftingGear_Windows.ViewModels
                     // label/value pairs.
                     mpiTable.SetWidths(new float[] { 14f, 14f, 14f, 14f, 14f, 14f, 14f });
 
-                    AddCellWithBorderAndBg(mpiTable, "MPI Details", smallBold, 0, BaseColor.LIGHT_GRAY, 1);
+                    AddCellWithBorderAndBg(mpiTable, "MPI Details", smallBold, 0, BaseColor.LightGray, 1);
                     AddCellWithBorder(mpiTable, "Done By:", smallBold, 0, 1);
                     // A blank company is shown as done by the inspector on duty rather than "NA".
                     string mpiDoneBy = string.IsNullOrWhiteSpace(Item.MPICompany) ? "Inspector on Duty" : Item.MPICompany;
@@ -288,7 +288,7 @@ namespace LiftingGear_Windows.ViewModels
                     PdfPTable testTable = new PdfPTable(7) { WidthPercentage = 100, SpacingBefore = 5f };
                     testTable.SetWidths(new float[] { 14f, 14f, 14f, 14f, 14f, 14f, 14f });
 
-                    AddCellWithBorderAndBg(testTable, "Manufacture or Tester Name", smallBold, 0, BaseColor.LIGHT_GRAY, 1);
+                    AddCellWithBorderAndBg(testTable, "Manufacture or Tester Name", smallBold, 0, BaseColor.LightGray, 1);
                     AddCellWithBorder(testTable, "Done By:", smallBold, 0, 1);
 
                     // Same default as the MPI company when no tester company is recorded.
@@ -324,9 +324,9 @@ namespace LiftingGear_Windows.ViewModels
                     PdfPCell q1Label = new PdfPCell(new Phrase("Is this the first examination after installation or assembly at new site or location?", smallNormal))
                     {
                         Colspan = 2,
-                        BackgroundColor = BaseColor.LIGHT_GRAY,
+                        BackgroundColor = BaseColor.LightGray,
                         Padding = 4,
-                        BorderColor = BaseColor.BLACK
+                        BorderColor = BaseColor.Black
                     };
                     qaTable.AddCell(q1Label);
 
@@ -338,9 +338,9 @@ namespace LiftingGear_Windows.ViewModels
                     PdfPCell q2Label = new PdfPCell(new Phrase("If the answer to the above question is YES then has the equipment been installed correctly?", smallNormal))
                     {
                         Colspan = 2,
-                        BackgroundColor = BaseColor.LIGHT_GRAY,
+                        BackgroundColor = BaseColor.LightGray,
                         Padding = 4,
-                        BorderColor = BaseColor.BLACK
+                        BorderColor = BaseColor.Black
                     };
                     qaTable.AddCell(q2Label);
                     AddYesNoCell(qaTable, "Yes", true);
@@ -385,10 +385,10 @@ namespace LiftingGear_Windows.ViewModels
                     PdfPCell opt = new PdfPCell(new Phrase("Was the examination carried out:", smallNormal))
                     {
                         Colspan = 3,
-                        BackgroundColor = BaseColor.LIGHT_GRAY,
+                        BackgroundColor = BaseColor.LightGray,
                         Padding = 4,
 
-                        BorderColor = BaseColor.BLACK,
+                        BorderColor = BaseColor.Black,
                     };
 
                     asmntTable.AddCell(opt);
@@ -401,8 +401,8 @@ namespace LiftingGear_Windows.ViewModels
 
                     // The question block and the interval block sit side by side as nested tables,
                     // each in its own bordered cell of the two-column table.
-                    PdfPCell leftBorder = new PdfPCell(qaTable) { BorderWidth = 1f, BorderColor = BaseColor.BLACK, Padding = 2 };
-                    PdfPCell rightBorder = new PdfPCell(asmntTable) { BorderWidth = 1f, BorderColor = BaseColor.BLACK, Padding = 2 };
+                    PdfPCell leftBorder = new PdfPCell(qaTable) { BorderWidth = 1f, BorderColor = BaseColor.Black, Padding = 2 };
+                    PdfPCell rightBorder = new PdfPCell(asmntTable) { BorderWidth = 1f, BorderColor = BaseColor.Black, Padding = 2 };
 
                     assessTable.AddCell(leftBorder);
                     assessTable.AddCell(rightBorder);

@@ -116,7 +116,7 @@ namespace LiftingGear_Windows.ViewModels
 
                 var col2Table = new iTextSharp.text.pdf.PdfPTable(1);
                 col2Table.WidthPercentage = 100;
-                col2Table.HorizontalAlignment = iTextSharp.text.pdf.PdfPTable.ALIGN_CENTER;
+                col2Table.HorizontalAlignment = iTextSharp.text.Element.ALIGN_CENTER;
 
                 // ===== Logo Cell =====
                 iTextSharp.text.pdf.PdfPCell logoCell = new iTextSharp.text.pdf.PdfPCell
@@ -180,7 +180,7 @@ namespace LiftingGear_Windows.ViewModels
                 var col3Table = new iTextSharp.text.pdf.PdfPTable(2);
                 col3Table.WidthPercentage = 100;
                 col3Table.SetWidths(new float[] { 40f, 60f });
-                col3Table.HorizontalAlignment = iTextSharp.text.pdf.PdfPTable.ALIGN_RIGHT;
+                col3Table.HorizontalAlignment = iTextSharp.text.Element.ALIGN_RIGHT;
 
                 col3Table.AddCell(CreateCell("Date:", labelFont, iTextSharp.text.pdf.PdfPCell.ALIGN_RIGHT));
                 col3Table.AddCell(CreateCell(string.Format("{0:dd-MMM-yyyy}", DateTime.Now), valueFont, iTextSharp.text.pdf.PdfPCell.ALIGN_LEFT));
@@ -269,7 +269,7 @@ namespace LiftingGear_Windows.ViewModels
                     foreach (string h in headers)
                     {
                         var hc = CreateCell(h, smallBold, iTextSharp.text.pdf.PdfPCell.ALIGN_CENTER);
-                        hc.BackgroundColor = iTextSharp.text.BaseColor.LIGHT_GRAY;
+                        hc.BackgroundColor = iTextSharp.text.BaseColor.LightGray;
                         hc.Border = iTextSharp.text.pdf.PdfPCell.TOP_BORDER | iTextSharp.text.pdf.PdfPCell.BOTTOM_BORDER | iTextSharp.text.pdf.PdfPCell.RIGHT_BORDER | iTextSharp.text.pdf.PdfPCell.LEFT_BORDER;
                         table.AddCell(hc);
                     }
@@ -328,7 +328,7 @@ namespace LiftingGear_Windows.ViewModels
                     doc.Add(table);
                 }
                 // FOOTER
-                var footerTable = new iTextSharp.text.pdf.PdfPTable(1) { WidthPercentage = 100, HorizontalAlignment = iTextSharp.text.pdf.PdfPTable.ALIGN_CENTER };
+                var footerTable = new iTextSharp.text.pdf.PdfPTable(1) { WidthPercentage = 100, HorizontalAlignment = iTextSharp.text.Element.ALIGN_CENTER };
                 // The footer is added after the last table, so it appears once under the final row
                 // rather than on every page.
                 var footerCell = new iTextSharp.text.pdf.PdfPCell(new iTextSharp.text.Phrase(reportFooter, valueFont))
@@ -437,7 +437,7 @@ namespace LiftingGear_Windows.ViewModels
 
                 var col2Table = new iTextSharp.text.pdf.PdfPTable(1);
                 col2Table.WidthPercentage = 100;
-                col2Table.HorizontalAlignment = iTextSharp.text.pdf.PdfPTable.ALIGN_CENTER;
+                col2Table.HorizontalAlignment = iTextSharp.text.Element.ALIGN_CENTER;
 
                 // ===== Logo Cell =====
                 iTextSharp.text.pdf.PdfPCell logoCell = new iTextSharp.text.pdf.PdfPCell
@@ -498,7 +498,7 @@ namespace LiftingGear_Windows.ViewModels
                 var col3Table = new iTextSharp.text.pdf.PdfPTable(2);
                 col3Table.WidthPercentage = 100;
                 col3Table.SetWidths(new float[] { 40f, 60f });
-                col3Table.HorizontalAlignment = iTextSharp.text.pdf.PdfPTable.ALIGN_RIGHT;
+                col3Table.HorizontalAlignment = iTextSharp.text.Element.ALIGN_RIGHT;
 
                 col3Table.AddCell(CreateCell("Date:", labelFont, iTextSharp.text.pdf.PdfPCell.ALIGN_RIGHT));
                 col3Table.AddCell(CreateCell(string.Format("{0:dd-MMM-yyyy}", DateTime.Now), valueFont, iTextSharp.text.pdf.PdfPCell.ALIGN_LEFT));
@@ -564,7 +564,7 @@ namespace LiftingGear_Windows.ViewModels
                 foreach (string h in headers)
                 {
                     var hc = CreateCell(h, smallBold, iTextSharp.text.pdf.PdfPCell.ALIGN_CENTER);
-                    hc.BackgroundColor = iTextSharp.text.BaseColor.LIGHT_GRAY;
+                    hc.BackgroundColor = iTextSharp.text.BaseColor.LightGray;
                     hc.Border = iTextSharp.text.pdf.PdfPCell.TOP_BORDER | iTextSharp.text.pdf.PdfPCell.BOTTOM_BORDER | iTextSharp.text.pdf.PdfPCell.RIGHT_BORDER | iTextSharp.text.pdf.PdfPCell.LEFT_BORDER;
                     mainTable.AddCell(hc);
                 }
@@ -619,7 +619,7 @@ namespace LiftingGear_Windows.ViewModels
                 doc.Add(mainTable);
 
                 // FOOTER
-                var footerTable = new iTextSharp.text.pdf.PdfPTable(1) { WidthPercentage = 100, HorizontalAlignment = iTextSharp.text.pdf.PdfPTable.ALIGN_CENTER };
+                var footerTable = new iTextSharp.text.pdf.PdfPTable(1) { WidthPercentage = 100, HorizontalAlignment = iTextSharp.text.Element.ALIGN_CENTER };
                 var footerCell = new iTextSharp.text.pdf.PdfPCell(new iTextSharp.text.Phrase(reportFooter, valueFont))
                 {
                     Border = 0,
