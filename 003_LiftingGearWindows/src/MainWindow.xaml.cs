@@ -942,6 +942,7 @@ namespace LiftingGear_Windows
                             VM.DetailViewModel.SelectedItemType = VM.DetailViewModel.ItemTypes.FirstOrDefault(x => x.Name.Contains("Container")) ?? VM.DetailViewModel.ItemTypes.FirstOrDefault();
 
                         VM.DetailViewModel.CurrentCategory = VM.SelectedCategories.FirstOrDefault().CategoryId;
+                        VM.DetailViewModel.LoadEquipmentForCurrentItem();
 
                         var containerInspectionItemModelDerrick = CommonMethods.CopyTo<InspectionItemModel>(VM.CurrentModel);
                         VM.ChecklistViewModel = new InspectionChecklistViewModel(containerInspectionItemModelDerrick);
