@@ -214,6 +214,8 @@ public class Store
 
     static readonly string[] Paging = { "pagenumber", "maxrecords" };
     readonly Dictionary<string, List<JsonObject>> data = new(StringComparer.OrdinalIgnoreCase);
+    // The last id given per entity, so a deleted record's id is never given again.
+    readonly Dictionary<string, long> lastIds = new(StringComparer.OrdinalIgnoreCase);
     readonly object sync = new();
 
     public Store(string seedFile)
@@ -310,7 +312,8 @@ public class Store
                 var existing = id > 0 ? rows.FirstOrDefault(r => Number(Field(r, idField)) == id) : null;
                 if (id <= 0)
                 {
-                    id = rows.Select(r => Number(Field(r, idField))).DefaultIfEmpty(0).Max() + 1;
+                    id = Math.Max(rows.Select(r => Number(Field(r, idField))).DefaultIfEmpty(0).Max(), lastIds.GetValueOrDefault(entity)) + 1;
+                    lastIds[entity] = id;
                     SetField(record, idField, id);
                 }
                 if (entity == "ItemType") SaveItemTypeCategories(record, id);
