@@ -17,7 +17,13 @@ namespace LiftingGear.Tests
         static readonly Dictionary<string, string[]> Types = new Dictionary<string, string[]>
         {
             ["PresentationCore"] = new[] { "System.Windows.Media.Imaging.BitmapImage" },
-            ["PresentationFramework"] = new[] { "System.Windows.Window" },
+            ["PresentationFramework"] = new[] { "System.Windows.Window", "System.Windows.Data.ListCollectionView", "System.Windows.Controls.Button" },
+        };
+        // Members that code run here names on a path it does not take (ItemInspectionDataModel's
+        // InspectDate setter and its message box): they exist, so that code compiles, and throw.
+        static readonly Dictionary<string, (string Name, Type Returns)[]> Members = new Dictionary<string, (string, Type)[]>
+        {
+            ["System.Windows.Window"] = new[] { ("ShowDialog", typeof(bool?)) },
         };
         static readonly Dictionary<string, Assembly> Built = new Dictionary<string, Assembly>();
 
@@ -31,7 +37,18 @@ namespace LiftingGear.Tests
                 if (Built.TryGetValue(name.Name, out var done)) return done;
                 var assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName(name.Name) { Version = name.Version }, AssemblyBuilderAccess.Run);
                 var module = assembly.DefineDynamicModule(name.Name);
-                foreach (var type in types) module.DefineType(type, TypeAttributes.Public | TypeAttributes.Class).CreateType();
+                foreach (var type in types)
+                {
+                    var builder = module.DefineType(type, TypeAttributes.Public | TypeAttributes.Class);
+                    if (Members.TryGetValue(type, out var members))
+                        foreach (var (member, returns) in members)
+                        {
+                            var il = builder.DefineMethod(member, MethodAttributes.Public, returns, Type.EmptyTypes).GetILGenerator();
+                            il.Emit(OpCodes.Newobj, typeof(NotSupportedException).GetConstructor(Type.EmptyTypes));
+                            il.Emit(OpCodes.Throw);
+                        }
+                    builder.CreateType();
+                }
                 return Built[name.Name] = assembly;
             };
         }
