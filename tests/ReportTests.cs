@@ -40,6 +40,7 @@ namespace LiftingGear.Tests
             FetchDataParam.jobNo = 1001;
             FetchDataParam.clientId = 7;
             Globals.CurrentOrganization = null;
+            GetLoginParameter.SystemUser = new SystemUser { InspectorId = 5 };
             Sql("INSERT INTO Clients (ClientID, ClientName) VALUES (7, @p0)", Client);
             Sql("INSERT INTO Rigs (RigID, RigName) VALUES (3, 'Rig Alpha')");
             Sql("INSERT INTO Job (JobNo, JobNumber, ManagerName, ManagerSignatureUrl) VALUES (1001, 'J-1001', 'M. Manager', 'https://example.invalid/sign/1001')");
@@ -93,7 +94,6 @@ namespace LiftingGear.Tests
         {
             // ExecuteAddTestPdf's loop; the job holds a manager signature, so the QR branch.
             Sql("UPDATE Job SET SingImageManagerBinary = @p0", Png);
-            GetLoginParameter.SystemUser = new SystemUser { InspectorId = 5 };
             var doc = new Document(PageSize.A4, 36, 36, 36, 10);
             var (pages, text) = Write(doc, w =>
             {
@@ -160,23 +160,27 @@ namespace LiftingGear.Tests
         }
 
         [Fact]
-        public void EddyCurrentCertificateStartsEachItemOnItsOwnPage()
+        public void EddyCurrentCertificateWithNoInspectorRecordStillSignsWithTheQrBlock()
         {
-            // ExeccuteAddEddyCurrentPdf: the job read before the document opens, then the loop.
+            // ExeccuteAddEddyCurrentPdf: the job read before the document opens, then the loop. The
+            // signed-in user has no inspector record, so GetInspectorInfoById gives null.
+            Sql("UPDATE Job SET SingImageManagerBinary = @p0", Png);
+            GetLoginParameter.SystemUser = null;
             var info = vm.GetJobContextInfo();
             var doc = new Document(PageSize.A4, 36, 36, 80, 50);
             var grey = new BaseColor(240, 240, 240);
             var (pages, text) = Write(doc, w =>
             {
                 var inspector = vm.GetInspectorInfoById(FetchDataParam.clientInspectorId);
+                Assert.Null(inspector);
                 foreach (var item in vm.OriginalList)
                 {
                     Call("AddSingleEddyCurrentCertificate", doc, item, info, inspector, Bold(8), Normal(8), grey, BaseColor.Black);
-                    Call("AddSignatureTable", doc, Normal(8), Bold(12));
+                    Call("AddSignatureTableWithQR", doc, info, inspector, Normal(8), Bold(12));
                 }
             }, new ItemInspectionViewModel.CertificatePageEvent("", "EDDY CURRENT INSPECTION CERTIFICATE"));
             Assert.Equal(2, pages);
-            AssertHolds(text, "EDDY CURRENT INSPECTION CERTIFICATE", Client, "SN-0001", "SN-0002");
+            AssertHolds(text, "EDDY CURRENT INSPECTION CERTIFICATE", Client, "SN-0001", "SN-0002", "Approved By: M. Manager");
         }
 
         [Fact]
