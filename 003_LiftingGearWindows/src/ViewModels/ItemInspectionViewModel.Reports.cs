@@ -439,6 +439,56 @@ namespace LiftingGear_Windows.ViewModels
         }
 
         /// <summary>
+        /// Blank values print "NA", as the reports' dates do.
+        /// </summary>
+        private static string SafeText(string text) => string.IsNullOrWhiteSpace(text) ? "NA" : text;
+
+        private static string SafeValue(string text) => SafeText(text);
+
+        /// <summary>
+        /// Header and value cells of the magnetic particle report's item table, styled like its
+        /// other tables (grey header band, 0.5pt grey borders).
+        /// </summary>
+        private static PdfPCell FSHeader(string text) =>
+            new PdfPCell(new Phrase(text, FontFactory.GetFont("Arial", 10, Font.BOLD)))
+            { BackgroundColor = new BaseColor(240, 240, 240), Padding = 8, BorderWidth = 0.5f, BorderColor = new BaseColor(200, 200, 200), HorizontalAlignment = Element.ALIGN_CENTER };
+
+        private static PdfPCell FSCell(string text) =>
+            new PdfPCell(new Phrase(text, FontFactory.GetFont("Arial", 10))) { Padding = 8, BorderWidth = 0.5f, BorderColor = new BaseColor(200, 200, 200) };
+
+        /// <summary>
+        /// A signature-block section: the title and its value on one line, the second label and
+        /// its value on the next.
+        /// </summary>
+        private static Phrase CreateSection(string title, string value, string subTitle, string subValue)
+        {
+            Font bold = FontFactory.GetFont("Arial", 10, Font.BOLD), normal = FontFactory.GetFont("Arial", 10);
+            Phrase section = LabelledLine(title + " ", value, bold, normal);
+            section.Add(Chunk.Newline);
+            section.Add(LabelledLine(subTitle + " ", subValue, bold, normal));
+            return section;
+        }
+
+        private static List CreateBulletList(string[] items)
+        {
+            List list = new List(List.UNORDERED, 10f);
+            foreach (string item in items)
+                list.Add(new ListItem(item, FontFactory.GetFont("Arial", 10)));
+            return list;
+        }
+
+        /// <summary>
+        /// The liquid penetrant report's page event: the page number centred under the bottom margin.
+        /// </summary>
+        public class FooterCommon : PdfPageEventHelper
+        {
+            public override void OnEndPage(PdfWriter writer, Document document) =>
+                ColumnText.ShowTextAligned(writer.DirectContent, Element.ALIGN_CENTER,
+                    new Phrase($"Page {writer.PageNumber}", FontFactory.GetFont("Helvetica", 8, BaseColor.Gray)),
+                    document.PageSize.Width / 2, document.BottomMargin - 10, 0);
+        }
+
+        /// <summary>
         /// The question table and its font, as AddHeaderCell takes them.
         /// </summary>
         private struct QuestionTableContext

@@ -82,6 +82,14 @@ namespace LiftingGear_Windows.ViewModels
                         string formattedDate = DateTime.TryParse(currentItemRecord.InspectDate, out DateTime inspectDateValue) ? inspectDateValue.ToString("dd-MMM-yyyy") : string.IsNullOrWhiteSpace(currentItemRecord.InspectDate) ? "NA" : currentItemRecord.InspectDate;
                         // ---------------------------------------------------------
 
+                        void AddRow(string label1, string value1, string label2, string value2)
+                        {
+                            string[] texts = { label1, value1, label2, value2 };
+                            for (int i = 0; i < texts.Length; i++)
+                                infoTable.AddCell(new PdfPCell(new Phrase(texts[i], i % 2 == 0 ? headerFont : valueFont))
+                                { BackgroundColor = i % 2 == 0 ? lightGrey : null, Padding = 8, BorderWidth = 0.5f, BorderColor = borderColor });
+                        }
+
                         AddRow("Project No.", SafeValue(jobContext.JobNumber), "Report No.", SafeValue(jobContext.JobNumber));
                         AddRow("Client", SafeValue(jobContext.ClientName), "Date of Inspection", SafeValue(formattedDate));
                         AddRow("Lighting Method", SafeValue(currentItemRecord.Particles), "Reference Procedure", SafeValue(currentItemRecord.TestProcedureNumber));
