@@ -49,6 +49,19 @@ namespace LiftingGear.Tests
         }
 
         [Fact]
+        public void RememberedCredentialsFillTheNextLogin()
+        {
+            CommonMethods.SaveServerSettings(Globals.BASE_URL);
+            CommonMethods.SaveRememberMeSettings(ApiServerFixture.UserName, ApiServerFixture.Password);
+
+            var vm = new LiftingGear_Windows.ViewModels.LoginViewModel();
+
+            Assert.True(vm.RememberMe);
+            Assert.Equal(ApiServerFixture.UserName, vm.LoginData.LoginId);
+            Assert.Equal(ApiServerFixture.UserName, new Login().ValidateUser(vm.LoginData).UserName);
+        }
+
+        [Fact]
         public void LogoutEndsTheServerSessionAndClearsTheLocalTablesAndLogin()
         {
             SystemUser user = LogIn();
