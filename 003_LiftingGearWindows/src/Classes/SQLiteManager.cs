@@ -327,9 +327,6 @@ namespace Zentanor.CodeBlocks.SQLiteManager
     /// </summary>
     public static class SQLiteHelper
     {
-        /// <summary>Where connections come from: Connections (config "DBSqlite"); tests point it at a scratch file.</summary>
-        public static Func<SQLiteConnection> ConnectionFactory = Connections.GetSqliteConnection;
-
         static string _schemaReadyFor;
 
         public static void Connect()
@@ -340,7 +337,7 @@ namespace Zentanor.CodeBlocks.SQLiteManager
 
         internal static SQLiteConnection Open()
         {
-            var con = ConnectionFactory();
+            var con = Connections.GetSqliteConnection();
             if (_schemaReadyFor != con.ConnectionString)
             {
                 var dir = Path.GetDirectoryName(new SQLiteConnectionStringBuilder(con.ConnectionString).DataSource ?? "");
