@@ -87,9 +87,10 @@ namespace LiftingGear.Tests
         /// <summary>
         /// RunFetchStep for each step from startStep on (UpdateStep, the step, MarkStepCompleted), the items step
         /// saving page by page as SaveInspectionItemsPage does and recording each saved page; Cancel after
-        /// stopAfterPage marks the session cancelled there. Returns the steps run.
+        /// stopAfterPage marks the session cancelled there. At failAt the server goes away, and that step's API
+        /// error throws as ExecuteCriticalFetchStep's does. Returns the steps run.
         /// </summary>
-        private static List<FetchStep> RunFetch(int sessionId, FetchStep startStep, int pageSize, int startPage = 1, int stopAfterPage = 0)
+        private static List<FetchStep> RunFetch(int sessionId, FetchStep startStep, int pageSize, int startPage = 1, int stopAfterPage = 0, FetchStep failAt = FetchStep.Completed)
         {
             var sessions = new FetchSessionDAL();
             var ran = new List<FetchStep>();
@@ -97,6 +98,7 @@ namespace LiftingGear.Tests
             {
                 sessions.UpdateStep(sessionId, step, FetchStepHelper.GetDisplayName(step), 0, 0, 0);
                 ran.Add(step);
+                if (step == failAt) { Globals.BASE_URL = "http://127.0.0.1:9/"; ApiHelper.ClearLastApiError(); }
                 if (step != FetchStep.InspectionItems)
                     Steps[step]();
                 else for (int page = startPage, total = startPage; page <= total; page++)
@@ -115,6 +117,7 @@ namespace LiftingGear.Tests
                         return ran;
                     }
                 }
+                if (step == failAt && ApiHelper.HasLastApiError()) throw new Exception(ApiHelper.GetLastApiErrorMessage());
                 sessions.MarkStepCompleted(sessionId, step, FetchStepHelper.GetDisplayName(step) + " completed");
             }
             sessions.CompleteSession(sessionId);
@@ -175,6 +178,23 @@ namespace LiftingGear.Tests
             Assert.Equal(FetchStep.InspectionItems, ran.First());
             Assert.Equal(new InspectionItem().Fetch(Rig, Job, 1, 10000).TotalRecords, new InspectionItem().Get(null).Count);
             Assert.Null(sessions.GetLatestIncomplete(Client, Rig, Job));
+        }
+
+        [Fact]
+        public void AFetchWhoseServerFailsMidwayIsRecordedFailedAndOfferedToResumeAtTheStepThatFailed()
+        {
+            var sessions = new FetchSessionDAL();
+            int sessionId = sessions.StartSession(Client, Rig, Job, "Fetch started from Fetch window");
+
+            // The server goes at Rigs (step 4, critical), which throws; FetchData's catch records the failure
+            // (FailFetchSession), then raises OnCancelled.
+            Exception failure = Assert.ThrowsAny<Exception>(() => RunFetch(sessionId, FetchStep.SubCategories, 500, failAt: FetchStep.Rigs));
+            sessions.FailSession(sessionId, "Fetching Rigs", failure.Message);
+
+            FetchSession unfinished = sessions.GetLatestIncomplete(Client, Rig, Job);
+            Assert.Equal("Failed", unfinished.Status);
+            Assert.Equal((int)FetchStep.InspectionResultOptions, unfinished.LastCompletedStepIndex);
+            Assert.Equal(FetchStep.Rigs, FetchStepHelper.Normalize(FetchStepHelper.GetResumeStepIndex(unfinished)));
         }
 
         [Fact]
@@ -247,7 +267,7 @@ namespace LiftingGear.Tests
             new CorrectiveActions().InsertUpdate(action);
             Globals.BASE_URL = "http://127.0.0.1:9/";
 
-            // SyncData's first check fails, so the run ends (a manual one raising OnCompleted) before any upload;
+            // SyncData's first check fails, so the run ends (a manual one raising OnCancelled) before any upload;
             // a stage whose server is gone mid-run counts nothing as confirmed.
             Assert.False(InternetChecker.CheckForInternetConnection());
             Assert.True(new CorrectiveActions().Sync(SQLite.GetUnsync<CorrectiveActionsModel>("Corrective_Actions")) <= 0);

@@ -44,7 +44,7 @@ namespace LiftingGear_Windows.Classes
                             CancelText = "",
                         }.ShowDialog();
                     }));
-                    OnCompleted?.Invoke(null, null);
+                    OnCancelled?.Invoke(null, null);
                 }
                 return;
             }
@@ -65,9 +65,9 @@ namespace LiftingGear_Windows.Classes
                             CancelText = "",
                         }.ShowDialog();
                     }));
-                    // A manual run that cannot start still completes, so the caller enables its
-                    // controls again.
-                    OnCompleted?.Invoke(null, null);
+                    // A manual run that cannot start is cancelled, so the caller enables its
+                    // controls again without a success message.
+                    OnCancelled?.Invoke(null, null);
                 }
                 return;
             }
@@ -113,7 +113,7 @@ namespace LiftingGear_Windows.Classes
 
             // The stages run on a worker task, so SyncData returns before syncing finishes. Every
             // UI touch inside goes through Dispatcher.Invoke, and the end of the run is signalled
-            // by OnCompleted.
+            // by OnCompleted (OnCancelled when a manual run fails).
             Task.Factory.StartNew(() =>
             {
                 try
@@ -999,8 +999,8 @@ namespace LiftingGear_Windows.Classes
                     }));
 
 
-                    // Raised when every stage ran without throwing; a manual run raises it on
-                    // failure too (below).
+                    // Raised when every stage ran without throwing; a failed manual run raises
+                    // OnCancelled instead (below).
                     OnCompleted?.Invoke(null, null);
                 }
                 catch (Exception ex)
@@ -1042,7 +1042,7 @@ namespace LiftingGear_Windows.Classes
                     }));
 
                     if (!isAutoSync)
-                        OnCompleted?.Invoke(null, null);
+                        OnCancelled?.Invoke(null, null);
                 }
                 finally
                 {

@@ -323,12 +323,6 @@ namespace LiftingGear_Windows.Classes
                     FetchStep startStep = GetStartFetchStep();
                     bool isResumeFetch = FetchDataParam.resumeFetchFromStep;
                     bool dataFillEnabled = true;
-                    // Integer division by the number of ordered steps truncates. If that list held
-                    // 37 steps, each would get 2, adding up to 74 rather than 100. An empty list
-                    // throws DivideByZeroException, which lands in the general catch below.
-                    int progressPerItem = 100 / LiftingGear_Windows.Models.FetchStepHelper.GetOrderedSteps().Count;
-                    // A resumed run starts the progress count at 5 instead of 0.
-                    int currentProgress = isResumeFetch ? 5 : 0;
 
                     if (!isResumeFetch)
                     {
@@ -973,7 +967,7 @@ namespace LiftingGear_Windows.Classes
                 catch (Exception ex)
                 {
                     // The session is marked failed with the stage reached when the exception was
-                    // thrown. Neither OnCompleted nor OnCancelled is raised on this path.
+                    // thrown, so it can be resumed. OnCancelled gives the caller its controls back.
                     FailFetchSession(fetchSessionId, currentFetchStage, ex);
 
                     CloseProgressBarSafely();
@@ -981,6 +975,7 @@ namespace LiftingGear_Windows.Classes
 
                     MessageBox.Show(ex.Message);
                     if (ex.InnerException != null) MessageBox.Show(ex.InnerException.Message);
+                    OnCancelled?.Invoke(null, null);
                 }
                 finally
                 {

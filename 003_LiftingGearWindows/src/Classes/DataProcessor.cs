@@ -338,6 +338,8 @@ namespace LiftingGear_Windows.Classes
             // MarkStepCompleted. The step then stays incomplete and a resume runs it again.
             ThrowIfFetchCancellationRequested();
             _fetchSessionDAL.MarkStepCompleted(sessionId, step, FetchStepHelper.GetDisplayName(step) + " completed");
+            // The bar shows the share of the ordered steps done, so it reaches 100 at the last one.
+            UpdateProgress(stepNumber * 100 / orderedSteps.Count);
         }
 
         /// <summary>

@@ -150,6 +150,7 @@ namespace LiftingGear_Windows.ViewModels
             SyncInfo = new SyncDetail();
             DataHandler.OnSynced += OnSynced;
             DataHandler.OnCompleted += OnProcessCompleted;
+            DataHandler.OnCancelled += (s, e) => DisableControls = false;
             FetchCommand = new RelayCommand(ExecuteFetchCommand);
             SyncCommand = new RelayCommand(ExecuteSyncCommand);
             CommonMethods.LoadVersionInfo();
@@ -521,7 +522,7 @@ namespace LiftingGear_Windows.ViewModels
             else
             {
                 // The flags are cleared so OnProcessCompleted treats this as a manual sync.
-                // DisableControls stays true until OnProcessCompleted resets it.
+                // DisableControls stays true until OnProcessCompleted or OnCancelled resets it.
                 SyncDataParam.lastSyncWasAutomatic = false;
                 SyncDataParam.lastSyncStatusMessage = string.Empty;
                 DisableControls = true;
