@@ -139,6 +139,20 @@ namespace LiftingGear.Tests
         }
 
         [Fact]
+        public void RemovedHelicopterTypeLeavesTheServerAndTheNextFetchKeepsItOff()
+        {
+            var item = NewDeck("Deck Echo");
+            var hll = new HLLItemInspectionModel();
+            Save(item, hll, new List<HelicopterTypeModel> { FetchedType("AW139"), FetchedType("S-92") }, new List<InspectionItemPicturesModel>());
+            Save(item, hll, new List<HelicopterTypeModel> { FetchedType("AW139") }, new List<InspectionItemPicturesModel>());
+
+            Assert.Equal(new[] { "AW139" }, HelicoptersOnServer(hll.HLLId));
+            var dal = new HelideckInspHeloTypeDAL();
+            dal.ApplyFetch(hll.HLLId, dal.Fetch(hll.HLLId));
+            Assert.Single(dal.GetByHLLId(hll.mHLLId));
+        }
+
+        [Fact]
         public void HelicopterTypeFromTheAddFormIsStoredSyncedAndRefusedTwice()
         {
             // ExecuteAddHelicopterType on the form's Result.

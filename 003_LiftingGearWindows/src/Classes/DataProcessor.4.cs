@@ -547,6 +547,9 @@ namespace LiftingGear_Windows.Classes
                         OnSynced?.Invoke("HelideckHeloLinks", null);
                         CompleteSyncStep(SyncStep.HelideckHeloLinks, "Helideck helicopter links synced", unsyncHeloLinks.Count, syncedCount);
                     }
+                    // Links SaveLinks soft-deleted while offline are sent to the server's delete.
+                    heloLinkDal.SyncDelete((heloLinkDal.Get(null) ?? new List<HelideckInspHeloTypeModel>())
+                        .Where(x => x != null && x.IsDeleted && x.HInspHeloTypeId > 0).Select(x => new DeletedItem { Id = x.HInspHeloTypeId }).ToList());
 
                     #endregion
 

@@ -483,6 +483,11 @@ namespace LiftingGear_Windows.DAL
                 var existing = GetByHLLId(localHllId) ?? new List<HelideckInspHeloTypeModel>();
                 selected = selected ?? new List<HelicopterTypeModel>();
 
+                // A dropped link the server holds is soft-deleted and its server id collected for
+                // SyncDelete, which hard-deletes it once the server accepts. Offline it stays
+                // soft-deleted for the sync's helicopter-link step.
+                var dropped = new List<DeletedItem>();
+
                 // An empty selection removes every link found for this HLL and returns 0, because
                 // op counts only inserts.
                 if (selected.Count == 0)
@@ -490,11 +495,13 @@ namespace LiftingGear_Windows.DAL
                     foreach (var old in existing)
                     {
                         int oldPk = old.mHInspHeloTypeId > 0 ? old.mHInspHeloTypeId : old.LocalId;
-                        if (oldPk > 0)
+                        if (old.HInspHeloTypeId > 0) { Delete(old); dropped.Add(new DeletedItem { Id = old.HInspHeloTypeId }); }
+                        else if (oldPk > 0)
                             SQLiteHelper.ExecuteQuery(
                                 string.Format("DELETE FROM {0} WHERE mHInspHeloTypeId = {1}", TABLE_NAME, oldPk),
                                 false, true);
                     }
+                    if (dropped.Count > 0 && InternetChecker.CheckForInternetConnection()) SyncDelete(dropped);
                     return op;
                 }
 
@@ -524,12 +531,14 @@ namespace LiftingGear_Windows.DAL
                     if (!keep)
                     {
                         int oldPk = old.mHInspHeloTypeId > 0 ? old.mHInspHeloTypeId : old.LocalId;
-                        if (oldPk > 0)
+                        if (old.HInspHeloTypeId > 0) { Delete(old); dropped.Add(new DeletedItem { Id = old.HInspHeloTypeId }); }
+                        else if (oldPk > 0)
                             SQLiteHelper.ExecuteQuery(
                                 string.Format("DELETE FROM {0} WHERE mHInspHeloTypeId = {1}", TABLE_NAME, oldPk),
                                 false, true);
                     }
                 }
+                if (dropped.Count > 0 && InternetChecker.CheckForInternetConnection()) SyncDelete(dropped);
 
                 // Re-load after deletions so the upsert check is accurate.
                 var existingAfter = GetByHLLId(localHllId) ?? new List<HelideckInspHeloTypeModel>();
