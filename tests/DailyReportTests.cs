@@ -168,6 +168,26 @@ namespace LiftingGear.Tests
         }
 
         [Fact]
+        public void WorkScopeRowSavedTwiceInOneVisitStaysOneServerRecord()
+        {
+            // ExecuteSaveWorkScope's worker, run twice on the same grid row.
+            var row = new WorkScopeModel { WorkScope = "Painting" };
+            var dal = new WorkScopeDAL();
+            foreach (var days in new[] { 2m, 5m })
+            {
+                row.DaysOnTask = days;
+                row.JobNo = FetchDataParam.jobNo;
+                dal.InsertUpdate(row);
+                if (string.IsNullOrEmpty(row.SyncId) || row.SyncId == "0") { row.SyncId = row.LocalWorkScopeId.ToString(); dal.InsertUpdate(row); }
+                Assert.Equal(1, dal.Sync(new List<WorkScopeModel> { row }));
+            }
+
+            var onServer = dal.Fetch(1001).DailyWorkScopeList.Single(x => x.WorkScope == "Painting");
+            Assert.Equal(5m, onServer.DaysOnTask);
+            Assert.Equal(onServer.WorkScopeId, row.WorkScopeId);
+        }
+
+        [Fact]
         public void IrataHoursRowIsSavedSyncedAndLoadedForItsInspector()
         {
             var vm = NewViewModel();

@@ -244,6 +244,10 @@ namespace LiftingGear_Windows.DAL
                         errors = errors.Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName).ToList();
                         new SyncResult().SaveAll(errors);
                         SQLite.UpdateSyncResult(TABLE_NAME, "IRATAExpId", item.EntityId, item.SyncId);
+                        // The grid row takes the server id too, so a second save in the same visit
+                        // updates that record instead of posting a new one.
+                        IRATAHoursModel syncedRow = list.FirstOrDefault(r => r.SyncId == item.SyncId);
+                        if (syncedRow != null) syncedRow.IRATAExpId = Convert.ToInt32(item.EntityId);
                     }
                 }
             }

@@ -209,6 +209,10 @@ namespace LiftingGear_Windows.DAL
                         // Passes the server's EntityId for the WorkScopeId column, keyed by this
                         // item's SyncId.
                         Zentanor.CodeBlocks.SQLiteManager.SQLite.UpdateSyncResult(TABLE_NAME, "WorkScopeId", item.EntityId, item.SyncId);
+                        // The grid row takes the server id too, so a second save in the same visit
+                        // updates that record instead of posting a new one.
+                        WorkScopeModel syncedRow = list.FirstOrDefault(r => r.SyncId == item.SyncId);
+                        if (syncedRow != null) syncedRow.WorkScopeId = Convert.ToInt32(item.EntityId);
                     }
                 }
             }
