@@ -1,6 +1,6 @@
 // Stand-in for the package MaterialDesignThemes.Wpf, which the package registry does not serve.
-// It holds only what the program uses: PackIcon (MainWindow's menu icons), Chip (the item-type chips of
-// the manufacturer forms) and Snackbar with its message queue (MainWindow), each in its plainest form.
+// It holds only what the program uses: PackIcon (MainWindow's menu icons) and Snackbar with its message
+// queue (MainWindow), each in its plainest form.
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -29,18 +29,6 @@ namespace MaterialDesignThemes.Wpf
             FontSize = 24;
             HorizontalContentAlignment = HorizontalAlignment.Center;
             VerticalContentAlignment = VerticalAlignment.Center;
-        }
-    }
-
-    /// <summary>A button showing its content; a click on it raises DeleteClick, the one chip event the program handles.</summary>
-    public class Chip : Button
-    {
-        public event RoutedEventHandler DeleteClick;
-
-        protected override void OnClick()
-        {
-            base.OnClick();
-            DeleteClick?.Invoke(this, new RoutedEventArgs());
         }
     }
 
