@@ -227,8 +227,9 @@ namespace LiftingGear.Tests
         [Fact]
         public void DocketListsTheGridRows()
         {
-            // ExecuteDocketpdf's worker draws LogoHeader, whose relative "Assets\\docketheader.png" Mono's
-            // Uri reads as /assets/..., then the rows; here the rows, CreateBodySection1.
+            // The Test & Visual list's Docket button on its Test Item Register rows. ExecuteDocketpdf's
+            // worker draws LogoHeader, whose relative "Assets\\docketheader.png" Mono's Uri reads as
+            // /assets/..., then the rows; here the rows, CreateBodySection1.
             var doc = new Document(PageSize.A4, 36f, 36f, 72f, 72f);
             var (pages, text) = Write(doc, w => Call("CreateBodySection1", w, doc));
             Assert.Equal(1, pages);
