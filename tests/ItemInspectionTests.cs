@@ -1,21 +1,24 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
+using System.Runtime.Serialization;
 using DORVERIX.Entities;
 using LiftingGear_Windows;
 using LiftingGear_Windows.Classes;
 using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.DataModel;
 using LiftingGear_Windows.Models;
+using LiftingGear_Windows.ViewModels;
 using Xunit;
 using Zentanor.CodeBlocks.SQLiteManager;
 
 namespace LiftingGear.Tests
 {
     /// <summary>
-    /// Item inspection jobs. ItemInspectionViewModel, ItemDetailViewModel and ItemInspectionDataModel
-    /// hold WPF-typed fields and cannot load under Mono, so each test makes the DAL and helper calls
-    /// their command makes, in its order, on an InspectionItemModel of the same data.
+    /// Item inspection jobs. The view models' constructors open windows, which Mono cannot, so each test
+    /// makes the DAL and helper calls their command makes, in its order, on an InspectionItemModel of the
+    /// same data, or runs a command's own method on an ItemInspectionViewModel made without its constructor.
     /// </summary>
     public class ItemInspectionTests : IClassFixture<ItemInspectionTests.Api>
     {
@@ -162,6 +165,33 @@ namespace LiftingGear.Tests
             var ca = new CorrectiveActionsModel { InspectionPromptResultId = saved.InspectionPromptResultId, LocalInspectionPromptResultId = saved.Id, LocalItemId = model.Id, CriticalityId = 1, ActiveSince = DateTime.Now };
             Assert.True(new CorrectiveActions().InsertUpdate(ca) > 0);
             Assert.Equal(saved.Id, new CorrectiveActions().Get(new CorrectiveActionsModel { LocalItemId = model.Id }).Single().LocalInspectionPromptResultId);
+        }
+
+        [Fact]
+        public void AKitBoxsSelectedItemsAreAddedToTheRopeAccessGrid()
+        {
+            new AssetInventoryDAL().BulkInsertUpdate(new List<AssetInventoryModel> {
+                new AssetInventoryModel { AssetInventoryId = 1, SerialNumber = "KB-1", KitBoxId = 5, KitBoxName = "Rescue kit" },
+                new AssetInventoryModel { AssetInventoryId = 2, SerialNumber = "KB-2", KitBoxId = 5, KitBoxName = "Rescue kit" },
+                new AssetInventoryModel { AssetInventoryId = 3, SerialNumber = "L-1" } });
+            // The rope-access view model's grid and asset list as its constructor fills them (the constructor opens windows).
+            var vm = (ItemInspectionViewModel)FormatterServices.GetUninitializedObject(typeof(ItemInspectionViewModel));
+            vm.ItemsCollection = new ObservableCollection<ItemInspectionDataModel>();
+            vm.AssetInventoryList = new ObservableCollection<AssetInventoryModel>(new AssetInventoryDAL().Get());
+            void Run(string command, object parameter) => typeof(ItemInspectionViewModel).GetMethod(command, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(vm, new[] { parameter });
+
+            // OpenKitBoxCommand on the kit box's header row (BuildGroupedAssetInventory's, which needs WPF's
+            // ListCollectionView), "Select all", one unticked, then AddSelectedKitBoxItemsCommand.
+            Run("ExecuteOpenKitBoxCommand", new AssetInventoryModel { KitBoxId = 5, KitBoxName = "Rescue kit", IsKitBoxHeader = true });
+            Assert.True(vm.IsKitBoxPopupOpen);
+            vm.IsAllKitBoxItemsSelected = true;
+            vm.KitBoxItems.Single(x => x.SerialNumber == "KB-1").IsSelectedForGrid = false;
+            Run("ExecuteAddSelectedKitBoxItems", null);
+
+            var row = Assert.Single(vm.ItemsCollection);
+            Assert.Equal("KB-2", row.SerialNo);
+            Assert.Equal(78, row.SubCategoryId);
+            Assert.False(vm.IsKitBoxPopupOpen);
         }
 
         [Fact]
