@@ -57,7 +57,7 @@ namespace LiftingGear.Tests
 
                 CategoryListResponse categories = new Category().Fetch();
 
-                Assert.Equal(3, categories.CategoryList.Count);
+                Assert.Equal(20, categories.CategoryList.Count);
                 Assert.NotEqual(login.AccessToken, AuthSessionManager.GetAccessToken());
                 Assert.Equal(login.SessionId, CommonMethods.GetAppSettings().SessionId);
             }
@@ -81,8 +81,8 @@ namespace LiftingGear.Tests
             AuthSessionManager.Login(ApiServerFixture.UserName, ApiServerFixture.Password);
 
             CategoryListResponse categories = new Category().Fetch();
-            Assert.Equal(3, categories.TotalRecords);
-            Assert.Contains(categories.CategoryList, c => c.CategoryId == 2 && c.CategoryName == "Lifting Accessories");
+            Assert.Equal(20, categories.TotalRecords);
+            Assert.Contains(categories.CategoryList, c => c.CategoryId == 2 && c.CategoryName == "MPI Items");
 
             JobsListResponse jobs = new Jobs().Fetch("any-user", 1, 10);
             Assert.Equal("J-1001", jobs.Jobs.Single().JobNumber);

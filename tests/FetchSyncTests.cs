@@ -127,7 +127,7 @@ namespace LiftingGear.Tests
         /// <summary>An item of the job on the server, with a picture, a result and its helideck survey.</summary>
         private static void OnServer(string serial)
         {
-            string itemId = Post("api/inspectionItems/saveInspectionItems", "InspectionItemList", new { SubCategoryId = 3, ItemType = 3, ItemSerialNumber = serial, RigId = Rig, JobNo = Job });
+            string itemId = Post("api/inspectionItems/saveInspectionItems", "InspectionItemList", new { SubCategoryId = 35, ItemType = 3, ItemSerialNumber = serial, RigId = Rig, JobNo = Job });
             Post("api/inspectionItemPictures/saveInspection_itemPictures", "Inspection_Item_PicturesList", new { ItemId = itemId, PictureDesc = serial });
             Post("api/inspectionPromptResult/saveInspectionPromptResult", "InspectionPromtResultList", new { ItemId = itemId, InspectionPromptId = 1, InspecPromptResultOptionId = 1 });
             Post("api/HelideckInspection/SaveHelideckInspection", "HLLList", new { ItemId = itemId, RigId = Rig, JobNo = Job, Coordinates = "57.1N 1.9E" });
@@ -142,7 +142,16 @@ namespace LiftingGear.Tests
 
             RunFetch(sessionId, FetchStep.SubCategories, 500);
 
-            Assert.Equal(3, new Category().Get(null).Count);
+            // Each category screen's MainWindow filter finds its categories, with the ids the view models hard-code.
+            List<CategoryModel> categories = new Category().Get(null);
+            int Id(string name) => categories.Single(y => y.CategoryName.Trim() == name).CategoryId;
+            Assert.Equal(new[] { 1, 14, 2, 3, 4, 5, 7, 8, 9, 10, 1037, 1049, 1050, 1051 }, new[] { "Test & Visual Items", "Load Test", "MPI Items", "Dye pen Items",
+                "Visual Inspection Items", "Eddy Current Items", "Quarantine Items", "Rejected Items", "Winch Inspection", "Crane Inspection",
+                "Anomaly Visual Inspection", "Rope Access Inspection", "ULTRASONIC FLAW INSPECTION", "Container Inspection" }.Select(Id));
+            var subs = new SubCategory().Get(null).ToDictionary(s => s.Id);
+            Assert.Equal(new[] { "1 Visual Items Register", "1 Test Item Register", "1 NOT FOUND", "14 Load Test Report" }, new[] { 1, 2, 19, 39 }.Select(s => subs[s].CategoryId + " " + subs[s].Name));
+            Assert.Equal(new[] { "Helideck Inspection", "Heliport Inspection", "UTM", "Rope Access Inspection", "Derrick Survey Inspection", "Planned Inspection", "Anomaly Inspection" }.Select(Id),
+                new[] { 35, 44, 63, 78, 110, 120, 130 }.Select(s => subs[s].CategoryId));
             Assert.Contains(new ItemType().Get(null), x => x.Name == "Helideck");
             Assert.Equal("J-1001", new Jobs().Get(new JobModel { RigID = Rig }).Single().JobNumber);
             InspectionItemModel item = new InspectionItem().Get(new InspectionItemModel { SerialNo = "HD-1" }).Single();
