@@ -56,7 +56,7 @@ namespace LiftingGear_Windows.ViewModels
         private void ExecuteAddCommand(object obj)
         {
             CurrentModel = new WellModel();
-            frmAddEditWell Win = new frmAddEditWell();
+            frmAddEditPipeDetail Win = new frmAddEditPipeDetail();
             Win.DataContext = this;
             // ShowDialog blocks until the form closes; with this view model as DataContext, the
             // form's bindings reach CurrentModel and the commands here.
