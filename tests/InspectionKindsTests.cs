@@ -3,11 +3,16 @@ using DORVERIX.Entities;
 using LiftingGear_Windows;
 using LiftingGear_Windows.Classes;
 using LiftingGear_Windows.DAL;
+using LiftingGear_Windows.DataModel;
 using LiftingGear_Windows.Models;
+using LiftingGear_Windows.ViewModels;
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using Xunit;
 using Zentanor.CodeBlocks.SQLiteManager;
 
@@ -226,6 +231,22 @@ namespace LiftingGear.Tests
             Assert.Equal(40, onServer.ItemType);
             Assert.Equal(created.ManufactureId, onServer.ManufacturerId);
             Assert.Equal("Pass", onServer.Condition);
+        }
+
+        [Fact]
+        public void ARowOnTheRopeAccessGridsSecondPageHasItsFailHandled()
+        {
+            var vm = (ItemInspectionViewModel)FormatterServices.GetUninitializedObject(typeof(ItemInspectionViewModel));
+            vm.ItemsCollection = new ObservableCollection<ItemInspectionDataModel>();
+            // MoveToNextPage: a new collection, then the page's rows added to it.
+            vm.ItemsCollection = new ObservableCollection<ItemInspectionDataModel>();
+            var row = new ItemInspectionDataModel();
+            vm.ItemsCollection.Add(row);
+
+            // Condition set to Fail raises OnFailSelected; its handler GridItem_OnFailSelected opens the
+            // corrective action through ItemDetailViewModel, which cannot load here, so it is found, not run.
+            var onFail = (EventHandler)typeof(ItemInspectionDataModel).GetField("OnFailSelected", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(row);
+            Assert.Single(onFail.GetInvocationList(), h => h.Target == vm && h.Method.Name == "GridItem_OnFailSelected");
         }
     }
 }

@@ -3,17 +3,23 @@ using DORVERIX.Entities;
 using LiftingGear_Windows;
 using LiftingGear_Windows.Classes;
 using LiftingGear_Windows.DAL;
+using LiftingGear_Windows.DataModel;
+using LiftingGear_Windows.Models;
 using LiftingGear_Windows.ViewModels;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using Xunit;
 
 namespace LiftingGear.Tests
 {
     /// <summary>
     /// Master-data saves on a fresh database, synced to the stand-in API. View models that hold a
-    /// form in a field cannot load under Mono; for them the test makes the DAL calls of their
-    /// SaveCommand, in its order. A sync count of 1 is what makes the command report "Saved and Synced".
+    /// form in a field cannot be constructed under Mono; for them the test makes the DAL calls of their
+    /// SaveCommand, in its order, or runs their keyword filter and Edit on an instance made without the
+    /// constructor. A sync count of 1 is what makes the command report "Saved and Synced".
     /// </summary>
     public class MasterDataTests : IClassFixture<ApiServerFixture>
     {
@@ -83,6 +89,41 @@ namespace LiftingGear.Tests
         }
 
         [Fact]
+        public void ItemTypeSavedFromThePopupIsSyncedWithItsServerIdWrittenBack()
+        {
+            // PopupSaveCommand: the write, its SyncId, the link, then the request built from the written row.
+            var db = new ItemType();
+            var model = new ItemTypeModel { Name = "Audit sling", CategoryTypeId = 2, IsNew = true };
+            Assert.Equal(1, db.InsertUpdate(model));
+            model.SyncId = model.Id.ToString();
+            db.InsertUpdate(model);
+            new ItemTypeCategory().InsertUpdate(new ItemTypeCategoryModel { CategoryId = 4, ItemtypeId = model.ItemTypeID, LocalItemTypeId = model.Id });
+            var request = model.CopyTo<ItemTypeRequestModel>();
+            request.SyncId = model.Id;
+            request.CategoryId = new List<int> { 4 };
+            Assert.Equal(1, db.Sync(new List<ItemTypeRequestModel> { request }));
+
+            var saved = db.Get(new ItemTypeModel { Id = model.Id }).Single();
+            Assert.True(saved.ItemTypeID > 0);
+            Assert.Equal(0, saved.IsUpdated);
+            Assert.Equal(saved.ItemTypeID, new ItemTypeCategory().Get(new ItemTypeCategoryModel { LocalItemTypeId = model.Id }).Single().ItemtypeId);
+        }
+
+        [Fact]
+        public void EditingASecondItemTypeTicksOnlyItsOwnCategories()
+        {
+            var vm = (ItemTypeViewModel)FormatterServices.GetUninitializedObject(typeof(ItemTypeViewModel));
+            vm.SelectedCategories = new[] { 4, 5, 6 }.Select(id => new MultipleChoiceItem { ID = id }).ToList();
+            var edit = typeof(ItemTypeViewModel).GetMethod("ExecuteEditCommand", BindingFlags.Instance | BindingFlags.NonPublic);
+            // PopupModel is left unset, so each Edit stops after the ticks, before its form (no WPF here).
+            foreach (var cats in new[] { new[] { 4, 5 }, new[] { 6 } })
+                Record.Exception(() => edit.Invoke(vm, new object[] { new ItemTypeDataModel { ItemType = new ItemTypeModel(),
+                    Categories = cats.Select(c => new ItemTypeCategoryModel { CategoryId = c }).ToList() } }));
+
+            Assert.Equal(new[] { 6 }, vm.SelectedCategories.Where(x => x.IsSelected).Select(x => x.ID));
+        }
+
+        [Fact]
         public void ManufacturerIsSavedLinkedAndUnlinked()
         {
             var db = new Manufacturer();
@@ -106,22 +147,28 @@ namespace LiftingGear.Tests
         }
 
         [Fact]
-        public void LocationIsSavedListedAndRefusedTwice()
+        public void TwoLocationsSavedAndSyncedStayListedAfterTheRefillAndAreRefusedTwice()
         {
-            var vm = new LocationViewModel(isAddUpdate: true);
-            vm.CurrentModel.LocationName = "Pipe Deck";
-            Assert.False(vm.CheckIfLocationExists(vm.CurrentModel.LocationName));
-            var location = new InternalRigLocationModel { Name = "Pipe Deck" };
-            Assert.Equal(1, new InternalRigLocation().InsertUpdate(location));
-            vm.CurrentModel.InternalRigLocationId = location.LocalId;
-            vm.CurrentModel.LocalInternalLocationId = location.LocalId;
-            Assert.Equal(1, new Locations().InsertUpdate(vm.CurrentModel));
-            location.SyncId = location.LocalId.ToString();
-            Assert.Equal(1, new InternalRigLocation().Sync(new LocationRequestModel { InternalRigLocationList = new List<InternalRigLocationModel> { location } }));
+            foreach (string name in new[] { "Drill Floor", "Moonpool" })
+            {
+                // SaveCommand of a new location: the check, both rows, the sync, then the table refilled from the server.
+                var vm = new LocationViewModel(isAddUpdate: true);
+                Assert.False(vm.CheckIfLocationExists(name));
+                var location = new InternalRigLocationModel { Name = name };
+                Assert.Equal(1, new InternalRigLocation().InsertUpdate(location));
+                Assert.Equal(1, new Locations().InsertUpdate(new LocationModel { LocationName = name, InternalRigLocationId = location.LocalId,
+                    LocalInternalLocationId = location.LocalId, ClientId = vm.CurrentClient, RigId = vm.CurrentRig }));
+                location.RigId = FetchDataParam.rigId;
+                location.SyncId = location.LocalId.ToString();
+                Assert.Equal(1, new InternalRigLocation().Sync(new LocationRequestModel { InternalRigLocationList = new List<InternalRigLocationModel> { location } }));
+                new Locations().Clear();
+                new Locations().BulkInsertUpdate(new Locations().Fetch(FetchDataParam.rigId, 1, 10000).LocationList);
+            }
 
-            var list = new LocationViewModel { Keyword = "deck" };
-            Assert.Equal("Pipe Deck", list.ItemsCollection.Single().LocationName);
-            Assert.True(list.CheckIfLocationExists("PIPE DECK"));
+            var list = new LocationViewModel();
+            Assert.Contains(list.ItemsCollection, x => x.LocationName == "Drill Floor");
+            Assert.Contains(list.ItemsCollection, x => x.LocationName == "Moonpool");
+            Assert.True(list.CheckIfLocationExists("drill floor"));
         }
 
         [Fact]
@@ -146,6 +193,27 @@ namespace LiftingGear.Tests
             Assert.Equal(1, new PipeInspectionTool().Sync(new List<PipeInspectionToolRequest> { request }));
 
             Assert.Equal("SN-1", new PipeInspectionTool().Get(null).Single().SerialNumber);
+        }
+
+        [Fact]
+        public void PipeKeywordSearchesFindARecordBesideOneWithEmptyFields()
+        {
+            new PipeDetail().InsertUpdate(new PipeDetailModel { PipeOD = "5" });
+            new PipeDetail().InsertUpdate(new PipeDetailModel { PipeOD = "6", Grade = "S-135" });
+            new PipeInspectionTool().InsertUpdate(new PipeInspectionToolModel { Name = "EMI unit" });
+            new PipeInspectionTool().InsertUpdate(new PipeInspectionToolModel { Name = "UT probe", Model = "T-9" });
+            // Both view models hold a form in a field: their lists are filled here as their constructors fill them.
+            var details = (PipeDetailViewModel)FormatterServices.GetUninitializedObject(typeof(PipeDetailViewModel));
+            details.ItemsList = new PipeDetail().Get(null);
+            details.ItemsCollection = new ObservableCollection<PipeDetailModel>();
+            details.Keyword = "s-1";
+            Assert.Equal("6", details.ItemsCollection.Single().PipeOD);
+
+            var tools = (PipeItemInspectionToolViewModel)FormatterServices.GetUninitializedObject(typeof(PipeItemInspectionToolViewModel));
+            tools.ItemsList = new PipeInspectionTool().Get(null);
+            tools.ItemsCollection = new ObservableCollection<PipeInspectionToolModel>();
+            tools.Keyword = "t-9";
+            Assert.Equal("UT probe", tools.ItemsCollection.Single().Name);
         }
 
         [Fact]

@@ -17,13 +17,16 @@ namespace LiftingGear.Tests
         static readonly Dictionary<string, string[]> Types = new Dictionary<string, string[]>
         {
             ["PresentationCore"] = new[] { "System.Windows.Media.Imaging.BitmapImage" },
-            ["PresentationFramework"] = new[] { "System.Windows.Window", "System.Windows.Data.ListCollectionView", "System.Windows.Controls.Button" },
+            ["PresentationFramework"] = new[] { "System.Windows.Window", "System.Windows.Data.ListCollectionView", "System.Windows.Controls.Button",
+                "System.Windows.Controls.ListBox", "System.Windows.FrameworkElement" },
         };
         // Members that code run here names on a path it does not take (ItemInspectionDataModel's
-        // InspectDate setter and its message box): they exist, so that code compiles, and throw.
-        static readonly Dictionary<string, (string Name, Type Returns)[]> Members = new Dictionary<string, (string, Type)[]>
+        // InspectDate setter and its message box, ItemTypeViewModel's Edit and its form): they exist,
+        // so that code compiles, and throw.
+        static readonly Dictionary<string, (string Name, Type Returns, Type[] Args)[]> Members = new Dictionary<string, (string, Type, Type[])[]>
         {
-            ["System.Windows.Window"] = new[] { ("ShowDialog", typeof(bool?)) },
+            ["System.Windows.Window"] = new[] { ("ShowDialog", typeof(bool?), Type.EmptyTypes) },
+            ["System.Windows.FrameworkElement"] = new[] { ("set_DataContext", typeof(void), new[] { typeof(object) }) },
         };
         static readonly Dictionary<string, Assembly> Built = new Dictionary<string, Assembly>();
 
@@ -41,9 +44,9 @@ namespace LiftingGear.Tests
                 {
                     var builder = module.DefineType(type, TypeAttributes.Public | TypeAttributes.Class);
                     if (Members.TryGetValue(type, out var members))
-                        foreach (var (member, returns) in members)
+                        foreach (var (member, returns, args) in members)
                         {
-                            var il = builder.DefineMethod(member, MethodAttributes.Public, returns, Type.EmptyTypes).GetILGenerator();
+                            var il = builder.DefineMethod(member, MethodAttributes.Public, returns, args).GetILGenerator();
                             il.Emit(OpCodes.Newobj, typeof(NotSupportedException).GetConstructor(Type.EmptyTypes));
                             il.Emit(OpCodes.Throw);
                         }

@@ -963,6 +963,35 @@ namespace LiftingGear_Windows
                         ActiveControls.Add(containerControl);
                         ContentPanel.Children.Add(containerControl);
                         break;
+                    case "Anomaly Inspection":
+                        // Its tabs, ucAnomalyInspection and ucAnomalyPhotos, edit DetailViewModel.
+                        var anomalyControl = new UserControls.AnomalyInspection.ucAnomaly();
+                        foreach (var item in VM.ItemTypes)
+                            if (item.Id > 0) VM.DetailViewModel.ItemTypes.Add(item);
+
+                        VM.DetailViewModel.SelectedItemType = VM.DetailViewModel.ItemTypes.FirstOrDefault(x => x.ItemTypeID == VM.CurrentModel.ItemType);
+                        VM.DetailViewModel.CurrentCategory = VM.SelectedCategories.FirstOrDefault().CategoryId;
+
+                        anomalyControl.DataContext = VM;
+                        ActiveControls.Add(anomalyControl);
+                        ContentPanel.Children.Add(anomalyControl);
+                        break;
+                    case "Anomaly Visual Inspection":
+                        // Its tabs: ucAddEditVisualInspection edits DetailViewModel (with the anomaly
+                        // visual item types), the checklist tab ChecklistViewModel once the item is saved.
+                        var anomalyVisualControl = new UserControls.AnomalyInspection.ucAnomalyVisual();
+                        VM.DetailViewModel.SelectedItemTypeAnomalyVisual = VM.DetailViewModel.ItemTypesAnomalyVisual.FirstOrDefault(x => x.ItemTypeID == VM.CurrentModel.ItemType);
+                        VM.DetailViewModel.CurrentCategory = VM.SelectedCategories.FirstOrDefault().CategoryId;
+
+                        VM.ChecklistViewModel = new InspectionChecklistViewModel(CommonMethods.CopyTo<InspectionItemModel>(VM.CurrentModel));
+                        VM.ChecklistViewModel.OnItemSaved += OnSaved;
+                        VM.ChecklistViewModel.OnItemSynced += OnSynced;
+                        VM.IsItemSaved = !string.IsNullOrEmpty(VM.CurrentModel.SerialNo);
+
+                        anomalyVisualControl.DataContext = VM;
+                        ActiveControls.Add(anomalyVisualControl);
+                        ContentPanel.Children.Add(anomalyVisualControl);
+                        break;
                     default:
                         // Any other category opens the generic tabbed item editor.
                         var uc = new UserControls.ucAddEditItemInspection();

@@ -317,6 +317,7 @@ public class Store
                     SetField(record, idField, id);
                 }
                 if (entity == "ItemType") SaveItemTypeCategories(record, id);
+                if (entity == "InternalRigLocation") SaveLocation(record, id);
                 if (Text(Field(record, "ImageBase64")) is { Length: > 0 })
                 {
                     result.ImagePath = result.ImageThumbnailPath = $"{baseUrl}images/{entity}/{id}";
@@ -343,6 +344,20 @@ public class Store
         foreach (var c in cats.Select(Number))
             links.Add(new JsonObject { ["ItemtypeCategoryId"] = links.Select(l => Number(Field(l, "ItemtypeCategoryId"))).DefaultIfEmpty(0).Max() + 1, ["ItemtypeId"] = id, ["CategoryId"] = c });
         SetField(record, "CategoryId", cats.Select(Number).FirstOrDefault());
+    }
+
+    /// <summary>A saved internal rig location is also the Location record (one per internal rig location) that getLocations serves for its rig.</summary>
+    void SaveLocation(JsonObject record, long id)
+    {
+        var locations = Of("Location");
+        var location = locations.FirstOrDefault(l => Number(Field(l, "InternalRigLocationId")) == id);
+        if (location == null)
+        {
+            long locationId = lastIds["Location"] = Math.Max(locations.Select(l => Number(Field(l, "LocationId"))).DefaultIfEmpty(0).Max(), lastIds.GetValueOrDefault("Location")) + 1;
+            locations.Add(location = new JsonObject { ["Id"] = locationId, ["LocationId"] = locationId, ["InternalRigLocationId"] = id });
+        }
+        SetField(location, "LocationName", Field(record, "Name")?.DeepClone());
+        SetField(location, "RigId", Field(record, "RigId")?.DeepClone());
     }
 
     public List<SyncResult> Delete(string entity, JsonNode body)

@@ -262,10 +262,19 @@ namespace LiftingGear_Windows.ViewModels
 
         public List<InspectionItemModel> ItemsList { get; set; }
 
+        /// <summary>
+        /// Each collection assigned (one per page) carries ItemsCollection_CollectionChanged, and the
+        /// one it replaces is detached, so a Fail on any page's rows reaches GridItem_OnFailSelected.
+        /// </summary>
         public ObservableCollection<ItemInspectionDataModel> ItemsCollection
         {
             get { return _itemsCollection; }
-            set { SetProperty(ref _itemsCollection, value); }
+            set
+            {
+                if (_itemsCollection != null) _itemsCollection.CollectionChanged -= ItemsCollection_CollectionChanged;
+                SetProperty(ref _itemsCollection, value);
+                value.CollectionChanged += ItemsCollection_CollectionChanged;
+            }
         }
 
         public ItemInspectionDataModel CurrentModel { get; set; }

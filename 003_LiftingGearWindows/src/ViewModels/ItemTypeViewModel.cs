@@ -438,13 +438,6 @@ namespace LiftingGear_Windows.ViewModels
 
             progressBar.Show();
 
-            // The sync request takes the local Id as its SyncId, all selected category IDs and the
-            // logged-in user as ModifiedBy.
-            ApiManager.Requests.ItemTypeRequestModel itm = PopupModel.ItemType.CopyTo<ApiManager.Requests.ItemTypeRequestModel>();
-            itm.SyncId = PopupModel.ItemType.Id;
-            itm.CategoryId = selectedCategoryIds.Select(x => x.ID).ToList();
-            itm.ModifiedBy = GetLoginParameter.UserId;
-
             // A result of 0 means the local write failed. That skips links and sync, and the
             // progress window is closed in the else branch.
             int result = db.InsertUpdate(PopupModel.ItemType);
@@ -473,6 +466,13 @@ namespace LiftingGear_Windows.ViewModels
 
                     new ItemTypeCategory().InsertUpdate(model);
                 }
+
+                // The sync request is built after the local writes, so it takes the local Id they
+                // produced as its SyncId, all selected category IDs and the logged-in user as ModifiedBy.
+                ApiManager.Requests.ItemTypeRequestModel itm = PopupModel.ItemType.CopyTo<ApiManager.Requests.ItemTypeRequestModel>();
+                itm.SyncId = PopupModel.ItemType.Id;
+                itm.CategoryId = selectedCategoryIds.Select(x => x.ID).ToList();
+                itm.ModifiedBy = GetLoginParameter.UserId;
 
                 // The Sync result is added to the local one. For example, 1 for the write plus 1
                 // for the sync gives 2 and the success message; a sync result of 0 leaves 1 and
@@ -590,14 +590,11 @@ namespace LiftingGear_Windows.ViewModels
             // made in the form change that row's model directly.
             CurrentModel = model.ItemType;
 
-            // Ticks each checkbox whose category ID appears among the row's linked categories;
-            // entries without a match keep their current IsSelected value.
+            // Ticks each checkbox whose category ID appears among the row's linked categories and
+            // unticks the others, so no tick is carried over from an earlier edit.
             foreach (var item in SelectedCategories)
             {
-                if (model.Categories.Where(x => x.CategoryId == item.ID).Count() > 0)
-                {
-                    item.IsSelected = true;
-                }
+                item.IsSelected = model.Categories.Where(x => x.CategoryId == item.ID).Count() > 0;
             }
 
             PopupModel.ItemType = model.ItemType;

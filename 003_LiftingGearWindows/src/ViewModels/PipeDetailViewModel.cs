@@ -60,13 +60,13 @@ namespace LiftingGear_Windows.ViewModels
                 SetProperty<string>(ref this._keyword, value, nameof(Keyword));
                 // The keyword is matched case-insensitively as a substring of any of seven text
                 // fields. An empty keyword matches every row.
-                var results = ItemsList.Where(x => x.PipeOD.ToLower().Contains(value.ToLower()) ||
-                                                         x.Grade.ToLower().Contains(value.ToLower()) ||
-                                                          x.Range.ToLower().Contains(value.ToLower()) ||
-                                                          x.WeightlbOrft.ToLower().Contains(value.ToLower()) ||
-                                                          x.NomWallThickness.ToLower().Contains(value.ToLower()) ||
-                                                          x.ThreadConnections.ToLower().Contains(value.ToLower()) ||
-                                                          x.ToolJointOD.ToLower().Contains(value.ToLower())
+                var results = ItemsList.Where(x => $"{x.PipeOD}".ToLower().Contains(value.ToLower()) ||
+                                                         $"{x.Grade}".ToLower().Contains(value.ToLower()) ||
+                                                          $"{x.Range}".ToLower().Contains(value.ToLower()) ||
+                                                          $"{x.WeightlbOrft}".ToLower().Contains(value.ToLower()) ||
+                                                          $"{x.NomWallThickness}".ToLower().Contains(value.ToLower()) ||
+                                                          $"{x.ThreadConnections}".ToLower().Contains(value.ToLower()) ||
+                                                          $"{x.ToolJointOD}".ToLower().Contains(value.ToLower())
                                                      ).ToList();
 
                 ItemsCollection.Clear();

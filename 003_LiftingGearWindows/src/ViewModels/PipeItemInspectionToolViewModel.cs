@@ -47,7 +47,7 @@ namespace LiftingGear_Windows.ViewModels
                 SetProperty(ref _keyword, value);
                 // Matching ignores case and checks both Model and Name. For example, "pro" matches
                 // a Name of "Probe X".
-                var filteredList = ItemsList.Where(x => x.Model.ToLower().Contains(value.ToLower()) || x.Name.ToLower().Contains(value.ToLower())).ToList();
+                var filteredList = ItemsList.Where(x => $"{x.Model}".ToLower().Contains(value.ToLower()) || $"{x.Name}".ToLower().Contains(value.ToLower())).ToList();
                 ItemsCollection.Clear();
                 foreach (PipeInspectionToolModel model in filteredList)
                 {
