@@ -312,8 +312,7 @@ public class Store
                 var existing = id > 0 ? rows.FirstOrDefault(r => Number(Field(r, idField)) == id) : null;
                 if (id <= 0)
                 {
-                    id = Math.Max(rows.Select(r => Number(Field(r, idField))).DefaultIfEmpty(0).Max(), lastIds.GetValueOrDefault(entity)) + 1;
-                    lastIds[entity] = id;
+                    id = NextId(entity);
                     SetField(record, idField, id);
                 }
                 if (entity == "ItemType") SaveItemTypeCategories(record, id);
@@ -346,6 +345,10 @@ public class Store
         SetField(record, "CategoryId", cats.Select(Number).FirstOrDefault());
     }
 
+    /// <summary>The next server id of an entity: above every id it holds and every id it gave.</summary>
+    long NextId(string entity) =>
+        lastIds[entity] = Math.Max(Of(entity).Select(r => Number(Field(r, IdOf[entity]))).DefaultIfEmpty(0).Max(), lastIds.GetValueOrDefault(entity)) + 1;
+
     /// <summary>A saved internal rig location is also the Location record (one per internal rig location) that getLocations serves for its rig.</summary>
     void SaveLocation(JsonObject record, long id)
     {
@@ -353,7 +356,7 @@ public class Store
         var location = locations.FirstOrDefault(l => Number(Field(l, "InternalRigLocationId")) == id);
         if (location == null)
         {
-            long locationId = lastIds["Location"] = Math.Max(locations.Select(l => Number(Field(l, "LocationId"))).DefaultIfEmpty(0).Max(), lastIds.GetValueOrDefault("Location")) + 1;
+            long locationId = NextId("Location");
             locations.Add(location = new JsonObject { ["Id"] = locationId, ["LocationId"] = locationId, ["InternalRigLocationId"] = id });
         }
         SetField(location, "LocationName", Field(record, "Name")?.DeepClone());
