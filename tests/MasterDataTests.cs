@@ -167,7 +167,7 @@ namespace LiftingGear.Tests
 
             var list = new LocationViewModel();
             Assert.Contains(list.ItemsCollection, x => x.LocationName == "Drill Floor");
-            Assert.Contains(list.ItemsCollection, x => x.LocationName == "Moonpool");
+            Assert.Equal("Moonpool", new LocationViewModel { Keyword = "moon" }.ItemsCollection.Single().LocationName);
             Assert.True(list.CheckIfLocationExists("drill floor"));
         }
 
