@@ -101,7 +101,7 @@ namespace LiftingGear_Windows.DAL
         /// <summary>
         /// The model is the GetAll filter; an error gives an empty list.
         /// </summary>
-        public List<WellModel> Get(WellModel model)
+        public List<WellModel> Get(WellModel model = null)
         {
             List<WellModel> list = new List<WellModel>();
             try

@@ -42,7 +42,7 @@ namespace LiftingGear_Windows.ViewModels
             ItemsCollection = new ObservableCollection<WellModel>();
             // Loads every stored well and copies each into the bound collection, so the list is
             // filled as soon as the screen opens.
-            ItemsList = new Well().Get(null);
+            ItemsList = new Well().Get();
             foreach (WellModel item in ItemsList)
             {
                 ItemsCollection.Add(item);
