@@ -312,11 +312,11 @@ public class Store
                 var existing = id > 0 ? rows.FirstOrDefault(r => Number(Field(r, idField)) == id) : null;
                 if (id <= 0)
                 {
-                    id = Math.Max(rows.Select(r => Number(Field(r, idField))).DefaultIfEmpty(0).Max(), lastIds.GetValueOrDefault(entity)) + 1;
-                    lastIds[entity] = id;
+                    id = NextId(entity);
                     SetField(record, idField, id);
                 }
                 if (entity == "ItemType") SaveItemTypeCategories(record, id);
+                if (entity == "InternalRigLocation") SaveLocation(record, id);
                 if (Text(Field(record, "ImageBase64")) is { Length: > 0 })
                 {
                     result.ImagePath = result.ImageThumbnailPath = $"{baseUrl}images/{entity}/{id}";
@@ -343,6 +343,24 @@ public class Store
         foreach (var c in cats.Select(Number))
             links.Add(new JsonObject { ["ItemtypeCategoryId"] = links.Select(l => Number(Field(l, "ItemtypeCategoryId"))).DefaultIfEmpty(0).Max() + 1, ["ItemtypeId"] = id, ["CategoryId"] = c });
         SetField(record, "CategoryId", cats.Select(Number).FirstOrDefault());
+    }
+
+    /// <summary>The next server id of an entity: above every id it holds and every id it gave.</summary>
+    long NextId(string entity) =>
+        lastIds[entity] = Math.Max(Of(entity).Select(r => Number(Field(r, IdOf[entity]))).DefaultIfEmpty(0).Max(), lastIds.GetValueOrDefault(entity)) + 1;
+
+    /// <summary>A saved internal rig location is also the Location record (one per internal rig location) that getLocations serves for its rig.</summary>
+    void SaveLocation(JsonObject record, long id)
+    {
+        var locations = Of("Location");
+        var location = locations.FirstOrDefault(l => Number(Field(l, "InternalRigLocationId")) == id);
+        if (location == null)
+        {
+            long locationId = NextId("Location");
+            locations.Add(location = new JsonObject { ["Id"] = locationId, ["LocationId"] = locationId, ["InternalRigLocationId"] = id });
+        }
+        SetField(location, "LocationName", Field(record, "Name")?.DeepClone());
+        SetField(location, "RigId", Field(record, "RigId")?.DeepClone());
     }
 
     public List<SyncResult> Delete(string entity, JsonNode body)
