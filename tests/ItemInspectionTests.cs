@@ -195,6 +195,35 @@ namespace LiftingGear.Tests
         }
 
         [Fact]
+        public void AnAssetAddedFromTheMpiEditorIsInItsAssetListAndStoredOnTheItem()
+        {
+            // The fetch steps for the asset categories and equipment types (DataProcessor.5).
+            new RACategoryDAL().BulkInsertUpdate(new RACategoryDAL().Fetch(1, 10000).RACategories);
+            new RAEquipTypeDAL().BulkInsertUpdate(new RAEquipTypeDAL().Fetch(1, 10000).RAEquipTypes);
+
+            // ExecuteAddNewAsset with the MPI editor's "New Asset" parameter, then the dialog's Save.
+            var dialog = new AssetInventoryViewModel(false);
+            dialog.PreSelectEquipmentType("MPI");
+            dialog.CurrentModel.AssetName = "Yoke";
+            dialog.CurrentModel.SerialNumber = "Y-1";
+            object saved = null;
+            dialog.OnCompleted += (sender, e) => saved = sender;
+            dialog.SaveCommand.Execute(null);
+            Assert.Same(dialog.CurrentModel, saved);
+
+            // LoadAssetInventories for an MPI item (category 2: equipment type 3) lists it, with its server id.
+            var asset = new AssetInventoryDAL().Get(null).Single(x => x.RAEquipTypeId == 3);
+            Assert.Equal("Y-1", asset.SerialNumber);
+            Assert.True(asset.AssetInventoryId > 0);
+
+            // Picked in the editor's Asset list, it is saved with the item.
+            var item = new ItemInspectionDataModel { SerialNo = "M-1", SubCategoryId = 20, ItemType = 5, JobNo = 1, AssetInventoryId = asset.AssetInventoryId };
+            var model = CommonMethods.CopyTo<InspectionItemModel>(item);
+            Assert.Equal(1, new InspectionItem().InsertUpdate(model));
+            Assert.Equal(asset.AssetInventoryId, new InspectionItem().Get(new InspectionItemModel { Id = model.Id }).Single().AssetInventoryId);
+        }
+
+        [Fact]
         public void AnItemWithoutSubCategoryIsRefusedByTheServerAndStaysUnsynced()
         {
             var model = Item("X-1", 0);
