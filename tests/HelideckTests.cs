@@ -5,6 +5,7 @@ using LiftingGear_Windows;
 using LiftingGear_Windows.Classes;
 using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.Models;
+using LiftingGear_Windows.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -69,7 +70,7 @@ namespace LiftingGear.Tests
             picDal.Sync(unsynced);
             Assert.Equal(1, hllBll.Sync(new List<HLLItemInspectionModel> { hll }));
             heliBll.UpdateHLLId(hllRowId, hll.HLLId);
-            heliBll.Sync(heliBll.GetByHLLId(hllRowId).Where(h => h.HelicopterId > 0).ToList());
+            heliBll.Sync(heliBll.GetByHLLId(hllRowId).Where(h => h.HelicopterId > 0 && !h.IsDeleted).ToList());
         }
 
         static InspectionItemModel NewDeck(string name) => new InspectionItemModel
@@ -150,6 +151,47 @@ namespace LiftingGear.Tests
             var dal = new HelideckInspHeloTypeDAL();
             dal.ApplyFetch(hll.HLLId, dal.Fetch(hll.HLLId));
             Assert.Single(dal.GetByHLLId(hll.mHLLId));
+        }
+
+        /// <summary>HelideckViewModel's own private static method (the type loads; no instance is made).</summary>
+        static object ViewModelStatic(string method, params object[] args) =>
+            typeof(HelideckViewModel).GetMethod(method, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, args);
+
+        [Fact]
+        public void HelicopterTypeRemovedOfflineStaysOffOnReopenAndIsKeptWhenAddedBackBeforeTheSync()
+        {
+            var item = NewDeck("Deck Foxtrot");
+            var hll = new HLLItemInspectionModel();
+            Save(item, hll, new List<HelicopterTypeModel> { FetchedType("AW139"), FetchedType("S-92") }, new List<InspectionItemPicturesModel>());
+            var dal = new HelideckInspHeloTypeDAL();
+            List<int> Reopened() => ((List<HelideckInspHeloTypeModel>)ViewModelStatic("CollectHeloLinks", dal, hll.mHLLId, hll.HLLId)).Select(l => l.HelicopterId).OrderBy(i => i).ToList();
+
+            string online = Globals.BASE_URL;
+            Globals.BASE_URL = "http://127.0.0.1:9/";
+            dal.SaveLinks(hll.mHLLId, new List<HelicopterTypeModel> { FetchedType("AW139") }, hll.HLLId);
+            Assert.Equal(new[] { FetchedType("AW139").HelicopterId }, Reopened());
+            dal.SaveLinks(hll.mHLLId, new List<HelicopterTypeModel> { FetchedType("AW139"), FetchedType("S-92") }, hll.HLLId);
+            Assert.Equal(2, Reopened().Count);
+
+            // SyncData's helicopter-link step: new links up, then the soft-deleted ones to the server's delete.
+            Globals.BASE_URL = online;
+            dal.Sync(dal.Get(null).Where(x => x.HInspHeloTypeId == 0 && x.HelicopterId > 0 && x.HLLId > 0).ToList());
+            dal.SyncDelete(dal.Get(null).Where(x => x.IsDeleted && x.HInspHeloTypeId > 0).Select(x => new DeletedItem { Id = x.HInspHeloTypeId }).ToList());
+            Assert.Equal(new[] { "AW139", "S-92" }, HelicoptersOnServer(hll.HLLId));
+        }
+
+        [Fact]
+        public void AFetchGivesTheHeliportModeAnItemType()
+        {
+            // FetchData's category-type, category, item-type and item-type-category steps.
+            new CategoryType().BulkInsertUpdate(new CategoryType().Fetch(1, 10000).CategoryTypMobileList);
+            new Category().BulkInsertUpdate(new Category().Fetch(1, 10000).CategoryList);
+            new ItemType().BulkInsertUpdate(new ItemType().Fetch(1, 10000, 0, null, "CreatedOn", "DESC", "").ItemTypes);
+            new ItemTypeCategory().BulkInsertUpdate(new ItemTypeCategory().Fetch(0, 0));
+
+            var heliport = Enum.Parse(typeof(HelideckViewModel).GetNestedType("InspectTypeKind", System.Reflection.BindingFlags.NonPublic), "Heliport");
+            var offered = (List<ItemTypeModel>)ViewModelStatic("FilterItemTypesForInspectType", new ItemType().Get(null), heliport);
+            Assert.Contains(offered, t => t.Name == "Heliport");
         }
 
         [Fact]

@@ -541,7 +541,7 @@ namespace LiftingGear_Windows.DAL
                 if (dropped.Count > 0 && InternetChecker.CheckForInternetConnection()) SyncDelete(dropped);
 
                 // Re-load after deletions so the upsert check is accurate.
-                var existingAfter = GetByHLLId(localHllId) ?? new List<HelideckInspHeloTypeModel>();
+                var existingAfter = (GetByHLLId(localHllId) ?? new List<HelideckInspHeloTypeModel>()).Where(r => !r.IsDeleted).ToList();
 
                 foreach (var pair in pairs)
                 {

@@ -155,7 +155,7 @@ namespace LiftingGear_Windows.ViewModels
                         merged.Add(link);
                 }
             }
-            return merged;
+            return merged.Where(x => !x.IsDeleted).ToList();
         }
 
         private void LoadHelideckPictures()

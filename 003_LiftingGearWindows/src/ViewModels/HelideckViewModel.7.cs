@@ -180,7 +180,7 @@ namespace LiftingGear_Windows.ViewModels
                     }
 
                     // Only links with a server helicopter Id are sent. The rest stay local.
-                    var linksToSync = heliBll.GetByHLLId(linkRowId)?.Where(h => h.HelicopterId > 0).ToList() ?? new List<HelideckInspHeloTypeModel>();
+                    var linksToSync = heliBll.GetByHLLId(linkRowId)?.Where(h => h.HelicopterId > 0 && !h.IsDeleted).ToList() ?? new List<HelideckInspHeloTypeModel>();
                     if (linksToSync.Count > 0)
                         heliBll.Sync(linksToSync, false);
 
