@@ -244,7 +244,7 @@ namespace LiftingGear.Tests
             vm.ItemsCollection.Add(row);
 
             // Condition set to Fail raises OnFailSelected; its handler GridItem_OnFailSelected opens the
-            // corrective action through ItemDetailViewModel, which cannot load here, so it is found, not run.
+            // corrective action through ItemDetailViewModel, which opens windows, so it is found, not run.
             var onFail = (EventHandler)typeof(ItemInspectionDataModel).GetField("OnFailSelected", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(row);
             Assert.Single(onFail.GetInvocationList(), h => h.Target == vm && h.Method.Name == "GridItem_OnFailSelected");
         }

@@ -10,6 +10,7 @@ using LiftingGear_Windows.DAL;
 using LiftingGear_Windows.DataModel;
 using LiftingGear_Windows.Models;
 using LiftingGear_Windows.ViewModels;
+using LiftingGear_Windows.ViewModels.ItemInspection;
 using Xunit;
 using Zentanor.CodeBlocks.SQLiteManager;
 
@@ -18,7 +19,7 @@ namespace LiftingGear.Tests
     /// <summary>
     /// Item inspection jobs. The view models' constructors open windows, which Mono cannot, so each test
     /// makes the DAL and helper calls their command makes, in its order, on an InspectionItemModel of the
-    /// same data, or runs a command's own method on an ItemInspectionViewModel made without its constructor.
+    /// same data, or runs a command's own method on an ItemInspectionViewModel or ItemDetailViewModel made without its constructor.
     /// </summary>
     public class ItemInspectionTests : IClassFixture<ItemInspectionTests.Api>
     {
@@ -221,6 +222,23 @@ namespace LiftingGear.Tests
             var model = CommonMethods.CopyTo<InspectionItemModel>(item);
             Assert.Equal(1, new InspectionItem().InsertUpdate(model));
             Assert.Equal(asset.AssetInventoryId, new InspectionItem().Get(new InspectionItemModel { Id = model.Id }).Single().AssetInventoryId);
+        }
+
+        [Fact]
+        public void TheEditorsResultsAndStatusesAreTwoLists()
+        {
+            var stored = Item("V-1", 40);
+            stored.Result = "Pass";
+            stored.Status = "Not Ok";
+            new InspectionItem().InsertUpdate(stored);
+
+            // The ItemDetailViewModel constructor's loads (the constructor opens windows): results, then statuses.
+            var vm = (ItemDetailViewModel)FormatterServices.GetUninitializedObject(typeof(ItemDetailViewModel));
+            vm.Results = SQLite.GetDistinct("SELECT DISTINCT RESULT FROM ITEMMASTER WHERE RESULT != ''");
+            vm.Statuses = SQLite.GetDistinct("SELECT DISTINCT Status FROM ITEMMASTER WHERE Status != ''");
+
+            Assert.Equal(new[] { "Pass" }, vm.Results);
+            Assert.Equal(new[] { "Not Ok" }, vm.Statuses);
         }
 
         [Fact]

@@ -225,6 +225,39 @@ namespace LiftingGear.Tests
         }
 
         [Fact]
+        public void LoadTestRegisterPrintsTheLoadTestFieldsSavedFromTheTestAndVisualEditor()
+        {
+            // ItemDetailViewModel.ExecuteSaveCommand for category 1: CurrentTestVisualItem as the editor filled it.
+            var edited = new ItemInspectionDataModel { SerialNo = "LT-0001", Description = "Spreader beam", ItemType = 40, SubCategoryId = 39, JobNo = 1001, InspectorId = 5,
+                InspectDate = "2026-11-02", Result = "Pass", SopId = 12, PctSafeLoad = "25%", LoadCell = "LC-88", MeasurementReading = "12.6 t", DrawingRefNo = "DRG-4411" };
+            Assert.Equal(1, new InspectionItem().InsertUpdate(LiftingGear_Windows.Classes.CommonMethods.CopyTo<InspectionItemModel>(edited)));
+
+            // LoadData's rows for the Load Test Register (subcategory 39).
+            vm.OriginalList = SQLite.GetAll<ItemInspectionDataModel>("", @"SELECT DISTINCT * FROM VIEW_INSPECTIONITEMS WHERE Id IN (
+                SELECT MAX(Id) FROM VIEW_INSPECTIONITEMS WHERE SUBCATEGORYID IN (39) AND ISDELETED = 0 GROUP BY SerialNo, SubCategoryId) ORDER BY CreatedOn DESC");
+            vm.ItemsCollection = new ObservableCollection<ItemInspectionDataModel>(vm.OriginalList);
+            Assert.Equal(12, Assert.Single(vm.OriginalList).SopId);
+
+            // ExecuteAddLoadTestRegister after the file is chosen: its worker's job details and rows.
+            var doc = new Document(PageSize.A4.Rotate(), 36, 36, 50, 36);
+            var (pages, text) = Write(doc, w =>
+            {
+                var session = Activator.CreateInstance(typeof(InspectionItem).Assembly.GetType("LiftingGear_Windows.DAL.FetchDataDetailsSession"), true);
+                var jobInfo = (FetchDataDetails)session.GetType().GetMethod("GetDetail").Invoke(session, null);
+                var table = new PdfPTable(13);
+                foreach (var item in (List<ItemInspectionDataModel>)Call("ApplyDateFilterToList", vm.OriginalList))
+                    foreach (var value in new[] { item.SubCategoryId == 39 ? jobInfo.JobNo + "/LTR/" + item.CertId : "", item.InspectDate, item.LocationName,
+                        string.IsNullOrEmpty(item.SWLUnit) ? item.SafeLoad : $"{item.SafeLoad} {item.SWLUnit}", item.PctSafeLoad, item.SerialNo,
+                        item.LoadCell, item.StandardName, item.MeasurementReading, item.DrawingRefNo, item.Description, item.ProofLoad, item.Result })
+                        table.AddCell((PdfPCell)Call("CreateCellForRegister", value, Normal(8)));
+                doc.Add(table);
+            });
+            Assert.Equal(1, pages);
+            // % Above SWL, Equipment ID, Load Cell, Reference Procedure (no standard), Measurement Reading, Drawing Reference.
+            Assert.Contains("25% LT-0001 LC-88 N/A 12.6 t DRG-4411", text);
+        }
+
+        [Fact]
         public void DocketListsTheGridRows()
         {
             // The Test & Visual list's Docket button on its Test Item Register rows. ExecuteDocketpdf's

@@ -18,7 +18,7 @@ namespace LiftingGear.Tests
         {
             ["PresentationCore"] = new[] { "System.Windows.Media.Imaging.BitmapImage" },
             ["PresentationFramework"] = new[] { "System.Windows.Window", "System.Windows.Data.ListCollectionView", "System.Windows.Controls.Button",
-                "System.Windows.Controls.ListBox", "System.Windows.FrameworkElement" },
+                "System.Windows.Controls.ListBox", "System.Windows.FrameworkElement", "System.Windows.Markup.IStyleConnector" },
         };
         // Members that code run here names on a path it does not take (ItemInspectionDataModel's
         // InspectDate setter and its message box, ItemTypeViewModel's Edit and its form): they exist,
@@ -28,6 +28,9 @@ namespace LiftingGear.Tests
             ["System.Windows.Window"] = new[] { ("ShowDialog", typeof(bool?), Type.EmptyTypes) },
             ["System.Windows.FrameworkElement"] = new[] { ("set_DataContext", typeof(void), new[] { typeof(object) }) },
         };
+        // An interface a form implements (ItemDetailViewModel's manufacturer popup: IStyleConnector), with its
+        // Connect, so the form's class, and the view model holding one in a field, load.
+        const string StyleConnector = "System.Windows.Markup.IStyleConnector";
         static readonly Dictionary<string, Assembly> Built = new Dictionary<string, Assembly>();
 
         [System.Runtime.CompilerServices.ModuleInitializer]
@@ -42,7 +45,10 @@ namespace LiftingGear.Tests
                 var module = assembly.DefineDynamicModule(name.Name);
                 foreach (var type in types)
                 {
-                    var builder = module.DefineType(type, TypeAttributes.Public | TypeAttributes.Class);
+                    var builder = module.DefineType(type, type == StyleConnector ? TypeAttributes.Public | TypeAttributes.Interface | TypeAttributes.Abstract : TypeAttributes.Public | TypeAttributes.Class);
+                    if (type == StyleConnector)
+                        builder.DefineMethod("Connect", MethodAttributes.Public | MethodAttributes.Abstract | MethodAttributes.Virtual | MethodAttributes.NewSlot | MethodAttributes.HideBySig,
+                            typeof(void), new[] { typeof(int), typeof(object) });
                     if (Members.TryGetValue(type, out var members))
                         foreach (var (member, returns, args) in members)
                         {

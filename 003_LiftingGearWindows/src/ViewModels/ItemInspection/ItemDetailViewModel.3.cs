@@ -362,8 +362,8 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
 
         public List<string> Statuses
         {
-            set => SetProperty(ref _results, value);
-            get => _results;
+            set => SetProperty(ref _statuses, value);
+            get => _statuses;
         }
 
         public List<string> Criterias

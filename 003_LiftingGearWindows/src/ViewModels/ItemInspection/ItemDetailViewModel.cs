@@ -713,6 +713,7 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
         #region Inspection Detail Lists Properties
 
         private List<string> _results;
+        private List<string> _statuses;
         private List<string> _criterias;
         private List<string> _itemValidity;
         private List<string> _detectionMediaList;
