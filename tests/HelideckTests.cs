@@ -15,9 +15,9 @@ using Xunit;
 namespace LiftingGear.Tests
 {
     /// <summary>
-    /// Helideck inspections on a fresh database and the API stand-in. HelideckViewModel holds form
-    /// windows in fields, so it cannot load under Mono: each test makes the DAL calls of the
-    /// view-model command it names, in the command's order, on the same data. Each test has its own
+    /// Helideck inspections on a fresh database and the API stand-in. HelideckViewModel opens form
+    /// windows, so no instance is made under Mono: each test runs its static helpers, or makes the DAL
+    /// calls of the view-model command it names, in the command's order, on the same data. Each test has its own
     /// stand-in, whose new records take the highest id plus one.
     /// </summary>
     public sealed class HelideckTests : IDisposable
