@@ -60,6 +60,7 @@ namespace DORVERIX.Entities
             get => _equipmentName;
             set
             {
+                MarkDirty(_equipmentName, value);
                 SetProperty(ref _equipmentName, value);
             }
         }
