@@ -68,6 +68,7 @@ namespace DORVERIX.Entities
                 if (SetProperty(ref _osRopeHrs, value))
                     IsModified = true;
                 RaisePropertyChanged(nameof(TotalHrs));
+                RaisePropertyChanged(nameof(TotalRopeHrs));
             }
         }
 
@@ -79,6 +80,7 @@ namespace DORVERIX.Entities
                 if (SetProperty(ref _osOtherHrs, value))
                     IsModified = true;
                 RaisePropertyChanged(nameof(TotalHrs));
+                RaisePropertyChanged(nameof(TotalOtherHrs));
             }
         }
 
@@ -90,6 +92,7 @@ namespace DORVERIX.Entities
                 if (SetProperty(ref _ofRopeHrs, value))
                     IsModified = true;
                 RaisePropertyChanged(nameof(TotalHrs));
+                RaisePropertyChanged(nameof(TotalRopeHrs));
             }
         }
 
@@ -101,6 +104,7 @@ namespace DORVERIX.Entities
                 if (SetProperty(ref _ofOtherHrs, value))
                     IsModified = true;
                 RaisePropertyChanged(nameof(TotalHrs));
+                RaisePropertyChanged(nameof(TotalOtherHrs));
             }
         }
 
