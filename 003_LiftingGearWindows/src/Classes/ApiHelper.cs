@@ -159,6 +159,7 @@ namespace LiftingGear_Windows.Classes
 
                     if (string.IsNullOrWhiteSpace(response.Content))
                     {
+                        ClearLastApiError();
                         return new T();
                     }
 
@@ -168,8 +169,8 @@ namespace LiftingGear_Windows.Classes
                         MissingMemberHandling = MissingMemberHandling.Ignore
                     });
 
-                    // Reached only for non-empty bodies. An empty-body success returns above and
-                    // leaves any earlier error in place.
+                    // Reached only for non-empty bodies. An empty-body success returns above after
+                    // clearing any earlier error.
                     ClearLastApiError();
                     return data == null ? new T() : data;
                 }
