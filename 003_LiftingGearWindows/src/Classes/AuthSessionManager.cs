@@ -348,9 +348,10 @@ namespace LiftingGear_Windows.Classes
             return message.Contains("statuscode: 400")
                 || message.Contains("statuscode: 401")
                 || message.Contains("statuscode: 403")
-                || message.Contains("invalid")
-                || message.Contains("expired")
-                || message.Contains("revoked");
+                || (message.Contains("statuscode: 4")
+                    && (message.Contains("invalid")
+                        || message.Contains("expired")
+                        || message.Contains("revoked")));
         }
 
         private static void EnsureServerUrlIsAvailable()
