@@ -539,6 +539,7 @@ namespace LiftingGear_Windows.Classes
             catch (Exception ex)
             {
                 LogError(ex.Message, " Error GetBitmapImage .Get()", false);
+                bm.UriSource = new Uri(Environment.CurrentDirectory + @"\Assets\photoadd.png", UriKind.RelativeOrAbsolute);
             }
             bm.EndInit();
             return bm;
@@ -1106,7 +1107,7 @@ namespace LiftingGear_Windows.Classes
             {
                 // This blocks the caller until the download finishes. The async method already
                 // logs and returns null on errors.
-                return DownloadLogoImageAsync(imageUrl).GetAwaiter().GetResult();
+                return Task.Run(() => DownloadLogoImageAsync(imageUrl)).GetAwaiter().GetResult();
             }
             catch (Exception ex)
             {
