@@ -482,6 +482,7 @@ namespace LiftingGear_Windows.Classes
         /// </summary>
         public void GetInitialData() {
             Task.Factory.StartNew(() => {
+                try {
                 ClientsListResponse clientsResponse = new Clients().Fetch(GetLoginParameter.UserId, 1, 10000, 0);
                 if (clientsResponse.Clients.Count > 0) {
                     int savedClients = new Clients().BulkInsertUpdate(clientsResponse.Clients);
@@ -503,6 +504,12 @@ namespace LiftingGear_Windows.Classes
                 Application.Current.Dispatcher.Invoke(new Action(() => {
                     new Alerts().ShowNotification("System Initialized Successfully.", true);
                 }));
+                } catch (Exception ex) {
+                    CommonMethods.LogError(ex.Message, "DataProcessor.GetInitialData", false);
+                    Application.Current.Dispatcher.Invoke(new Action(() => {
+                        MessageBox.Show(ex.Message);
+                    }));
+                }
             });
         }
 
