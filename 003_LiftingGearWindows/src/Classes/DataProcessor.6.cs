@@ -137,7 +137,7 @@ namespace LiftingGear_Windows.Classes
                         this.UpdateProgress(currentProgress);
                         int apiRigCount = rigsResponse?.Rigs?.Count ?? 0;
                         // A null or empty Rigs list throws here. The throw lands in this step's
-                        // own catch, so it is only logged and the Job Equipment step still runs.
+                        // own catch, which reports it and rethrows, so the remaining steps are skipped.
                         if (apiRigCount <= 0)
                             throw new Exception("Rigs API returned no data. Helideck Fetch cannot continue without Client/Rig/Job lookup data. Check login/API and try again.");
                         int num = new LiftingGear_Windows.DAL.Rigs().BulkInsertUpdate(rigsResponse.Rigs);
@@ -156,6 +156,11 @@ namespace LiftingGear_Windows.Classes
                     catch (Exception ex)
                     {
                         Logger.Error(ex, "Error in fetching rigs");
+                        System.Windows.Application.Current.Dispatcher.Invoke(delegate
+                        {
+                            new Alerts().ShowNotification(ex.Message, false);
+                        });
+                        throw;
                     }
                     // Fetch Job Equipments
                     try
@@ -191,7 +196,7 @@ namespace LiftingGear_Windows.Classes
                         this.UpdateProgress(currentProgress);
                         int apiJobCount = jobsResponse?.Jobs?.Count ?? 0;
                         // Same rule as Rigs. A null or empty Jobs list throws into this step's
-                        // catch, and the remaining steps continue.
+                        // catch, which reports it and rethrows, so the remaining steps are skipped.
                         if (apiJobCount <= 0)
                             throw new Exception("Jobs API returned no data. Helideck Fetch cannot continue without Client/Rig/Job lookup data. Check login/API and try again.");
                         int num = new LiftingGear_Windows.DAL.Jobs().BulkInsertUpdate(jobsResponse.Jobs);
@@ -209,6 +214,11 @@ namespace LiftingGear_Windows.Classes
                     catch (Exception ex)
                     {
                         Logger.Error(ex, "Error in fetching jobs");
+                        System.Windows.Application.Current.Dispatcher.Invoke(delegate
+                        {
+                            new Alerts().ShowNotification(ex.Message, false);
+                        });
+                        throw;
                     }
                     // Fetch Clients
                     try
@@ -219,7 +229,7 @@ namespace LiftingGear_Windows.Classes
                         currentProgress = currentProgress + (progressPerItem / 2);
                         this.UpdateProgress(currentProgress);
                         int apiClientCount = clientsResponse?.Clients?.Count ?? 0;
-                        // Same rule as Rigs and Jobs. An empty Clients list ends only this step.
+                        // Same rule as Rigs and Jobs. An empty Clients list ends the fetch.
                         if (apiClientCount <= 0)
                             throw new Exception("Clients API returned no data. Helideck Fetch cannot continue without Client/Rig/Job lookup data. Check login/API and try again.");
                         int num = new LiftingGear_Windows.DAL.Clients().BulkInsertUpdate(clientsResponse.Clients);
@@ -237,6 +247,11 @@ namespace LiftingGear_Windows.Classes
                     catch (Exception ex)
                     {
                         Logger.Error(ex, "Error in fetching clients");
+                        System.Windows.Application.Current.Dispatcher.Invoke(delegate
+                        {
+                            new Alerts().ShowNotification(ex.Message, false);
+                        });
+                        throw;
                     }
                     // Fetch Inspection Units
                     try
@@ -496,7 +511,8 @@ namespace LiftingGear_Windows.Classes
                 }
                 catch (Exception ex)
                 {
-                    // Reached only by exceptions raised outside the per-step catches. SetError is
+                    // Reached by exceptions raised outside the per-step catches or rethrown by the
+                    // Rigs, Jobs or Clients step. SetError is
                     // wrapped in an empty catch so that a reporting failure cannot stop the thread
                     // before the session is closed and the flags are cleared.
                     try { global::DORVERIX.ConnectHub.SessionLogger.SetError(fetchSessionId, currentFetchStage, ex.Message, ex.Message); } catch { }
@@ -623,12 +639,13 @@ namespace LiftingGear_Windows.Classes
 
                     foreach (var batch in batches)
                     {
-                        // These tasks are started and never awaited. Batches therefore save
-                        // concurrently on the thread pool, an exception thrown inside a save never
-                        // reaches the catch below, and the progress step after this block runs
-                        // before the saves finish. The foreach variable is fresh on each
+                        // Each task is waited on before the next starts. Batches therefore save
+                        // one at a time, an exception thrown inside a save reaches the catch
+                        // below, and the progress step after this block runs after the saves
+                        // finish. The foreach variable is fresh on each
                         // iteration, so each task captures its own batch and not the last one.
                         Task<int> task = Task<int>.Run(() => new LiftingGear_Windows.DAL.DailyMeetingDAL().BulkInsertUpdate(batch));
+                        task.Wait();
                     }
 
                     var count1 = 0;
@@ -655,10 +672,10 @@ namespace LiftingGear_Windows.Classes
 
                     foreach (var batch in batches1)
                     {
-                        // Same unawaited pattern as the meeting batches. Picture saves can run at
-                        // the same time as the meeting saves started above, and their order
-                        // relative to those saves is not fixed.
+                        // Same waited pattern as the meeting batches. Picture saves run only
+                        // after all meeting saves above have finished.
                         Task<int> task = Task<int>.Run(() => new LiftingGear_Windows.DAL.DailyMeetingPictures().BulkInsertUpdate(batch));
+                        task.Wait();
                     }
                 }
                 catch (Exception ex)
@@ -687,11 +704,12 @@ namespace LiftingGear_Windows.Classes
                             count = 0;
                     }
 
-                    // Same unawaited, up-to-100-item batching as the daily meetings. Save failures
-                    // inside these tasks do not reach this catch.
+                    // Same up-to-100-item waited batching as the daily meetings. Save failures
+                    // inside these tasks reach this catch.
                     foreach (var batch in batches)
                     {
                         Task<int> task = Task<int>.Run(() => new LiftingGear_Windows.DAL.WorkScopeDAL().BulkInsertUpdate(batch));
+                        task.Wait();
                     }
                 }
                 catch (Exception ex)
@@ -721,10 +739,11 @@ namespace LiftingGear_Windows.Classes
                     }
 
 
-                    // Same unawaited batching as above. Batches may finish in any order.
+                    // Same waited batching as above. Batches finish in order.
                     foreach (var batch in batches)
                     {
                         Task<int> task = Task<int>.Run(() => new LiftingGear_Windows.DAL.SOPDAL().BulkInsertUpdate(batch));
+                        task.Wait();
                     }
                 }
                 catch (Exception ex)
@@ -764,9 +783,10 @@ namespace LiftingGear_Windows.Classes
 
                     foreach (var batch in batches)
                     {
-                        // Same unawaited batching as above. The progress step below does not wait
+                        // Same waited batching as above. The progress step below waits
                         // for these saves.
                         Task<int> task = Task<int>.Run(() => new LiftingGear_Windows.DAL.InternalRigLocation().BulkInsertUpdate(batch));
+                        task.Wait();
                     }
                 }
                 catch (Exception ex)
@@ -855,8 +875,8 @@ namespace LiftingGear_Windows.Classes
 
                 try
                 {
-                    // Export failures only reach the log and leave responseMsg unchanged. The
-                    // closing notice therefore depends on the upload step alone.
+                    // Export failures are logged and recorded in responseMsg. The closing notice
+                    // therefore reflects both the upload and the export.
                     var UploadResults = new LiftingGear_Windows.Classes.Inspection().ExportToFinalAPI();
                     foreach (var result in UploadResults)
                     {
@@ -871,9 +891,10 @@ namespace LiftingGear_Windows.Classes
                 catch (Exception ex)
                 {
                     Logger.Debug(ex, "====**** Export Inspection Error2 ***===");
+                    responseMsg += "~" + Constants.ApiErrorMessage;
                 }
                 currentProgress = currentProgress + perItemProgess; UpdateProgress(currentProgress);
-                // Empty means the upload either succeeded or was not requested.
+                // Empty means no upload or export error was recorded.
                 if (string.IsNullOrEmpty(responseMsg))
                 {
                     System.Windows.Application.Current.Dispatcher.Invoke(delegate
