@@ -479,7 +479,7 @@ namespace LiftingGear_Windows.Classes
                                 new Alerts().ShowNotification(TotalItemsFetched + "/" + InspectionItemsTotalFetched + " Inspection Items Fetched Successfully.", ShowAlerts: true);
                                 new Alerts().ShowNotification(TotalItemPicturesFetched + " Item Pictures Fetched Successfully.", ShowAlerts: true);
                                 new Alerts().ShowNotification(TotalResultsFetched + " Inspection Results Fetched Successfully.", ShowAlerts: true);
-                                new Alerts().ShowNotification(TotalResultsFetched + " Container Equipment Fetched Successfully.", ShowAlerts: true);
+                                new Alerts().ShowNotification(TotalOtherRecordsFetched + " Container Equipment Fetched Successfully.", ShowAlerts: true);
                                 new Alerts().ShowNotification(TotalCorActionsFetched + " Corrective Actions Fetched Successfully.", ShowAlerts: true);
                                 new Alerts().ShowNotification(TotalCorActionPicsFetched + " Corrective Action Pictures Fetched Successfully.", ShowAlerts: true);
                                 new Alerts().ShowNotification(TotalCraneLiftingMedia + " Crane Lifting Media Fetched Successfully.", ShowAlerts: true);
