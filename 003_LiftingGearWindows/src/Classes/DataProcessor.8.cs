@@ -86,7 +86,7 @@ namespace LiftingGear_Windows.Classes
                 currentProgress += progressPerItem;
                 UpdateProgress(currentProgress);
 
-                if (dailyMResponse != null && dailyMResponse.DailyMeetingList.Count > 0)
+                if (dailyMResponse != null && dailyMResponse.DailyMeetingList?.Count > 0)
                 {
                     UpdateFetchSessionStage(fetchSessionId, ref currentFetchStage, "Saving Daily Meetings locally", 0, 0, 0);
                     var n = new DailyMeetingDAL().BulkInsertUpdate(dailyMResponse.DailyMeetingList);
@@ -147,6 +147,7 @@ namespace LiftingGear_Windows.Classes
                 #region Job No On Duty
                 // Jobs are fetched before Job Inspectors and Helideck Inspections because those
                 // requests read FetchDataParam.jobNo and rigId, which this block may update.
+                currentFetchStage = "Fetching Jobs";
                 var jobsResponse = ExecuteFetchStep(
                     fetchSessionId,
                     ref currentFetchStage,
@@ -172,6 +173,7 @@ namespace LiftingGear_Windows.Classes
                 }
                 #endregion
                 #region Clients
+                currentFetchStage = "Fetching Clients";
                 var clientsResponse = ExecuteFetchStep(
                     fetchSessionId,
                     ref currentFetchStage,
@@ -194,6 +196,7 @@ namespace LiftingGear_Windows.Classes
                 #endregion
 
                 #region Rigs
+                currentFetchStage = "Fetching Rigs";
                 var rigsResponse = ExecuteFetchStep(
                     fetchSessionId,
                     ref currentFetchStage,
