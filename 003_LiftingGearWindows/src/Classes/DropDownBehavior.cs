@@ -1,5 +1,7 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Media;
 
 namespace LiftingGear_Windows.Classes
@@ -42,7 +44,8 @@ namespace LiftingGear_Windows.Classes
                     {
                         // PreviewMouseDown tunnels, so this sees the press before the clicked
                         // element handles it.
-                        window.PreviewMouseDown += (sender, mouseArgs) =>
+                        MouseButtonEventHandler handler = null;
+                        handler = (sender, mouseArgs) =>
                         {
                             var source = mouseArgs.OriginalSource as DependencyObject;
                             if (!IsChildOf(comboBox, source) && comboBox.IsDropDownOpen)
@@ -50,6 +53,14 @@ namespace LiftingGear_Windows.Classes
                                 comboBox.IsDropDownOpen = false;
                             }
                         };
+                        window.PreviewMouseDown += handler;
+                        EventHandler closed = null;
+                        closed = (cs, ca) =>
+                        {
+                            window.PreviewMouseDown -= handler;
+                            comboBox.DropDownClosed -= closed;
+                        };
+                        comboBox.DropDownClosed += closed;
                     }
                 };
             }
