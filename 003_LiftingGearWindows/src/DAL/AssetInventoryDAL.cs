@@ -189,10 +189,10 @@ namespace LiftingGear_Windows.DAL
                         continue;
                     }
 
-                    // Keeps only the logged entries of the same entity whose SyncId differs from
-                    // this item's, then saves that list back.
+                    // Drops the logged entries of the same entity with this item's SyncId, keeps
+                    // all others, then saves that list back.
                     var errorLogs = new SyncResult().GetAll();
-                    errorLogs = errorLogs.Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName).ToList();
+                    errorLogs = errorLogs.Where(x => !(x.SyncId == item.SyncId && x.EntityName == item.EntityName)).ToList();
                     new SyncResult().SaveAll(errorLogs);
 
                     // Writes the returned id into AssetInventoryId for the row with this SyncId.
