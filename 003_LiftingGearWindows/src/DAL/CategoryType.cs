@@ -49,7 +49,10 @@ namespace LiftingGear_Windows.DAL
             int rowsAffected = 0;
             try
             {
-                bool exists = SQLite.Exists(TABLE_NAME, model.CategoryTypeId);
+                // A model without a local Id takes the Id of the row already holding its
+                // CategoryTypeId, so that row is updated rather than inserted again.
+                if (model.Id <= 0 && model.CategoryTypeId > 0)
+                    model.Id = Get(new CategoryTypeModel { CategoryTypeId = model.CategoryTypeId })?.FirstOrDefault()?.Id ?? 0;
 
                 // A positive local Id means the row is already stored, so it is updated and
                 // flagged with IsUpdated = 1; otherwise it is inserted and the new Id is written
