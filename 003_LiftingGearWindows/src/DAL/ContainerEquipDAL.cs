@@ -31,12 +31,13 @@ namespace LiftingGear_Windows.DAL
             {
                 foreach (var model in list)
                 {
-                    // The bulk path keeps existing user names but stamps every row's ModifiedOn
-                    // and CreatedOn with the current time.
+                    // The bulk path keeps existing user names and stamps every row's ModifiedOn
+                    // with the current time; CreatedOn is set only when the row has none.
                     model.ModifiedBy = model.ModifiedBy ?? GetLoginParameter.UserId;
                     model.ModifiedOn = DateTime.Now;
                     model.CreatedBy = model.CreatedBy ?? GetLoginParameter.UserId;
-                    model.CreatedOn = DateTime.Now;
+                    if (model.CreatedOn == default(DateTime))
+                        model.CreatedOn = DateTime.Now;
 
                     // A row without a local id gets SyncId "0" as a placeholder, because its id is
                     // known only after the insert. Other rows keep their SyncId or take their
@@ -192,9 +193,9 @@ namespace LiftingGear_Windows.DAL
                 // A null results list throws here, and that lands in the catch, which returns 0.
                 foreach (var result in results)
                 {
-                    // Failed results are saved locally. Each successful one is counted, SaveAll is
-                    // called with the stored results for the same entity that have a different
-                    // SyncId, and the local row is then updated from the result.
+                    // Failed results are saved locally. Each successful one is counted, its stored
+                    // result (same entity and SyncId) is dropped, and the local row is then updated
+                    // from the result.
                     if (result.ErrorOccured) result.Save();
                     else
                     {
@@ -202,7 +203,7 @@ namespace LiftingGear_Windows.DAL
 
                         var syncResultList = new SyncResult()
                             .GetAll()
-                            .Where(x => x.SyncId != result.SyncId && x.EntityName == result.EntityName)
+                            .Where(x => x.SyncId != result.SyncId || x.EntityName != result.EntityName)
                             .ToList();
 
                         new SyncResult().SaveAll(syncResultList);
@@ -241,7 +242,7 @@ namespace LiftingGear_Windows.DAL
 
                         var unsyncResultList = new SyncResult()
                             .GetAll()
-                            .Where(x => x.SyncId != result.SyncId && x.EntityName == result.EntityName)
+                            .Where(x => x.SyncId != result.SyncId || x.EntityName != result.EntityName)
                             .ToList();
 
                         new SyncResult().SaveAll(unsyncResultList);
