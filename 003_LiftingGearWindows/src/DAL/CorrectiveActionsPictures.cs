@@ -40,9 +40,8 @@ namespace LiftingGear_Windows.DAL
                 {
                   
                     // Finds the local corrective action whose carID matches. If the lookup yields
-                    // no row, FirstOrDefault gives null and reading Id throws, so the whole batch
-                    // is skipped.
-                    model.LocalCarId = new CorrectiveActions().Get(new CorrectiveActionsModel { carID = model.CarID }).FirstOrDefault().Id;
+                    // no row, LocalCarId takes the default value of Id.
+                    model.LocalCarId = new CorrectiveActions().Get(new CorrectiveActionsModel { carID = model.CarID }).Select(x => x.Id).FirstOrDefault();
                     model.ModifiedBy = model.ModifiedBy != null ? model.ModifiedBy : GetLoginParameter.UserId;
                     // ModifiedOn and CreatedOn are filled only when absent, so timestamps that
                     // arrive with the rows are kept. InsertUpdate, by contrast, always stamps
@@ -191,13 +190,16 @@ namespace LiftingGear_Windows.DAL
                     if (item.ThumbnailPath != null && item.ThumbnailPath != "")
                     {
                         if(File.Exists(item.ThumbnailPath))
-                            item.CarImageBinary = CommonMethods.ImageToByte(new Bitmap(item.ThumbnailPath));
+                            using (Bitmap thumb = new Bitmap(item.ThumbnailPath))
+                                item.CarImageBinary = CommonMethods.ImageToByte(thumb);
                     }
                     else
                     {
                         if (File.Exists(item.PicturePath))
                         {
-                            Bitmap imgdata = new Bitmap(item.PicturePath);
+                            using (Bitmap original = new Bitmap(item.PicturePath))
+                            {
+                            Bitmap imgdata = original;
                             // Pictures 500 pixels wide or more are resized toward 300 by 300
                             // before encoding. A 1200-pixel photo is shrunk, while a 480-pixel one
                             // is sent unchanged.
@@ -205,6 +207,9 @@ namespace LiftingGear_Windows.DAL
                                 imgdata = (Bitmap)CommonMethods.resizeImage(imgdata, new System.Windows.Size(300, 300));
 
                             item.CarImageBinary = CommonMethods.ImageToByte(imgdata);
+                            if (!ReferenceEquals(imgdata, original))
+                                imgdata.Dispose();
+                            }
                         }
                     }
                     if (item.CarImageBinary != null)
@@ -226,10 +231,10 @@ namespace LiftingGear_Windows.DAL
                         else
                         {
                             count++;
-                            // Reloads all stored results and keeps only those with the same
-                            // EntityName and a different SyncId before passing them to SaveAll.
+                            // Reloads all stored results and drops the one with this EntityName
+                            // and SyncId before passing them to SaveAll.
                             List<SyncResult> allResults = new SyncResult().GetAll();
-                            allResults = allResults.Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName).ToList();
+                            allResults = allResults.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                             new SyncResult().SaveAll(allResults);
                             SQLiteManager.SQLite.UpdateSyncResult(TABLE_NAME, "CarPicID", item.EntityId, item.SyncId);
                             // Single quotes are doubled so a name like it's.jpg stays inside the
