@@ -130,7 +130,7 @@ namespace LiftingGear_Windows.DAL
 
                         //delete syncerrors
                         var errs = new SyncResult().GetAll();
-                        errs = errs.Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName).ToList();
+                        errs = errs.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                         new SyncResult().SaveAll(errs);
 
                         // Matches on the server DailyMeetingId, not the local key.
@@ -250,10 +250,13 @@ namespace LiftingGear_Windows.DAL
 
                         //delete syncerrors
                         var errs = new SyncResult().GetAll();
-                        errs = errs.Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName).ToList();
+                        errs = errs.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                         new SyncResult().SaveAll(errs);
 
                         SQLite.UpdateSyncResult(TABLE_NAME, "DailyMeetingId", item.EntityId, item.SyncId);
+                        var sentLocalKey = (list ?? new List<DailyMeetingModel>()).Any(x => x != null && (string.IsNullOrWhiteSpace(x.SyncId) || x.SyncId == "0" || x.SyncId == item.SyncId) && x.LocalDailyMeetingId.ToString() == item.SyncId);
+                        if (!sentLocalKey)
+                            continue;
                         // Child rows still point at the meeting by its local key, carried in
                         // SyncId. Example: local meeting 7 saved as server id 105 gives every
                         // picture and work-scope row with LocalDailyMeetingId 7 a DailyMeetingId
