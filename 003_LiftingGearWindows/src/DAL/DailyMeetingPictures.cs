@@ -207,6 +207,7 @@ namespace LiftingGear_Windows.DAL
                                 if (image.Width >= 720)
                                     img1 = (System.Drawing.Bitmap)CommonMethods.resizeImage(image, new System.Windows.Size(720, 720));
                                 pic.ItemImageBinary = CommonMethods.ImageToByte(img1);
+                                if (!ReferenceEquals(img1, image)) img1.Dispose();
                             }
                         }
 
@@ -244,9 +245,9 @@ namespace LiftingGear_Windows.DAL
                             }
                             else
                             {
-                                result++;
+                                if (result >= 0) result++;
                                 var errs = new SyncResult().GetAll();
-                                errs = errs.Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName).ToList();
+                                errs = errs.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                                 new SyncResult().SaveAll(errs);
 
                                 SQLite.UpdateSyncResult(TABLE_NAME, "PictureId", item.EntityId, item.SyncId);
