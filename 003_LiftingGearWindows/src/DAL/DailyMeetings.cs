@@ -53,9 +53,9 @@ namespace LiftingGear_Windows.DAL
                 // already set and fall back to the logged-in user.
                 model.IsUpdated = 1;
                 var isalreadyExists = SQLite.Exists(TABLE_NAME, model.Id);
-                // Only a positive Id is treated as an existing row; zero or negative goes to
-                // insert.
-                if (model.Id > 0)
+                // Only a positive Id already present in the table is treated as an existing row;
+                // anything else goes to insert.
+                if (model.Id > 0 && isalreadyExists)
                 {
                     var result = SQLite.Update(TABLE_NAME, model);
                     if (result != null)
@@ -151,9 +151,9 @@ namespace LiftingGear_Windows.DAL
                     if (item.ErrorOccured) { item.Save(); continue; }
                     successcount++;
                     var dispatchSyncModel = new SyncResult().GetAll();
-                    // Rewrites the stored results so they hold only entries of this entity whose
-                    // SyncId differs from this item's.
-                    dispatchSyncModel = dispatchSyncModel.Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName).ToList();
+                    // Rewrites the stored results without the entry of this entity whose
+                    // SyncId matches this item's.
+                    dispatchSyncModel = dispatchSyncModel.Where(x => !(x.SyncId == item.SyncId && x.EntityName == item.EntityName)).ToList();
                     new SyncResult().SaveAll(dispatchSyncModel);
                     // The local SyncId is replaced by the server EntityId here and in ItemMaster.
                     // Rows that pointed at the temporary key then point at the server id.
