@@ -70,6 +70,7 @@ namespace LiftingGear_Windows.DAL
             catch (Exception ex)
             {
                 CommonMethods.LogError(ex.Message, "HLL_Item_Inspection.EnsureColumn(" + columnName + ")");
+                throw;
             }
         }
 
@@ -685,7 +686,7 @@ namespace LiftingGear_Windows.DAL
                         // so an earlier error for this row does not linger once it succeeds.
                         var allResult = new SyncResult().GetAll();
                         allResult = allResult
-                            .Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName)
+                            .Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName)
                             .ToList();
                         new SyncResult().SaveAll(allResult);
 
