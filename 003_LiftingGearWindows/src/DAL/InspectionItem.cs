@@ -635,8 +635,8 @@ AND LOWER(TRIM(SerialNo)) = LOWER(TRIM(@name))";
                         item.SyncId = syncKey;
                         /// after sync found remove the old one
                         var existing = new SyncResult().GetAll();
-                        // Rewrites the stored sync results, so no entry with this SyncId is kept.
-                        existing = existing.Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName).ToList();
+                        // Rewrites the stored sync results, so no entry with this SyncId and entity is kept.
+                        existing = existing.Where(x => !(x.SyncId == item.SyncId && x.EntityName == item.EntityName)).ToList();
                         new SyncResult().SaveAll(existing);
                         SQLite.UpdateSyncResult(TABLE_NAME, "ItemId", item.EntityId, syncKey);
                         var parent = list.FirstOrDefault(r =>
@@ -708,7 +708,7 @@ AND LOWER(TRIM(SerialNo)) = LOWER(TRIM(@name))";
                     {
                         result++;
                         var existing = new SyncResult().GetAll();
-                        existing = existing.Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName).ToList();
+                        existing = existing.Where(x => !(x.SyncId == item.SyncId && x.EntityName == item.EntityName)).ToList();
                         new SyncResult().SaveAll(existing);
                         if (!int.TryParse(item.EntityId, out int deletedItemId))
                             continue;
@@ -777,6 +777,7 @@ AND LOWER(TRIM(SerialNo)) = LOWER(TRIM(@name))";
 
                 // Insert only new rows that don't already exist for this asset
                 var existingLocalAssetIds = SQLite.GetAll<InspectionItemsUnitsModel>("", $"SELECT * FROM InspectionItems_Units WHERE LocalItemId = {localItemId}")
+                    .Concat(serverItemId > 0 ? SQLite.GetAll2<InspectionItemsUnitsModel>("SELECT * FROM InspectionItems_Units WHERE ItemId = @serverItemId", new { serverItemId }) : new List<InspectionItemsUnitsModel>())
                     .Select(l => l.AssetInventoryId.Value).ToHashSet();
                 foreach (var link in newLinks)
                 {
