@@ -415,6 +415,7 @@ namespace LiftingGear_Windows.DAL
                                 }
 
                                 picture.ItemImageBinary = CommonMethods.ImageToByte(b);
+                                if (!ReferenceEquals(b, sourceImage)) b.Dispose();
                             }
                         }
                        
@@ -485,17 +486,16 @@ namespace LiftingGear_Windows.DAL
                     }
                     foreach (var result in pic_result)
                     {
-                        // An error sets the count to -1, but later successes still add to it. For
-                        // example, one error followed by two successes returns 1.
+                        // An error sets the count to -1, and it stays -1 after later successes.
                         if (result.ErrorOccured)
                         {
                             result.Save();
                             syncSuccess = -1;
                             continue;
                         }
-                        syncSuccess += 1;
+                        if (syncSuccess >= 0) syncSuccess += 1;
                         List<Models.SyncResult> syncResult = new Models.SyncResult().GetAll();
-                        syncResult = syncResult.Where(x => (x.SyncId != result.SyncId && x.EntityName == result.EntityName)).ToList();
+                        syncResult = syncResult.Where(x => (x.SyncId != result.SyncId || x.EntityName != result.EntityName)).ToList();
                         new Models.SyncResult().SaveAll(syncResult);
 
                         // Local rows are matched on PictureId, using the EntityId the server
