@@ -56,7 +56,7 @@ namespace LiftingGear_Windows.DAL
         }
 
         /// <summary>
-        /// Id &gt; 0 updates the row. Otherwise the record is inserted and the new Id is written
+        /// Id &gt; 0 of a stored row updates it. Otherwise the record is inserted and the new Id is written
         /// back to the model. Both paths set IsUpdated to 1, which Count(true) treats as awaiting
         /// sync. Returns 1 on success and 0 otherwise.
         /// </summary>
@@ -72,7 +72,7 @@ namespace LiftingGear_Windows.DAL
                 model.SyncId = model.SyncId != null ? model.SyncId : model.Id.ToString();
                 model.IsUpdated = 1;
                 var isExist = SQLite.Exists(TABLE_NAME, model.Id);
-                if (model.Id > 0)
+                if (model.Id > 0 && isExist)
                 {
                     var result = SQLite.Update<InspectionPromptOptionModel>(TABLE_NAME, model);
                     if (result != null)
