@@ -68,13 +68,13 @@ namespace LiftingGear_Windows.DAL
                 // stores the returned Id back on the model, while a positive Id updates.
                 if (model.Id > 0)
                 {
-                    dynamic result = SQLite.Update<StandardModel>(TABLE_NAME, model);
+                    dynamic result = SQLite.Update<InspectionUnitModel>(TABLE_NAME, model);
                     if (result != null)
                         itemsAffected += 1;
                 }
                 else
                 {
-                    model.Id = SQLite.Insert<ManufacturerModel>(TABLE_NAME, model, true);
+                    model.Id = SQLite.Insert<InspectionUnitModel>(TABLE_NAME, model, true);
                     // The count rises only when the insert returned a positive Id.
                     itemsAffected = (model.Id > 0 ? itemsAffected + 1 : itemsAffected);
                 }
@@ -203,7 +203,7 @@ namespace LiftingGear_Windows.DAL
                         // Keeps every stored result except those for the same entity with this
                         // SyncId, then writes the list back, so an earlier failure for this unit
                         // is cleared once it succeeds.
-                        allSyncs = allSyncs.Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName).ToList();
+                        allSyncs = allSyncs.Where(x => !(x.SyncId == item.SyncId && x.EntityName == item.EntityName)).ToList();
                         new SyncResult().SaveAll(allSyncs);
 
                         // Rows whose InspectionUnitId equals the SyncId take the server's
