@@ -218,7 +218,7 @@ namespace LiftingGear_Windows.DAL
                   query = "update location set internalriglocationid = @entityId where localinternallocationid = @syncId";
                   SQLiteHelper.ExecuteQuery(query, false, false, SyncParameters(item));
 
-                  string query1 = "UPDATE ItemMaster SET LocationId = @entityId WHERE LocationId = @syncId";
+                  string query1 = "UPDATE ItemMaster SET LocationId = @entityId WHERE LocationId = @syncId AND LocalLocationId = @syncId";
                   SQLiteHelper.ExecuteQuery(query1, false, false, SyncParameters(item));
 
                   SQLiteHelper.ExecuteQuery("UPDATE ItemMaster SET LocationId = @entityId WHERE LocalLocationId = @syncId", false, false, SyncParameters(item));
