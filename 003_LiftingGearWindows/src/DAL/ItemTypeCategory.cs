@@ -117,8 +117,8 @@ namespace LiftingGear_Windows.DAL
             return resultList;
         }
         /// <summary>
-        /// The URL already holds itemTypeId=0 and CategoryId=0, and the dictionary adds the
-        /// arguments under "itmetypeid" and "categoryid". The response is used without a success
+        /// The URL carries the arguments as itemTypeId and CategoryId, and the dictionary adds them
+        /// again under "itmetypeid" and "categoryid". The response is used without a success
         /// check. An exception leaves the empty list.
         /// </summary>
         public List<ItemTypeCategoryModel> Fetch(int ItemTypeId = 0, int CategoryId = 0)
@@ -132,7 +132,7 @@ namespace LiftingGear_Windows.DAL
                 dictionary.Add("categoryid", CategoryId);
 
 
-                var res = ApiHelper.Execute<List<ItemTypeCategoryModel>>("api/itemTypes/getItemTypesCategory?itemTypeId=0&CategoryId=0", Method.GET, "", dictionary);
+                var res = ApiHelper.Execute<List<ItemTypeCategoryModel>>($"api/itemTypes/getItemTypesCategory?itemTypeId={ItemTypeId}&CategoryId={CategoryId}", Method.GET, "", dictionary);
                 result = res;
             }
             catch (Exception ex)
