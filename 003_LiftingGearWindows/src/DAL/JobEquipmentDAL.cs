@@ -64,7 +64,10 @@ namespace LiftingGear_Windows.DAL
                     result = response;
                 }
             }
-            catch (Exception ex) { }
+            catch (Exception ex)
+            {
+                CommonMethods.LogError(ex.Message, "JobEquipmentDAL.Fetch");
+            }
             return result;
         }
 
