@@ -43,7 +43,7 @@ namespace LiftingGear_Windows.DAL
                     model.IsUpdated = 1;
 
                 bool isPresent = SQLite.Exists(TABLE_NAME,model.Id);
-                if (model.Id>0)
+                if (isPresent)
                 {
                     var updateStatus = SQLite.Update(TABLE_NAME, model);
                     if (updateStatus != null) result++;
