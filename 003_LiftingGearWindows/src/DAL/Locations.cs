@@ -184,6 +184,8 @@ namespace LiftingGear_Windows.DAL
             }
             catch (Exception ex)
             {
+                var str = ex.Message;
+                CommonMethods.LogError(str, "Location.Fetch()");
                
             }
             return result;
@@ -210,7 +212,7 @@ namespace LiftingGear_Windows.DAL
                         }
                         SQLite.UpdateSyncResult("InternalRigLocation", "Id", res.EntityId, res.SyncId);
 
-                        var query = "UPDATE ItemMaster SET LocationId = @EntityId WHERE LocationId = @SyncId";
+                        var query = "UPDATE ItemMaster SET LocationId = @EntityId WHERE LocationId = @SyncId AND LocalLocationId = @SyncId";
                         SQLiteHelper.ExecuteQuery(query, false, true, new List<SQLiteParameter>
                         {
                             new SQLiteParameter("@EntityId", res.EntityId),
