@@ -88,7 +88,7 @@ namespace LiftingGear_Windows.DAL
 
                 bool dataExists = false;
 
-                // A positive local Id is kept, and the row is updated. Without one, an existing
+                // A positive local Id is kept, and the row is updated if it exists. Without one, an existing
                 // row with the same name and address supplies its Id, SyncId and ManufactureId, so
                 // adding the same manufacturer again updates that row instead of inserting a
                 // second copy.
@@ -106,13 +106,14 @@ namespace LiftingGear_Windows.DAL
                         model.Id = existing_manufacture.Id;
                         model.SyncId = Convert.ToString(existing_manufacture.SyncId);
                         model.ManufactureId = existing_manufacture.ManufactureId;
+                        dataExists = true;
                     }
                 }
 
                 // Returns 1 when the update helper gives a non-null result or the insert yields a
                 // positive new Id, and 0 otherwise or on an exception. The new Id is written back
                 // onto the caller's model.
-                if (model.Id > 0)
+                if (dataExists)
                 {
                     object result = SQLite.Update<ManufacturerModel>(TABLE_NAME, model);
                     if (result != null) cnt++;
@@ -252,7 +253,7 @@ namespace LiftingGear_Windows.DAL
                         // update rows in other tables too for FK purpose
                         // remove existing log for this item
                         List<LiftingGear_Windows.Models.SyncResult> lst = new LiftingGear_Windows.Models.SyncResult().GetAll();
-                        lst = lst.Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName).ToList();
+                        lst = lst.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                         new LiftingGear_Windows.Models.SyncResult().SaveAll(lst);
 
                         // After the sync helper gets the ManufactureId column with EntityId and
