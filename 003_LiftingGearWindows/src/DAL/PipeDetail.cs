@@ -195,9 +195,9 @@ namespace LiftingGear_Windows.DAL
                         cnt++;
                         // remove existing log for this item
                         List<LiftingGear_Windows.Models.SyncResult> lst = new LiftingGear_Windows.Models.SyncResult().GetAll();
-                        // The same log filter as for manufacturers: only entries of this
-                        // EntityName with a different SyncId are saved back.
-                        lst = lst.Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName).ToList();
+                        // Every entry except those of this EntityName with the same SyncId is
+                        // saved back.
+                        lst = lst.Where(x => !(x.SyncId == item.SyncId && x.EntityName == item.EntityName)).ToList();
                         new LiftingGear_Windows.Models.SyncResult().SaveAll(lst);
 
                         SQLite.UpdateSyncResult(TABLE_NAME, "PipeDetailId", item.EntityId, item.SyncId);
