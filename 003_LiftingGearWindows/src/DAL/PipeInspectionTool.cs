@@ -181,11 +181,11 @@ namespace LiftingGear_Windows.DAL
                     else
                     {
                         id++;
-                        // Rewrites the stored SyncResult list so that it keeps only entries with
-                        // this EntityName whose SyncId differs from this result, then saves that
+                        // Rewrites the stored SyncResult list so that it drops only entries with
+                        // this EntityName and this SyncId, then saves that
                         // list back through SaveAll.
                         var _folder = new SyncResult().GetAll();
-                        _folder = _folder.Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName).ToList();
+                        _folder = _folder.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                         new SyncResult().SaveAll(_folder);
                         // Writes the returned SyncId onto the local row whose InspectionToolId
                         // equals the result's EntityId.
