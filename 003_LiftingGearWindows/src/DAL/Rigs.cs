@@ -167,7 +167,7 @@ namespace LiftingGear_Windows.DAL
             }
             catch (Exception ex)
             {
-                
+                CommonMethods.LogError(ex.Message, "Rigs.Fetch(userId)");
             }
 
            
