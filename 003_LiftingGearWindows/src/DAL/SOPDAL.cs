@@ -167,10 +167,10 @@ namespace LiftingGear_Windows.DAL
                     totalSynced++;
 
                     List<SyncResult> results = new SyncResult().GetAll();
-                    // Keeps stored results of the same EntityName whose SyncId differs from this
-                    // item: with stored (SOP, "7"), (SOP, "9") and (Area, "3") and item (SOP,
-                    // "7"), only (SOP, "9") is handed to SaveAll.
-                    results = results.Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName).ToList();
+                    // Keeps every stored result except this item: with stored (SOP, "7"), (SOP,
+                    // "9") and (Area, "3") and item (SOP, "7"), (SOP, "9") and (Area, "3") are
+                    // handed to SaveAll.
+                    results = results.Where(x => !(x.SyncId == item.SyncId && x.EntityName == item.EntityName)).ToList();
 
                    
                     new SyncResult().SaveAll(results);
