@@ -194,15 +194,25 @@ namespace LiftingGear_Windows.DAL
                             }
                             else
                             {
-                                Bitmap bitmap = new Bitmap(model.PicturePath);
-                                // Images 720 pixels wide or more go through resizeImage with a 720
-                                // by 720 target; e.g. a 1920-wide photo is resized, while a
-                                // 640-wide one is sent unchanged.
-                                if (bitmap.Width >= 720)
+                                using (Bitmap original = new Bitmap(model.PicturePath))
                                 {
-                                    bitmap = (Bitmap)CommonMethods.resizeImage(bitmap, new System.Windows.Size(720, 720));
+                                    Bitmap bitmap = original;
+                                    // Images 720 pixels wide or more go through resizeImage with a 720
+                                    // by 720 target; e.g. a 1920-wide photo is resized, while a
+                                    // 640-wide one is sent unchanged.
+                                    if (bitmap.Width >= 720)
+                                    {
+                                        bitmap = (Bitmap)CommonMethods.resizeImage(bitmap, new System.Windows.Size(720, 720));
+                                    }
+                                    try
+                                    {
+                                        model.ItemImageBinary = CommonMethods.ImageToByte(bitmap);
+                                    }
+                                    finally
+                                    {
+                                        if (!ReferenceEquals(bitmap, original) && bitmap != null) bitmap.Dispose();
+                                    }
                                 }
-                                model.ItemImageBinary = CommonMethods.ImageToByte(bitmap);
                             }
 
                         }
@@ -213,7 +223,8 @@ namespace LiftingGear_Windows.DAL
                         // The thumbnail is used only when PicturePath is empty; a PicturePath
                         // pointing to a missing file sends whatever bytes the model already held.
                         if (File.Exists(model.ThumbnailPath))
-                            model.ItemImageBinary = CommonMethods.ImageToByte(new Bitmap(model.ThumbnailPath));
+                            using (Bitmap thumbnail = new Bitmap(model.ThumbnailPath))
+                                model.ItemImageBinary = CommonMethods.ImageToByte(thumbnail);
                     }
                     // With no bytes, ImageBase64 keeps its previous value.
                     if (model.ItemImageBinary != null) model.ImageBase64 = Convert.ToBase64String(model.ItemImageBinary);
@@ -233,7 +244,7 @@ namespace LiftingGear_Windows.DAL
                         continue;
                     }
                     var results = new SyncResult().GetAll();
-                    results = results.Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName).ToList();
+                    results = results.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                     new SyncResult().SaveAll(results);
                     // Writes the server's EntityId and SyncId to the local row through
                     // UpdateSyncResult, keyed on the PictureId column.
