@@ -259,8 +259,8 @@ namespace LiftingGear_Windows.DAL
 
         /// <summary>
         /// Returns how many records the server accepted, or -1 on any exception. For each accepted
-        /// item, the stored SyncResult list is narrowed to entries of the same entity with other
-        /// SyncIds and saved back, and the item's EntityId is written to the local row. Rejected
+        /// item, the stored SyncResult entry with the same entity and SyncId is dropped and the
+        /// rest saved back, and the item's EntityId is written to the local row. Rejected
         /// items are saved as SyncResult and, with showLog, shown in a blocking message box.
         /// </summary>
         public int Sync(List<UTMInspectionModel> list, bool showLog = false)
@@ -291,7 +291,7 @@ namespace LiftingGear_Windows.DAL
                     {
                         result++;
                         var results = new SyncResult().GetAll();
-                        results = results.Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName).ToList();
+                        results = results.Where(x => !(x.SyncId == item.SyncId && x.EntityName == item.EntityName)).ToList();
                         new SyncResult().SaveAll(results);
                         // Passes the UTMInspectId column, the server's EntityId and SyncId to
                         // UpdateSyncResult for the local row.
@@ -340,7 +340,7 @@ namespace LiftingGear_Windows.DAL
                         continue;
                     }
                     var results = new SyncResult().GetAll();
-                    results = results.Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName).ToList();
+                    results = results.Where(x => !(x.SyncId == item.SyncId && x.EntityName == item.EntityName)).ToList();
                     new SyncResult().SaveAll(results);
 
                     string insqry = "DELETE FROM  UTM_Item_Inspections where UTMInspectId = " + item.EntityId + ";";
