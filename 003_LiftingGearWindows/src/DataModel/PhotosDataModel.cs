@@ -134,16 +134,16 @@ namespace LiftingGear_Windows.DataModel
         /// </summary>
         public PhotosDataModel()
         {
-            // The path is built from the current working directory, not the executable folder, so
-            // the placeholder is only found when the process starts in the install folder.
-            Pic1 = CommonMethods.GetBitmapImage(Environment.CurrentDirectory + @"\Assets\photoadd.png", false);
-            Pic2 = CommonMethods.GetBitmapImage(Environment.CurrentDirectory + @"\Assets\photoadd.png", false);
-            Pic3 = CommonMethods.GetBitmapImage(Environment.CurrentDirectory + @"\Assets\photoadd.png", false);
-            Pic4 = CommonMethods.GetBitmapImage(Environment.CurrentDirectory + @"\Assets\photoadd.png", false);
-            Pic5 = CommonMethods.GetBitmapImage(Environment.CurrentDirectory + @"\Assets\photoadd.png", false);
-            Pic6 = CommonMethods.GetBitmapImage(Environment.CurrentDirectory + @"\Assets\photoadd.png", false);
-            Pic7 = CommonMethods.GetBitmapImage(Environment.CurrentDirectory + @"\Assets\photoadd.png", false);
-            Pic8 = CommonMethods.GetBitmapImage(Environment.CurrentDirectory + @"\Assets\photoadd.png", false);
+            // The path is built from the executable folder, so the placeholder is found whatever
+            // the working directory of the process.
+            Pic1 = CommonMethods.GetBitmapImage(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\photoadd.png"), false);
+            Pic2 = CommonMethods.GetBitmapImage(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\photoadd.png"), false);
+            Pic3 = CommonMethods.GetBitmapImage(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\photoadd.png"), false);
+            Pic4 = CommonMethods.GetBitmapImage(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\photoadd.png"), false);
+            Pic5 = CommonMethods.GetBitmapImage(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\photoadd.png"), false);
+            Pic6 = CommonMethods.GetBitmapImage(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\photoadd.png"), false);
+            Pic7 = CommonMethods.GetBitmapImage(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\photoadd.png"), false);
+            Pic8 = CommonMethods.GetBitmapImage(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\photoadd.png"), false);
         }
     }
 }
