@@ -139,7 +139,9 @@ namespace LiftingGear_Windows
             // MenuPanel is hidden only when the slide-out finishes, so the animation stays
             // visible. Hiding it at once would cut the animation off.
             Storyboard sb = (Storyboard)MenuPanel.Resources["HideMenuStoryboard"];
-            sb.Completed += (s, ev) => { MenuPanel.Visibility = Visibility.Hidden; };
+            EventHandler onHidden = null;
+            onHidden = (s, ev) => { sb.Completed -= onHidden; MenuPanel.Visibility = Visibility.Hidden; };
+            sb.Completed += onHidden;
             sb.Begin();
         }
 
@@ -289,8 +291,8 @@ namespace LiftingGear_Windows
             }
         }
         /// <summary>
-        /// Confirming clears the session and all local data. Declining returns to the screen below
-        /// via OnBackPressed.
+        /// Confirming clears the session and all local data. Declining keeps the current screen,
+        /// redrawing the top of ActiveControls when the menu path cleared the panel.
         /// </summary>
         private void Logout()
         {
@@ -310,9 +312,14 @@ namespace LiftingGear_Windows
             }
             else
             {
-                // Cancelling goes through OnBackPressed because the menu path cleared ContentPanel
-                // before calling Logout. That call redraws the panel from ActiveControls.
-                OnBackPressed(null, null);
+                // Cancelling redraws the panel only when the menu path cleared ContentPanel before
+                // calling Logout. The top of ActiveControls is shown again without popping it.
+                if (ContentPanel.Children.Count > 0)
+                    return;
+                if (ActiveControls.Count > 0)
+                    ContentPanel.Children.Add((UIElement)ActiveControls[ActiveControls.Count - 1]);
+                else
+                    OnBackPressed(null, null);
             }
         }
 
