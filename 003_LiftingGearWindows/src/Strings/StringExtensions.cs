@@ -77,12 +77,12 @@ namespace LiftingGear_Windows.Strings
                 new char[] { },
                 StringSplitOptions.RemoveEmptyEntries);
 
-            // An empty separator array splits on whitespace. The first word is lowercased and
-            // followed by a space, and later words are joined with no separator, each with its
-            // first letter raised. For example, "Lifting gear item" gives "lifting GearItem", and
-            // "Crane" gives "crane ". A whitespace-only input of two or more characters leaves
+            // An empty separator array splits on whitespace. The first word is lowercased, and
+            // later words are joined with no separator, each with its
+            // first letter raised. For example, "Lifting gear item" gives "liftingGearItem", and
+            // "Crane" gives "crane". A whitespace-only input of two or more characters leaves
             // words empty, and words[0] throws.
-            string result = words[0].ToLower() + " ";
+            string result = words[0].ToLower();
 
             for (int i = 1; i < words.Length; i++)
             {
