@@ -20,11 +20,20 @@ namespace LiftingGear_Windows.UserControls.AnomalyInspection
         public ucAnomalyVisual()
         {
             InitializeComponent();
+            Unloaded += UserControl_Unloaded;
+        }
+
+        private void UserControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+            if (vm != null)
+            {
+                vm.GotoChecklist -= Vm_GotoChecklist;
+            }
         }
 
         /// <summary>
-        /// The GotoChecklist handler is added on every Loaded event and never removed here, so each
-        /// load adds one more subscription to the same view model.
+        /// The GotoChecklist handler is added on every Loaded event and removed on Unloaded, so the
+        /// view model holds at most one subscription.
         /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
@@ -32,7 +41,12 @@ namespace LiftingGear_Windows.UserControls.AnomalyInspection
             {
                 if (DataContext is ItemInspectionViewModel)
                 {
+                    if (vm != null)
+                    {
+                        vm.GotoChecklist -= Vm_GotoChecklist;
+                    }
                     vm = ((ItemInspectionViewModel)DataContext);
+                    vm.GotoChecklist -= Vm_GotoChecklist;
                     vm.GotoChecklist += Vm_GotoChecklist;
                 }
             }
