@@ -16,6 +16,11 @@ namespace LiftingGear_Windows.UserControls.CraneInspection
         public ucAddEditCrane()
         {
             InitializeComponent();
+            Unloaded += (s, args) =>
+            {
+                if (vm != null)
+                    vm.GotoChecklist -= Vm_GotoChecklist;
+            };
         }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
@@ -24,6 +29,8 @@ namespace LiftingGear_Windows.UserControls.CraneInspection
             {
                 if (DataContext is ItemInspectionViewModel)
                 {
+                    if (vm != null)
+                        vm.GotoChecklist -= Vm_GotoChecklist;
                     vm = (ItemInspectionViewModel)DataContext;
                     // Hooked up only when the DataContext at load time is an
                     // ItemInspectionViewModel. A DataContext set later is not picked up.
