@@ -179,7 +179,14 @@ namespace LiftingGear_Windows.UserControls.CraneInspection
                 // The TextBlock's displayed text is used directly as the path, so the link must
                 // show the full file path; Process.Start opens it with the associated application.
                 string pdfPath = textBlock.Text;
-                Process.Start(pdfPath);
+                try
+                {
+                    Process.Start(new ProcessStartInfo(pdfPath) { UseShellExecute = true });
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("Cannot open file: " + ex.Message);
+                }
             }
         }
 
