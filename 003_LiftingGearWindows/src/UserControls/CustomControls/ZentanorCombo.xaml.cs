@@ -67,7 +67,9 @@ namespace LiftingGear_Windows.UserControls.CustomControls
 	        comboBox.PreviewKeyDown += ComboBox_PreviewKeyDown;
 	        
             comboBox.SelectionChanged += ComboBox_SelectionChanged;
+            Loaded += (s, e) => ResubscribeCollectionChanges();
             Loaded += (s, e) => SetDefaultLabelVisibility();
+            Unloaded += (s, e) => UnsubscribeCollectionChanges();
         }
 
         #endregion
@@ -234,12 +236,12 @@ namespace LiftingGear_Windows.UserControls.CustomControls
                     comboBox.SelectedItem = null;
                     comboBox.Text = string.Empty;
 
-                    // Clearing MySelectedItem raises SelectionChanged before MySelectedValue is
-                    // set to 0 on the next line.
-                    MySelectedItem = null;
+                    // MySelectedValue is set to 0 first, so the SelectionChanged raised by clearing
+                    // MySelectedItem sees the emptied selection.
                     // 0 marks "nothing selected". RestoreSelectionAfterItemsSourceChange treats 0
                     // and "" as no previous value.
                     MySelectedValue = 0;
+                    MySelectedItem = null;
 
                     // Undo any filter so the opened list shows every item.
                     comboBox.ItemsSource = _originalItemsSource;
@@ -386,6 +388,17 @@ namespace LiftingGear_Windows.UserControls.CustomControls
             _subscribedCollection = null;
         }
 
+        private void ResubscribeCollectionChanges()
+        {
+            if (_subscribedCollection != null ||
+                !(MyItemsSource is INotifyCollectionChanged incc))
+                return;
+
+            // Changes made while unloaded were not seen, so the snapshot is rebuilt first.
+            MyItemsSource_CollectionChanged(incc, null);
+            SubscribeCollectionChanges(incc);
+        }
+
         private void MyItemsSource_CollectionChanged(
             object sender,
             NotifyCollectionChangedEventArgs e)
@@ -499,19 +512,20 @@ namespace LiftingGear_Windows.UserControls.CustomControls
         private void PushComboSelectionToProperties()
         {
             object selectedItem = comboBox.SelectedItem;
+
+            if (selectedItem != null &&
+                !string.IsNullOrWhiteSpace(MyValuePath))
+            {
+                PropertyInfo property =
+                    selectedItem.GetType().GetProperty(MyValuePath);
+
+                object value = property?.GetValue(selectedItem);
+
+                if (value != null)
+                    MySelectedValue = value;
+            }
+
             MySelectedItem = selectedItem;
-
-            if (selectedItem == null ||
-                string.IsNullOrWhiteSpace(MyValuePath))
-                return;
-
-            PropertyInfo property =
-                selectedItem.GetType().GetProperty(MyValuePath);
-
-            object value = property?.GetValue(selectedItem);
-
-            if (value != null)
-                MySelectedValue = value;
         }
 
         #endregion
