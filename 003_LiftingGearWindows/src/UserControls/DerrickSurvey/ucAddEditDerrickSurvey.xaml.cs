@@ -28,10 +28,17 @@ namespace LiftingGear_Windows.UserControls.DerrickSurvey
                 CultureInfo.CurrentCulture.Name);
             info.DateTimeFormat.ShortDatePattern = "dd-MM-yyyy";
             System.Threading.Thread.CurrentThread.CurrentCulture = info;
+            this.Unloaded += (s, args) =>
+            {
+                if (vm != null)
+                    vm.GotoChecklist -= Vm_GotoChecklist;
+            };
         }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            if (vm != null)
+                vm.GotoChecklist -= Vm_GotoChecklist;
             if (this.DataContext != null)
             {
                 // Expects an ItemInspectionViewModel; a DataContext of any other type throws
