@@ -197,9 +197,11 @@ namespace LiftingGear_Windows.UserControls.HeliDeck
 
         private void HelicopterPopup_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
-            // Marks the next SelectionChanged as coming from the wheel, so it does not add a
-            // helicopter.
+            // Marks a SelectionChanged raised by this wheel input as coming from the wheel, so it
+            // does not add a helicopter. The mark is cleared once this input has been processed.
             _heloWheelSelection = true;
+            Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Input,
+                new Action(() => _heloWheelSelection = false));
             // Do not set e.Handled — let ComboBox scroll the item list normally.
         }
 
