@@ -14,6 +14,14 @@ namespace LiftingGear_Windows.UserControls.NDTSection
         public ucAddEditPlanned()
         {
             InitializeComponent();
+            Unloaded += UserControl_Unloaded;
+        }
+        private void UserControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+            if (vm != null)
+            {
+                vm.GotoChecklist -= Vm_GotoChecklist;
+            }
         }
         /// <summary>
         /// Only an ItemInspectionViewModel context is hooked to GotoChecklist. Any other type
@@ -25,7 +33,12 @@ namespace LiftingGear_Windows.UserControls.NDTSection
             {
                 if (this.DataContext is ItemInspectionViewModel)
                 {
+                    if (vm != null)
+                    {
+                        vm.GotoChecklist -= Vm_GotoChecklist;
+                    }
                     vm = (ItemInspectionViewModel)this.DataContext;
+                    vm.GotoChecklist -= Vm_GotoChecklist;
                     vm.GotoChecklist += Vm_GotoChecklist;
                 }
             }
