@@ -29,6 +29,7 @@ namespace LiftingGear_Windows.UserControls.WinchInspection
             System.Globalization.CultureInfo customCulture = System.Globalization.CultureInfo.CreateSpecificCulture(System.Globalization.CultureInfo.CurrentCulture.Name);
             customCulture.DateTimeFormat.ShortDatePattern = "dd-MM-yyyy";
             System.Threading.Thread.CurrentThread.CurrentCulture = customCulture;
+            Unloaded += (s, args) => { if (vm != null) vm.GotoChecklist -= Vm_GotoChecklist; };
             
         }
 
@@ -38,7 +39,9 @@ namespace LiftingGear_Windows.UserControls.WinchInspection
             {
                 if (DataContext is ItemInspectionViewModel)
                 {
+                    if (vm != null) vm.GotoChecklist -= Vm_GotoChecklist;
                     vm = (ItemInspectionViewModel)DataContext;
+                    vm.GotoChecklist -= Vm_GotoChecklist;
                     vm.GotoChecklist += Vm_GotoChecklist;
 
                 }
