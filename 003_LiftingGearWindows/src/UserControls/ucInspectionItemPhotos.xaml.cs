@@ -40,13 +40,16 @@ namespace LiftingGear_Windows.UserControls
             // picture changes.
             if (!String.IsNullOrEmpty(openFileDialog.FileName))
             {
-                var thumbnail = LiftingGear_Windows.Classes.CommonMethods.resizeImage(
-                    new System.Drawing.Bitmap(openFileDialog.FileName), new Size(200, 200));
+                using (var source = new System.Drawing.Bitmap(openFileDialog.FileName))
+                using (var thumbnail = LiftingGear_Windows.Classes.CommonMethods.resizeImage(
+                    source, new Size(200, 200)))
+                {
                 // For example, C:\photos\deck.jpg gives the thumbnail path
                 // C:\photos\deck_thumb.png, always in the source file's folder.
                 var thumbnailPath = Path.Combine(Path.GetDirectoryName(openFileDialog.FileName),
                     Path.GetFileNameWithoutExtension(openFileDialog.FileName) + "_thumb.png");
                 thumbnail.Save(thumbnailPath, System.Drawing.Imaging.ImageFormat.Png);
+                }
 
                 // A slot outside 1–4 still gets its thumbnail written but sets no picture.
                 if (index == 1)
