@@ -139,8 +139,9 @@ namespace LiftingGear_Windows.UserControls
         }
 
         /// <summary>
-        /// Clicks on a ComboBoxItem pass through so the selection is made; any other click closes
-        /// the tracked dropdown.
+        /// Clicks on a ComboBoxItem pass through so the selection is made, and clicks elsewhere in
+        /// the open dropdown (such as its scrollbar) leave it open; any other click closes the
+        /// tracked dropdown.
         /// </summary>
         private void AnyClick_CloseOpenComboBox(object sender, MouseButtonEventArgs e)
         {
@@ -151,6 +152,11 @@ namespace LiftingGear_Windows.UserControls
             var src = e.OriginalSource as DependencyObject;
             var clickedItem = FindAncestor<ComboBoxItem>(src);
             if (clickedItem != null)
+                return;
+
+            // Clicks inside the open dropdown, such as on its scrollbar, keep it open
+            var popup = _openComboBox.Template?.FindName("PART_Popup", _openComboBox) as Popup;
+            if (src is Visual visual && popup?.Child != null && popup.Child.IsAncestorOf(visual))
                 return;
 
             // Otherwise, close the open combo box
