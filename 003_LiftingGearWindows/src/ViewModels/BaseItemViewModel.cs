@@ -26,6 +26,7 @@ namespace LiftingGear_Windows.ViewModels
             set
             {
                 SetProperty(ref _currentItem, value);
+                if (_currentItem == null) return;
                 // Pictures map by list position to Pic1 to Pic4; any after the fourth are not
                 // shown, and slots with no picture at their index are not assigned here.
                 if (_currentItem.InspectionItemPictures != null && _currentItem.InspectionItemPictures.Count >= 1)
