@@ -67,7 +67,7 @@ namespace LiftingGear_Windows.ViewModels
         public List<InspectorModel> Inspectors { get; set; }
         /// <summary>
         /// Result of the most recent LoadData after keyword and date filtering, assigned on the
-        /// worker thread. ExecuteAddDailyMeetingRegister exports this list when no single row is
+        /// dispatcher. ExecuteAddDailyMeetingRegister exports this list when no single row is
         /// given, so the register follows the current filters.
         /// </summary>
         public List<DailyMeetingModel> ItemsList { get; set; }
@@ -365,7 +365,8 @@ namespace LiftingGear_Windows.ViewModels
         /// </summary>
         public async Task LoadData(string keyword = "")
         {
-            ItemsCollection = new ObservableCollection<DailyMeetingModel>();
+            var items = new ObservableCollection<DailyMeetingModel>();
+            ItemsCollection = items;
             ItemsList = new List<DailyMeetingModel>();
             ShowLoader = true;
             Message = "Loading Daily Meetings...";
@@ -382,7 +383,7 @@ namespace LiftingGear_Windows.ViewModels
                 WHERE ISDELETED = 0
                 ORDER BY CreatedOn DESC";
 
-                    ItemsList = Zentanor.CodeBlocks.SQLiteManager.SQLite.GetAll<DailyMeetingModel>(String.Empty, query);
+                    var result = Zentanor.CodeBlocks.SQLiteManager.SQLite.GetAll<DailyMeetingModel>(String.Empty, query);
 
                     // Case-insensitive substring match on ProjectName, Activity or WorkScope, with
                     // null fields treated as empty. For example, the keyword "Deck" becomes "deck"
@@ -390,7 +391,7 @@ namespace LiftingGear_Windows.ViewModels
                     if (!string.IsNullOrWhiteSpace(keyword))
                     {
                         keyword = keyword.ToLower();
-                        ItemsList = ItemsList
+                        result = result
                             .Where(x =>
                                 (x.ProjectName ?? "").ToLower().Contains(keyword) ||
                                 (x.Activity ?? "").ToLower().Contains(keyword) ||
@@ -400,13 +401,13 @@ namespace LiftingGear_Windows.ViewModels
                     // DateFilter.Matches receives the meeting date as text from
                     // MeetingDate?.ToString(), so a report without a date passes null.
                     if (DateFilter != null && DateFilter.IsFilterActive)
-                        ItemsList = ItemsList.Where(x => DateFilter.Matches(x.MeetingDate?.ToString())).ToList();
+                        result = result.Where(x => DateFilter.Matches(x.MeetingDate?.ToString())).ToList();
 
                     // Pictures are looked up one report at a time. A report with no server id
                     // (DailyMeetingId of 0 or less) is matched on LocalDailyMeetingId, otherwise
                     // on DailyMeetingId. Every report ends with a non-null DailyMeetingPictures,
                     // which is empty when the lookup returns null.
-                    foreach (var item in ItemsList)
+                    foreach (var item in result)
                     {
                         DailyMeetingPictures dmPicturesDAL = new DailyMeetingPictures();
                         DailyMeetingPicturesModel pic;
@@ -427,11 +428,13 @@ namespace LiftingGear_Windows.ViewModels
                             : new ObservableCollection<DailyMeetingPicturesModel>();
                     }
 
-                    return ItemsList;
+                    return result;
                 });
 
                 await Application.Current.Dispatcher.InvokeAsync(() =>
                 {
+                    if (ItemsCollection != items) return;
+                    ItemsList = list;
                     ItemsCollection.Clear();
                     foreach (var item in list)
                     {
@@ -834,9 +837,19 @@ namespace LiftingGear_Windows.ViewModels
             // name in different folders therefore share one thumbnail.
             if (!System.IO.File.Exists(thumb))
             {
-                var bmp = new System.Drawing.Bitmap(filePath);
-                var newImg =  CommonMethods.resizeImage(bmp, new System.Windows.Size(200, 200));
-                newImg.Save(thumb, System.Drawing.Imaging.ImageFormat.Png);
+                try
+                {
+                    using (var bmp = new System.Drawing.Bitmap(filePath))
+                    using (var newImg =  CommonMethods.resizeImage(bmp, new System.Windows.Size(200, 200)))
+                    {
+                        newImg.Save(thumb, System.Drawing.Imaging.ImageFormat.Png);
+                    }
+                }
+                catch (ArgumentException ex)
+                {
+                    CommonMethods.LogError(ex.ToString(), "DailyMeeting.AddPhoto()");
+                    return;
+                }
             }
             AddPhoto(index, filePath, thumb, img);
         }
@@ -1022,6 +1035,17 @@ namespace LiftingGear_Windows.ViewModels
                                 AddEditForm.Close();
                             });
                         }
+                    }
+                    catch (Exception ex)
+                    {
+                        CommonMethods.LogError(ex.ToString(), "DailyMeeting.ExecuteSaveCommand()");
+                        Application.Current.Dispatcher.Invoke(() =>
+                        {
+                            progressBar.Close();
+
+                            frmMessageBox msg = new frmMessageBox { BoxTitle = "Inspection Management System", Message = "Daily Meeting Not Saved Properly. Try Again Later" , SubmitText = "Ok", CancelText = "Cancel" };
+                            msg.ShowDialog();
+                        });
                     }
                     finally
                     {
@@ -2485,8 +2509,8 @@ WHERE j.JobNo = @JobNo
         }
         /// <summary>
         /// Rejects a From date later than the To date, comparing dates only, so equal days and
-        /// open-ended ranges pass. This reload calls LoadData() with an empty keyword, so the
-        /// current Keyword is not applied here, whereas ExecuteClearDateFilter passes Keyword.
+        /// open-ended ranges pass. This reload passes the current Keyword, as
+        /// ExecuteClearDateFilter does.
         /// </summary>
         private void ExecuteApplyDateFilter   (object obj) {
             // Validate: DateFrom must not be after DateTo
@@ -2502,7 +2526,7 @@ WHERE j.JobNo = @JobNo
                 }.ShowDialog();
                 return;
             }
-            LoadData();
+            LoadData(Keyword);
         }
         /// <summary>
         /// Clears the filter and reloads with the current Keyword, so the text search survives the
