@@ -163,6 +163,10 @@ namespace LiftingGear_Windows.ViewModels
                 var dateFilterActive = DateFilter != null && DateFilter.IsFilterActive;
                 var dateFrom = DateFilter?.DateFrom;
                 var dateTo = DateFilter?.DateTo;
+                // Each load takes a new generation number. An older load, and its thumbnail work,
+                // sees a different number and drops its result, so a slow load cannot overwrite
+                // the list or a row of a newer one.
+                var generation = Interlocked.Increment(ref _thumbGeneration);
 
                 var loaded = await Task.Run(() =>
                 {
@@ -243,8 +247,8 @@ namespace LiftingGear_Windows.ViewModels
                         {
                             DateTime? recordDate = null;
                             if (!string.IsNullOrWhiteSpace(model.InspectionDate)
-                                && DateTime.TryParse(model.InspectionDate, CultureInfo.InvariantCulture,
-                                                     DateTimeStyles.None, out var parsed))
+                                && DateTime.TryParseExact(model.InspectionDate, "dd-MM-yyyy", CultureInfo.InvariantCulture,
+                                                     DateTimeStyles.AllowWhiteSpaces, out var parsed))
                                 recordDate = parsed;
                             else if (model.LastInspDate.HasValue)
                                 recordDate = model.LastInspDate;
@@ -331,16 +335,12 @@ namespace LiftingGear_Windows.ViewModels
                     return result;
                 });
 
-                // Each load takes a new generation number. Thumbnail work from an older load sees
-                // a different number and drops its result, so a slow download cannot overwrite a
-                // row of a newer list.
-                var generation = Interlocked.Increment(ref _thumbGeneration);
-
                 var pendingPhotos = new List<Tuple<HLLItemInspectionModel, string>>();
                 // Every row first gets one shared placeholder so the list can show before any
                 // thumbnail arrives.
                 await Application.Current.Dispatcher.InvokeAsync(() =>
                 {
+                    if (generation != _thumbGeneration) return;
                     var list = new List<HLLItemInspectionModel>();
                     var placeholder = CommonMethods.GetBitmapImage("", false);
                     foreach (var pair in loaded)
