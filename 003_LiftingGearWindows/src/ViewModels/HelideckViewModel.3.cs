@@ -559,10 +559,18 @@ namespace LiftingGear_Windows.ViewModels
             string thumbPath = Path.Combine(thumbFolder, baseName + "_thumb.png");
             // The Bitmap is disposed after the thumbnail is saved, which releases its hold on the
             // photo file.
-            using(var originalImage = new Bitmap(destPath))
+            try
             {
-                var thumb = CommonMethods.resizeImage(originalImage, new System.Windows.Size(200, 200));
-                thumb.Save(thumbPath, System.Drawing.Imaging.ImageFormat.Png);
+                using(var originalImage = new Bitmap(destPath))
+                using(var thumb = CommonMethods.resizeImage(originalImage, new System.Windows.Size(200, 200)))
+                {
+                    thumb.Save(thumbPath, System.Drawing.Imaging.ImageFormat.Png);
+                }
+            }
+            catch(ArgumentException ex)
+            {
+                CommonMethods.LogError(ex.ToString(), "HelideckViewModel.AddPhoto");
+                return;
             }
 
             EnsurePictureSlots();
