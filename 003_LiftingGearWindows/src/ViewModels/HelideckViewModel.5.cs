@@ -53,13 +53,16 @@ namespace LiftingGear_Windows.ViewModels
                         return;
                     }
 
-                    // If a location row still matches the item's current LocationId, that row is
-                    // reselected. Otherwise the row with the highest LocalInternalLocationId is
-                    // taken as the newest.
-                    int previousLocationId = CurrentItem != null ? CurrentItem.LocationId : 0;
+                    // A row that was not in the list before the reload is taken as the new one.
+                    // Otherwise the row with the highest LocalInternalLocationId is taken as the
+                    // newest.
+                    var previousLocalIds = new HashSet<int>((Locations ?? new ObservableCollection<LocationModel>())
+                                        .Select(x => x.LocalInternalLocationId));
                     ReloadLocations();
                     var newlyAdded = (Locations ?? new ObservableCollection<LocationModel>())
-                                        .FirstOrDefault(x => x.InternalRigLocationId == previousLocationId)
+                                        .Where(x => !previousLocalIds.Contains(x.LocalInternalLocationId))
+                                        .OrderByDescending(x => x.LocalInternalLocationId)
+                                        .FirstOrDefault()
                                     ?? (Locations ?? new ObservableCollection<LocationModel>())
                                         .OrderByDescending(x => x.LocalInternalLocationId)
                                         .FirstOrDefault();
