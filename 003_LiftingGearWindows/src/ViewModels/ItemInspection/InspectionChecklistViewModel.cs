@@ -371,7 +371,7 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                     }
                 }
 
-                var promptResult = resultDAL.Get(new InspectionResultModel() { Id = _inspectionPrompt.PromptResult.Id })?.FirstOrDefault();
+                var promptResult = resultDAL.Get(new InspectionResultModel() { Id = _inspectionPrompt.PromptResult.Id })?.FirstOrDefault() ?? _inspectionPrompt.PromptResult;
 
                 CorrectiveActionDataModel DMcorrectiveAction = new CorrectiveActionDataModel();
             
