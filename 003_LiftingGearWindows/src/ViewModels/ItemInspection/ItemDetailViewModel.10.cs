@@ -370,8 +370,19 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
             {
                 // The thumbnail is drawn from a second load of the source file, with a target size
                 // of 200 by 200, and saved as PNG.
-                var img_thumb_bitmap = Classes.CommonMethods.resizeImage(new System.Drawing.Bitmap(filePath), new System.Windows.Size(200, 200));
-                img_thumb_bitmap.Save(thumb_image, System.Drawing.Imaging.ImageFormat.Png);
+                try
+                {
+                    using (var src_bitmap = new System.Drawing.Bitmap(filePath))
+                    using (var img_thumb_bitmap = Classes.CommonMethods.resizeImage(src_bitmap, new System.Windows.Size(200, 200)))
+                    {
+                        img_thumb_bitmap.Save(thumb_image, System.Drawing.Imaging.ImageFormat.Png);
+                    }
+                }
+                catch (ArgumentException ex)
+                {
+                    Classes.CommonMethods.LogError(ex.ToString(), "ItemDetailViewModel.AddPhoto()");
+                    return;
+                }
             }
             AddPhoto(index, filePath, thumb_image, img);
         }
