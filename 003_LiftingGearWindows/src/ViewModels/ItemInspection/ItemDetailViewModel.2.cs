@@ -129,7 +129,7 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                     {
                         // Replace removes every "()" in the name, not only the trailing one, and
                         // Trim drops the space left before it.
-                        if (manufacturer.ManufactureName.Contains("()"))
+                        if (!string.IsNullOrEmpty(manufacturer.ManufactureName) && manufacturer.ManufactureName.Contains("()"))
                             manufacturer.ManufactureName = manufacturer.ManufactureName.Replace("()", "").Trim();
                     }
 
@@ -170,13 +170,13 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                     // case-sensitive. Any other type gets an empty media collection.
                     switch (value.Name)
                     {
-                        case "Bridge and Gantry Crane":
+                        case "Bridge and Gantry Crane" when CurrentItem != null:
                             CraneMedias = DisplayItemHelper.BuildDisplayList(itemType1Medias, value.ItemTypeID, CurrentItem.Id);
                             break;
-                        case "Lattice Boom Pedestal Crane":
+                        case "Lattice Boom Pedestal Crane" when CurrentItem != null:
                             CraneMedias = DisplayItemHelper.BuildDisplayList(itemType2Medias, value.ItemTypeID, CurrentItem.Id);
                             break;
-                        case "Knuckle Boom Crane":
+                        case "Knuckle Boom Crane" when CurrentItem != null:
                             CraneMedias = DisplayItemHelper.BuildDisplayList(itemType3Medias, value.ItemTypeID, CurrentItem.Id);
                             break;
                         default:
@@ -236,7 +236,7 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
 
                         foreach (var manufacturer in ManufacturersListTestVisual)
                         {
-                            if (manufacturer.ManufactureName.Contains("()"))
+                            if (!string.IsNullOrEmpty(manufacturer.ManufactureName) && manufacturer.ManufactureName.Contains("()"))
                                 manufacturer.ManufactureName = manufacturer.ManufactureName.Replace("()", "").Trim();
                         }
                     }
@@ -288,18 +288,18 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                         List<StandardModel> orderedStds = stds.OrderByDescending(x => x.CreatedOn).ToList();
 
                         StandardsMPI = orderedStds;
-                        // Ordering by CreatedOn descending makes First the newest standard. It is
-                        // pre-selected when no standard is set or the item belongs to another
-                        // type.
-                        if (orderedStds.Any() && (CurrentMpiItem.StandardId == 0 || CurrentMpiItem.ItemType != value.ItemTypeID))
-                        {
-                            CurrentMpiItem.StandardId = orderedStds.First().StandardID;
-                        }
-
                         if (CurrentMpiItem != null && value.ItemTypeID != CurrentMpiItem.ItemType)
                         {
                             CurrentMpiItem.ManufacturerId = 0;
                             CurrentMpiItem.StandardId = 0;
+                        }
+
+                        // Ordering by CreatedOn descending makes First the newest standard. It is
+                        // pre-selected when no standard is set or the item belongs to another
+                        // type.
+                        if (CurrentMpiItem != null && orderedStds.Any() && (CurrentMpiItem.StandardId == 0 || CurrentMpiItem.ItemType != value.ItemTypeID))
+                        {
+                            CurrentMpiItem.StandardId = orderedStds.First().StandardID;
                         }
 
                         // This query has only the manufactureId branch, so manufacturers linked to
@@ -308,7 +308,6 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
 
                         foreach (var manufacturer in ManufacturersListMPI)
                         {
-                            // Unlike the other loops, this one skips null or empty names.
                             if (!string.IsNullOrEmpty(manufacturer.ManufactureName) && manufacturer.ManufactureName.Contains("()"))
                             {
                                 manufacturer.ManufactureName = manufacturer.ManufactureName.Replace("()", "").Trim();
@@ -361,24 +360,24 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                     var orderedStds = stds.OrderByDescending(x => x.CreatedOn).ToList();
 
                     StandardsEddyCurrent = orderedStds;
-                    // The newest standard is pre-selected when none is set or the item type
-                    // differs.
-                    if (orderedStds.Any() && (CurrentEddyItem.StandardId == 0 || CurrentEddyItem.ItemType != value.ItemTypeID))
-                    {
-                        CurrentEddyItem.StandardId = orderedStds.First().StandardID;
-                    }
-
                     if (CurrentEddyItem != null && value.ItemTypeID != CurrentEddyItem.ItemType)
                     {
                         CurrentEddyItem.ManufacturerId = 0;
                         CurrentEddyItem.StandardId = 0;
                     }
 
+                    // The newest standard is pre-selected when none is set or the item type
+                    // differs.
+                    if (CurrentEddyItem != null && orderedStds.Any() && (CurrentEddyItem.StandardId == 0 || CurrentEddyItem.ItemType != value.ItemTypeID))
+                    {
+                        CurrentEddyItem.StandardId = orderedStds.First().StandardID;
+                    }
+
                     ManufacturersListEddyCurrent = SQLite.GetAll<ManufacturerModel>("", query);
 
                     foreach (var manufacturer in ManufacturersListEddyCurrent)
                     {
-                        if (manufacturer.ManufactureName.Contains("()"))
+                        if (!string.IsNullOrEmpty(manufacturer.ManufactureName) && manufacturer.ManufactureName.Contains("()"))
                             manufacturer.ManufactureName = manufacturer.ManufactureName.Replace("()", "").Trim();
                     }
                 }
@@ -401,17 +400,17 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                     });
                     List<StandardModel> orderedStds = stds.OrderByDescending(x => x.CreatedOn).ToList();
                     StandardsDyePen = orderedStds;
-                    // The newest standard is pre-selected when none is set or the item type
-                    // differs.
-                    if (orderedStds.Any() && (CurrentDyePenItem.StandardId == 0 || CurrentDyePenItem.ItemType != value.ItemTypeID))
-                    {
-                        CurrentDyePenItem.StandardId = orderedStds.First().StandardID;
-                    }
-
                     if (CurrentDyePenItem != null && value.ItemTypeID != CurrentDyePenItem.ItemType)
                     {
                         CurrentDyePenItem.ManufacturerId = 0;
                         CurrentDyePenItem.StandardId = 0;
+                    }
+
+                    // The newest standard is pre-selected when none is set or the item type
+                    // differs.
+                    if (CurrentDyePenItem != null && orderedStds.Any() && (CurrentDyePenItem.StandardId == 0 || CurrentDyePenItem.ItemType != value.ItemTypeID))
+                    {
+                        CurrentDyePenItem.StandardId = orderedStds.First().StandardID;
                     }
 
                     // As with MPI, only the manufactureId branch is used here, so LocalManId links
@@ -420,7 +419,7 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
 
                     foreach (var manufacturer in ManufacturersListDyePen)
                     {
-                        if (manufacturer.ManufactureName.Contains("()"))
+                        if (!string.IsNullOrEmpty(manufacturer.ManufactureName) && manufacturer.ManufactureName.Contains("()"))
                             manufacturer.ManufactureName = manufacturer.ManufactureName.Replace("()", "").Trim();
                     }
                 }
@@ -442,17 +441,17 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                     List<StandardModel> orderedStds = stds.OrderByDescending(x => x.CreatedOn).ToList();
 
                     StandardsVisual = orderedStds;
-                    // Unlike MPI and Eddy Current, this always overwrites the visual item's
-                    // standard with the newest one whenever any standards exist.
-                    if (orderedStds.Any())
-                    {
-                        CurrentVisualItem.StandardId = orderedStds.First().StandardID;
-                    }
-
                     if (CurrentVisualItem != null && value.ItemTypeID != CurrentVisualItem.ItemType)
                     {
                         CurrentVisualItem.ManufacturerId = 0;
                         CurrentVisualItem.StandardId = 0;
+                    }
+
+                    // Unlike MPI and Eddy Current, this always overwrites the visual item's
+                    // standard with the newest one whenever any standards exist.
+                    if (CurrentVisualItem != null && orderedStds.Any())
+                    {
+                        CurrentVisualItem.StandardId = orderedStds.First().StandardID;
                     }
 
                     // Only the manufactureId branch is used, so LocalManId links are not listed
@@ -461,7 +460,7 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
 
                     foreach (var manufacturer in ManufacturersListVisual)
                     {
-                        if (manufacturer.ManufactureName.Contains("()"))
+                        if (!string.IsNullOrEmpty(manufacturer.ManufactureName) && manufacturer.ManufactureName.Contains("()"))
                             manufacturer.ManufactureName = manufacturer.ManufactureName.Replace("()", "").Trim();
                     }
                 }
@@ -482,17 +481,17 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                     });
                     List<StandardModel> orderedStds = stds.OrderByDescending(x => x.CreatedOn).ToList();
                     StandardsUltraSonic = orderedStds;
-                    // This always overwrites the ultrasonic item's standard with the newest one
-                    // whenever any standards exist.
-                    if (orderedStds.Any())
-                    {
-                        CurrentUltraSonicItem.StandardId = orderedStds.First().StandardID;
-                    }
-
                     if (CurrentUltraSonicItem != null && value.ItemTypeID != CurrentUltraSonicItem.ItemType)
                     {
                         CurrentUltraSonicItem.ManufacturerId = 0;
                         CurrentUltraSonicItem.StandardId = 0;
+                    }
+
+                    // This always overwrites the ultrasonic item's standard with the newest one
+                    // whenever any standards exist.
+                    if (CurrentUltraSonicItem != null && orderedStds.Any())
+                    {
+                        CurrentUltraSonicItem.StandardId = orderedStds.First().StandardID;
                     }
 
                     // Only the manufactureId branch is used, so LocalManId links are not listed
@@ -501,7 +500,7 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
 
                     foreach (var manufacturer in ManufacturersListUltraSonic)
                     {
-                        if (manufacturer.ManufactureName.Contains("()"))
+                        if (!string.IsNullOrEmpty(manufacturer.ManufactureName) && manufacturer.ManufactureName.Contains("()"))
                             manufacturer.ManufactureName = manufacturer.ManufactureName.Replace("()", "").Trim();
                     }
                 }
@@ -544,24 +543,24 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                     List<StandardModel> orderedStds = stds.OrderByDescending(x => x.CreatedOn).ToList();
 
                     StandardsRejected = orderedStds;
-                    // The newest standard is pre-selected when none is set or the item type
-                    // differs.
-                    if (orderedStds.Any() && (CurrentRejectedItem.StandardId == 0 || CurrentRejectedItem.ItemType != value.ItemTypeID))
-                    {
-                        CurrentRejectedItem.StandardId = orderedStds.First().StandardID;
-                    }
-
                     if (CurrentRejectedItem != null && value.ItemTypeID != CurrentRejectedItem.ItemType)
                     {
                         CurrentRejectedItem.ManufacturerId = 0;
                         CurrentRejectedItem.StandardId = 0;
                     }
 
+                    // The newest standard is pre-selected when none is set or the item type
+                    // differs.
+                    if (CurrentRejectedItem != null && orderedStds.Any() && (CurrentRejectedItem.StandardId == 0 || CurrentRejectedItem.ItemType != value.ItemTypeID))
+                    {
+                        CurrentRejectedItem.StandardId = orderedStds.First().StandardID;
+                    }
+
                     ManufacturersListRejected = SQLite.GetAll<ManufacturerModel>("", query);
 
                     foreach (var manufacturer in ManufacturersListRejected)
                     {
-                        if (manufacturer.ManufactureName.Contains("()"))
+                        if (!string.IsNullOrEmpty(manufacturer.ManufactureName) && manufacturer.ManufactureName.Contains("()"))
                             manufacturer.ManufactureName = manufacturer.ManufactureName.Replace("()", "").Trim();
                     }
                 }
