@@ -64,19 +64,19 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                     StandardsQuarantine = afterUpdate.ToList();
 
 
-                    // A default standard is picked when the record has none yet or belongs to
-                    // another item type.
-                    if (StandardsQuarantine.Any() && (CurrentQuarantineItem.StandardId == 0||CurrentQuarantineItem.ItemType != value.ItemTypeID))
-                    {
-                        CurrentQuarantineItem.StandardId = StandardsQuarantine.First().StandardID;
-                    }
-
                     // When the record's item type differs from the selected one, its manufacturer
-                    // and standard both end at 0, even if a default standard was set just above.
+                    // and standard are cleared first.
                     if (CurrentQuarantineItem != null && value.ItemTypeID != CurrentQuarantineItem.ItemType)
                     {
                         CurrentQuarantineItem.ManufacturerId = 0;
                         CurrentQuarantineItem.StandardId = 0;
+                    }
+
+                    // A default standard is picked when the record has none yet or belongs to
+                    // another item type.
+                    if (StandardsQuarantine.Any() && CurrentQuarantineItem != null && (CurrentQuarantineItem.StandardId == 0||CurrentQuarantineItem.ItemType != value.ItemTypeID))
+                    {
+                        CurrentQuarantineItem.StandardId = StandardsQuarantine.First().StandardID;
                     }
 
 
@@ -91,7 +91,7 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                         // A manufacturer with an empty address comes back as "Name()" from the
                         // query's concatenation, e.g. "Hoist" with address "" gives "Hoist()",
                         // shown as "Hoist".
-                        if (item.ManufactureName.Contains("()"))
+                        if (!string.IsNullOrEmpty(item.ManufactureName) && item.ManufactureName.Contains("()"))
                             item.ManufactureName = item.ManufactureName.Replace("()", "").Trim();
                     }
                 }
