@@ -235,7 +235,7 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
             Statuses = SQLiteManager.SQLite.GetDistinct("SELECT DISTINCT Status FROM ITEMMASTER WHERE Status != ''");
 
             Criterias = new List<string>();
-            Criterias = SQLiteManager.SQLite.GetDistinct("SELECT DISTINCT Status AND AcceptCriteria FROM ITEMMASTER WHERE Status != '' AND AcceptCriteria !=''");
+            Criterias = SQLiteManager.SQLite.GetDistinct("SELECT DISTINCT AcceptCriteria FROM ITEMMASTER WHERE Status != '' AND AcceptCriteria !=''");
 
             // Built-in defaults are appended after the stored values, only when missing, so no
             // value is listed twice. The check is case-sensitive, so a stored "accepted" does not
