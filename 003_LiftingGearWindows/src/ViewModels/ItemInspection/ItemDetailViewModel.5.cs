@@ -274,8 +274,9 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
             if (!categoryIds.Any())
                 return new List<InspectionUnitModel>();
 
-            // Only the first matching category's units are loaded, even when several names match.
-            var units = new InspectionUnit().Get(new InspectionUnitModel { CategoryId = categoryIds.FirstOrDefault() });
+            // Units of every matching category are loaded.
+            var units = categoryIds
+                .SelectMany(id => new InspectionUnit().Get(new InspectionUnitModel { CategoryId = id }));
 
             return units
                 .OrderBy(u => u.UnitSerialNumber, new CustomUnitComparer())
