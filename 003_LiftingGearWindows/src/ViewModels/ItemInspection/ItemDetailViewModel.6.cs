@@ -218,7 +218,7 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                     Itm = SelectedItemType;
                     // Case 0 makes the first selected category current. This persists, so later
                     // switches on CurrentCategory take the branch for that category.
-                    CurrentCategory = SelectedCategories.FirstOrDefault().CategoryId;
+                    CurrentCategory = SelectedCategories.FirstOrDefault()?.CategoryId ?? 0;
                     break;
 
                 case 1:
@@ -419,6 +419,8 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                     break;
 
                 case 1051:
+                    if (SelectedItemType == null)
+                        break;
                     query = @" select ManufactureId, manufacturename || '(' || address || ')' as ManufactureName, Address, ItemtypeId, SyncId, IsUpdated, IsDeleted, Id from manufacturer where (ManufactureId != 0 and ManufactureId in (select manufacturerid from item_type_manufacturer where itemtypeid = " + SelectedItemType.ItemTypeID.ToString() + "))or (ManufactureId = 0 and Id in \r\n" +
                   "              (select LocalManId \r\n" +
                   "               from item_type_manufacturer \r\n" +
