@@ -35,7 +35,7 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
             switch (CurrentCategory)
             {
                 case 0:
-                    CurrentCategory = SelectedCategories.FirstOrDefault().CategoryId;
+                    CurrentCategory = SelectedCategories?.FirstOrDefault()?.CategoryId ?? 0;
                     break;
                 case 1:
                     CurrentItem = new ItemInspectionDataModel();
@@ -72,15 +72,15 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                 case 6:
                     break;
             }
-            // This is empty when no category is selected. It is used only for the MPI, dye pen and
-            // visual standard check further down.
+            // This is empty when no category is selected. It is used for the category name checks
+            // further down.
             string categoryName = SelectedCategories?.FirstOrDefault()?.CategoryName ?? string.Empty;
 
             // Pictures are required except for rejected, quarantine, test & visual and rope access items
-            if (!SelectedCategories.FirstOrDefault().CategoryName.Contains("Rejected Items")
-                && !SelectedCategories.FirstOrDefault().CategoryName.Contains("Quarantine Items")
-                && !SelectedCategories.FirstOrDefault().CategoryName.Contains("Test & Visual Items")
-                     && !SelectedCategories.FirstOrDefault().CategoryName.Contains("Rope Access Inspection"))
+            if (!categoryName.Contains("Rejected Items")
+                && !categoryName.Contains("Quarantine Items")
+                && !categoryName.Contains("Test & Visual Items")
+                     && !categoryName.Contains("Rope Access Inspection"))
             {
                 // Contains is an ordinal, case-sensitive substring match, so any category whose
                 // name includes one of the four names is exempt. A null picture list counts the
@@ -178,13 +178,13 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                 }
                 return;
             }
-            else if (!(!SelectedCategories.FirstOrDefault().CategoryName.Contains("Test & Visual Items") &&
-                    !SelectedCategories.FirstOrDefault().CategoryName.Contains("Eddy Current Items") &&
-                    !SelectedCategories.FirstOrDefault().CategoryName.Contains("Quarantine Items") &&
-                     !SelectedCategories.FirstOrDefault().CategoryName.Contains("Rejected Items") &&
-                     !SelectedCategories.FirstOrDefault().CategoryName.Contains("Rope Access Inspection")
-                      && !SelectedCategories.FirstOrDefault().CategoryName.Contains("MPI Items") && !SelectedCategories.FirstOrDefault().CategoryName.Contains("Dye pen Items"))
-                      || SelectedCategories.FirstOrDefault().CategoryName.Contains("Visual Inspection Items"))
+            else if (!(!categoryName.Contains("Test & Visual Items") &&
+                    !categoryName.Contains("Eddy Current Items") &&
+                    !categoryName.Contains("Quarantine Items") &&
+                     !categoryName.Contains("Rejected Items") &&
+                     !categoryName.Contains("Rope Access Inspection")
+                      && !categoryName.Contains("MPI Items") && !categoryName.Contains("Dye pen Items"))
+                      || categoryName.Contains("Visual Inspection Items"))
             {
                 // This branch is entered when the category name contains any of the listed names,
                 // Visual Inspection Items included, so manufacturer and standard are checked for
@@ -554,7 +554,7 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                                     CurrentItem.ItemId = syncedItem.ItemId;
 
                                     // Update Corrective Actions ItemID after item sync (for new items)
-                                    if (isNewItem && CurrentItem.CorrectiveActionDataModel != null)
+                                    if (isNewItem && CurrentItem.CorrectiveActionDataModel?.CorActionModel?.CriticalityId > 0)
                                     {
                                         var caModel = CurrentItem.CorrectiveActionDataModel.CorActionModel;
                                         caModel.ItemID = CurrentItem.ItemId;
@@ -663,7 +663,7 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                                     CurrentItem.Id = model.Id; // Ensure local ID is also properly set
 
                                     // Save Crane Lifting Inspection Media data after all tasks are completed
-                                    if (SelectedCategories.FirstOrDefault().CategoryId == 10)
+                                    if (SelectedCategories?.FirstOrDefault()?.CategoryId == 10)
                                     {
                                         // Crane lifting media for category 10 is saved on the UI
                                         // thread after the sync outcome is known, in both the
@@ -718,7 +718,7 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                                     // Category 1023 stays on the form with CurrentItem reloaded
                                     // from VIEW_INSPECTIONITEMS. Other categories raise
                                     // OnCompleted with the model read again.
-                                    if (SelectedCategories.FirstOrDefault().CategoryId == 1023)
+                                    if (SelectedCategories?.FirstOrDefault()?.CategoryId == 1023)
                                         CurrentItem = Zentanor.CodeBlocks.SQLiteManager.SQLite.GetAll<ItemInspectionDataModel>("", $"SELECT * FROM VIEW_INSPECTIONITEMS WHERE Id = {model.Id}").FirstOrDefault();
                                     else
                                         OnCompleted?.Invoke(model, null);
@@ -735,7 +735,7 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                                     CurrentItem.Id = model.Id; // Ensure local ID is also properly set
 
                                     // Save Crane Lifting Inspection Media data locally
-                                    if (SelectedCategories.FirstOrDefault().CategoryId == 10)
+                                    if (SelectedCategories?.FirstOrDefault()?.CategoryId == 10)
                                     {
                                         if (CurrentItem.CraneLMediaList != null && CurrentItem.CraneLMediaList.Count > 0)
                                         {
@@ -766,7 +766,7 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                                         OpenCorrectiveActionForItem(CurrentItem);
                                     }
 
-                                    if (SelectedCategories.FirstOrDefault().CategoryId == 1023)
+                                    if (SelectedCategories?.FirstOrDefault()?.CategoryId == 1023)
                                         CurrentItem = Zentanor.CodeBlocks.SQLiteManager.SQLite.GetAll<ItemInspectionDataModel>("", $"SELECT * FROM VIEW_INSPECTIONITEMS WHERE Id = {model.Id}").FirstOrDefault();
                                     else
                                         OnCompleted?.Invoke(model, null);
@@ -774,6 +774,20 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                                 });
                                 #endregion
                             }
+                        }
+                        else
+                        {
+                            Application.Current.Dispatcher.Invoke(() =>
+                            {
+                                progressBar.Close();
+                                frmMessageBox fbox = new frmMessageBox();
+                                fbox.Message = "The item could not be saved.";
+                                fbox.BoxTitle = "Inspection Management System";
+                                fbox.SubmitText = "Ok";
+                                fbox.CancelText = "Cancel";
+                                fbox.ShowDialog();
+                                CanSave = true;
+                            });
                         }
                     }
                     catch (Exception ex)
