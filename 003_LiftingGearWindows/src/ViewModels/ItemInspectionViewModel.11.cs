@@ -709,7 +709,7 @@ namespace LiftingGear_Windows.ViewModels
                                 Qualification = reader["Qualification"]?.ToString(),
                                 SignatureUrl = reader["SignatureUrl"]?.ToString(),
                                 TotaHours = reader["TotalHrs"] != DBNull.Value
-                                    ? Convert.ToDecimal(reader["TotalHrs"])
+                                    ? Convert.ToDecimal(reader["TotalHrs"], System.Globalization.CultureInfo.InvariantCulture)
                                     : 0m,
                                 SingImageBinary = reader["SingImageBinary"] != DBNull.Value
                                     ? (byte[])reader["SingImageBinary"]
@@ -754,7 +754,7 @@ namespace LiftingGear_Windows.ViewModels
         {
             Phrase phrase = new Phrase();
 
-            string png = isChecked ? "crosscheck.png" : "check.png";
+            string png = isChecked ? "check.png" : "crosscheck.png";
             string path = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets", png);
 
             // When the icon file is absent, a box glyph is drawn in its place, so the cell is
