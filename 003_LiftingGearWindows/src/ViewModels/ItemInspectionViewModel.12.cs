@@ -225,7 +225,7 @@ namespace LiftingGear_Windows.ViewModels
             // ---------------- Center Section: Title -----------------
             PdfPCell titleCell = new PdfPCell();
             titleCell.HorizontalAlignment = Element.ALIGN_CENTER;
-            titleCell.VerticalAlignment = Element.ALIGN_CENTER;
+            titleCell.VerticalAlignment = Element.ALIGN_MIDDLE;
             titleCell.BorderColor = iTextSharp.text.BaseColor.Black;
             titleCell.BorderWidth = 1.5f;
             Phrase titlePhrase = new Phrase(title, new iTextSharp.text.Font(iTextSharp.text.Font.HELVETICA, 14, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black));
