@@ -186,12 +186,14 @@ namespace LiftingGear_Windows.ViewModels
                                     frmProgressBar.Progress = progress;
                                 });
                                 slnumber++;
+                                currentIndex++;
                             }
                             // The table is laid out and split across pages only when it is added
                             // here, after every row is in it. HeaderRows is not set, so the column
                             // titles print once, at the start of the table, and not on each later
                             // page.
                             document.Add(table);
+                            document.Close();
                             // Closing the progress window, showing the result and opening the file
                             // all happen inside one synchronous Invoke on the UI thread. The
                             // worker does not continue past this call until the message box is
@@ -266,9 +268,11 @@ namespace LiftingGear_Windows.ViewModels
                                     frmProgressBar.Progress = progress;
                                 });
                                 slnumber++;
+                                currentIndex++;
 
                             }
                             document.Add(table);
+                            document.Close();
                             Application.Current.Dispatcher.Invoke(() =>
                             {
                                 // Close the progress bar window
@@ -322,6 +326,7 @@ namespace LiftingGear_Windows.ViewModels
                             // AddDataRows receives the filtered, ordered list, not OriginalList.
                             AddDataRows(table, orderedData, isTestItemsRegister, isVisualItemsRegister);
                             document.Add(table);
+                            document.Close();
 
                             Application.Current.Dispatcher.Invoke(() =>
                             {
@@ -451,10 +456,12 @@ namespace LiftingGear_Windows.ViewModels
                                 {
                                     frmProgressBar.Progress = progress;
                                 });
+                                currentIndex++;
 
 
                             }
                             document.Add(table);
+                            document.Close();
                             Application.Current.Dispatcher.Invoke(() =>
                             {
                                 // Close the progress bar window
@@ -569,6 +576,7 @@ namespace LiftingGear_Windows.ViewModels
                                 currentIndex++;
                             }
                             document.Add(table);
+                            document.Close();
                             Application.Current.Dispatcher.Invoke(() =>
                             {
                                 frmProgressBar.Close();
@@ -666,6 +674,7 @@ namespace LiftingGear_Windows.ViewModels
                                 currentIndex++;
                             }
                             document.Add(table);
+                            document.Close();
                             Application.Current.Dispatcher.Invoke(() =>
                             {
                                 frmProgressBar.Close();
@@ -777,10 +786,12 @@ namespace LiftingGear_Windows.ViewModels
                                 {
                                     frmProgressBar.Progress = progress;
                                 });
+                                currentIndex++;
 
 
                             }
                             document.Add(table);
+                            document.Close();
                             Application.Current.Dispatcher.Invoke(() =>
                             {
                                 // Close the progress bar window
@@ -885,10 +896,12 @@ namespace LiftingGear_Windows.ViewModels
                                 {
                                     frmProgressBar.Progress = progress;
                                 });
+                                currentIndex++;
 
 
                             }
                             document.Add(table);
+                            document.Close();
                             Application.Current.Dispatcher.Invoke(() =>
                             {
                                 // Close the progress bar window
@@ -982,10 +995,12 @@ namespace LiftingGear_Windows.ViewModels
                                 {
                                     frmProgressBar.Progress = progress;
                                 });
+                                currentIndex++;
 
 
                             }
                             document.Add(table);
+                            document.Close();
                             Application.Current.Dispatcher.Invoke(() =>
                             {
                                 // Close the progress bar window
@@ -1089,10 +1104,12 @@ namespace LiftingGear_Windows.ViewModels
                                 {
                                     frmProgressBar.Progress = progress;
                                 });
+                                currentIndex++;
 
 
                             }
                             document.Add(table);
+                            document.Close();
                             Application.Current.Dispatcher.Invoke(() =>
                             {
                                 // Close the progress bar window
@@ -1166,10 +1183,12 @@ namespace LiftingGear_Windows.ViewModels
                                 {
                                     frmProgressBar.Progress = progress;
                                 });
+                                currentIndex++;
 
 
                             }
                             document.Add(table);
+                            document.Close();
                             Application.Current.Dispatcher.Invoke(() =>
                             {
                                 // Close the progress bar window
@@ -1244,10 +1263,12 @@ namespace LiftingGear_Windows.ViewModels
                                 {
                                     frmProgressBar.Progress = progress;
                                 });
+                                currentIndex++;
 
 
                             }
                             document.Add(table);
+                            document.Close();
                             Application.Current.Dispatcher.Invoke(() =>
                             {
                                 // Close the progress bar window
@@ -1337,10 +1358,12 @@ namespace LiftingGear_Windows.ViewModels
                                 {
                                     frmProgressBar.Progress = progress;
                                 });
+                                currentIndex++;
 
 
                             }
                             document.Add(table);
+                            document.Close();
                             Application.Current.Dispatcher.Invoke(() =>
                             {
                                 // Close the progress bar window
@@ -1414,10 +1437,12 @@ namespace LiftingGear_Windows.ViewModels
                                 {
                                     frmProgressBar.Progress = progress;
                                 });
+                                currentIndex++;
 
 
                             }
                             document.Add(table);
+                            document.Close();
                             Application.Current.Dispatcher.Invoke(() =>
                             {
                                 // Close the progress bar window
@@ -1485,10 +1510,12 @@ namespace LiftingGear_Windows.ViewModels
                                 {
                                     frmProgressBar.Progress = progress;
                                 });
+                                currentIndex++;
 
 
                             }
                             document.Add(table);
+                            document.Close();
                             Application.Current.Dispatcher.Invoke(() =>
                             {
                                 // Close the progress bar window
@@ -1513,12 +1540,17 @@ namespace LiftingGear_Windows.ViewModels
                         // Any exception from any branch lands here with its message, whether it
                         // comes from file creation, image loading or a value conversion, and the
                         // export stops.
-                        MessageBox.Show("Error while exporting data: " + ex.Message, "Error");
+                        Application.Current.Dispatcher.Invoke(() =>
+                        {
+                            frmProgressBar.Close();
+                            MessageBox.Show("Error while exporting data: " + ex.Message, "Error");
+                        });
                     }
                     finally
                     {
                         // Close runs on success and failure alike. It finishes the PDF and
-                        // releases the output file opened by the FileStream above.
+                        // releases the output file opened by the FileStream above, unless an
+                        // earlier Close already did so.
                         document.Close();
                     }
                 });
