@@ -114,7 +114,7 @@ namespace LiftingGear_Windows.ViewModels
         }
 
         /// <summary>
-        /// Yields 15 widths when isVisual (7 + 2 + 2 + 1 + 3) and 12 otherwise (7 + 2 + 3). Widths
+        /// Yields 15 widths when isVisual (7 + 2 + 2 + 1 + 3) and 13 otherwise (7 + 2 + 1 + 3). Widths
         /// are relative, so only their proportions matter.
         /// </summary>
         private List<float> GetColumnWidths(bool isVisual)
@@ -126,8 +126,7 @@ namespace LiftingGear_Windows.ViewModels
 
             columnWidths.AddRange(new[] { 10f, 10f });
 
-            if (isVisual)
-                columnWidths.Add(10f);
+            columnWidths.Add(10f);
 
             columnWidths.AddRange(new[] { 13f, 10f, 10f });
 
@@ -162,7 +161,7 @@ namespace LiftingGear_Windows.ViewModels
             table.AddCell(CreateHeaderCell("Inspected On"));
 
             // Add "Due Date" header only when needed
-            if (isVisual || (!isTest && selectedCategory?.CategoryName == "Test & Visual Items"))
+            if (isVisual || !isTest)
             {
                 table.AddCell(CreateHeaderCell("Due Date"));
             }
@@ -213,7 +212,7 @@ namespace LiftingGear_Windows.ViewModels
                 table.AddCell(CreateDataCell(ParseDate(item.InspectDate)));
 
                 // Add due date only when needed
-                if (item.SubCategoryId == 1 || (!isTest && !isVisual))
+                if (isVisual || !isTest)
                 {
                     table.AddCell(CreateDataCell(ParseDate(item.DateNextThExam)));
                 }
