@@ -34,6 +34,7 @@ namespace LiftingGear_Windows.ViewModels
             CurrentModel = (ItemInspectionDataModel)obj;
 
             var model = CommonMethods.CopyTo<InspectionItemModel>(CurrentModel);
+            var current = CurrentModel;
 
             var progressBar = new frmProgressBar();
             progressBar.IsIndeterminate = true;
@@ -52,19 +53,19 @@ namespace LiftingGear_Windows.ViewModels
                     // The deletion record carries the server ItemId, not the local Id.
                     DeletedItem di = new DeletedItem() { Id = model.ItemId };
 
-                    if (CurrentModel.CategoryId == 1051)    // Containers
+                    if (current.CategoryId == 1051)    // Containers
                     {
                         var contDAL = new ContainerEquipDAL();
 
                         // The container children are read before the local delete because they
                         // cannot be found by local Id once it has run. Their server ids are needed
                         // further down for SyncDelete.
-                        var contItems = contDAL.GetByLocalItemId(CurrentModel.Id);
+                        var contItems = contDAL.GetByLocalItemId(current.Id);
                         // The local-id delete runs only for an item saved locally (Id > 0). The
                         // server-id delete runs only for an item that has been synced before
                         // (ItemId > 0).
-                        if (CurrentModel.Id > 0)
-                            contDAL.DeleteByLocalItemId(CurrentModel.Id);
+                        if (current.Id > 0)
+                            contDAL.DeleteByLocalItemId(current.Id);
 
                         if (model.ItemId > 0)
                             contDAL.DeleteByItemId(model.ItemId);
@@ -107,7 +108,7 @@ namespace LiftingGear_Windows.ViewModels
                     // the local delete has already gone through.
                     Application.Current.Dispatcher.Invoke(() =>
                     {
-                        ItemsCollection.Remove(CurrentModel);
+                        ItemsCollection.Remove(current);
                     });
                 }
                 else
@@ -118,7 +119,11 @@ namespace LiftingGear_Windows.ViewModels
                         new frmMessageBox() { Message = "Process Failed. Try Again Later", BoxTitle = "Inspection Management System", SubmitText = "Ok, Got It" , CancelText = "Cancel"}.ShowDialog();
                     });
                 }
-            });
+            }).ContinueWith(t => Application.Current.Dispatcher.Invoke(() =>
+            {
+                progressBar.Close();
+                new frmMessageBox() { Message = "Process Failed. Try Again Later", BoxTitle = "Inspection Management System", SubmitText = "Ok, Got It", CancelText = "Cancel" }.ShowDialog();
+            }), TaskContinuationOptions.OnlyOnFaulted);
         }
         /// <summary>
         /// The copy becomes a new record by clearing its identity. Id and ItemId are zeroed so the
@@ -172,14 +177,15 @@ namespace LiftingGear_Windows.ViewModels
             progressBar.Progress = 0;
             progressBar.Show();
             progressBar.Start();
+            var current = CurrentModel;
             Task.Factory.StartNew(() =>
             {
                 // The sub-category is found by its name.
-                CurrentModel.SubCategoryId = new DAL.SubCategory().Get(new SubCategoryModel() { Name = "Test Item Register" }).FirstOrDefault().Id;
+                current.SubCategoryId = new DAL.SubCategory().Get(new SubCategoryModel() { Name = "Test Item Register" }).FirstOrDefault().Id;
 
                 // The copy is taken after JobNo and SubCategoryId are set, so the saved record
                 // carries the new register.
-                var itemModel = CommonMethods.CopyTo<InspectionItemModel>(CurrentModel);
+                var itemModel = CommonMethods.CopyTo<InspectionItemModel>(current);
 
                 if (db.InsertUpdate(itemModel) > 0)
                 {
@@ -207,7 +213,7 @@ namespace LiftingGear_Windows.ViewModels
                     // already belongs to the other register.
                     Application.Current.Dispatcher.Invoke(() =>
                     {
-                        ItemsCollection.Remove(CurrentModel);
+                        ItemsCollection.Remove(current);
                     });
                 }
                 else
@@ -218,7 +224,11 @@ namespace LiftingGear_Windows.ViewModels
                         new frmMessageBox() { Message = "Process Failed. Try Again Later", BoxTitle = "Inspection Management System", SubmitText = "Ok, Got It", CancelText = "Cancel" }.ShowDialog();
                     });
                 }
-            });
+            }).ContinueWith(t => Application.Current.Dispatcher.Invoke(() =>
+            {
+                progressBar.Close();
+                new frmMessageBox() { Message = "Process Failed. Try Again Later", BoxTitle = "Inspection Management System", SubmitText = "Ok, Got It", CancelText = "Cancel" }.ShowDialog();
+            }), TaskContinuationOptions.OnlyOnFaulted);
         }
         /// <summary>
         /// This does the same as the move to the test register, but targets Visual Items Register.
@@ -239,11 +249,12 @@ namespace LiftingGear_Windows.ViewModels
             progressBar.Progress = 0;
             progressBar.Show();
             progressBar.Start();
+            var current = CurrentModel;
             Task.Factory.StartNew(() =>
             {
-                CurrentModel.SubCategoryId = new DAL.SubCategory().Get(new SubCategoryModel() { Name = "Visual Items Register" }).FirstOrDefault().Id;
+                current.SubCategoryId = new DAL.SubCategory().Get(new SubCategoryModel() { Name = "Visual Items Register" }).FirstOrDefault().Id;
 
-                var itemModel = CommonMethods.CopyTo<InspectionItemModel>(CurrentModel);
+                var itemModel = CommonMethods.CopyTo<InspectionItemModel>(current);
 
                 if (db.InsertUpdate(itemModel) > 0)
                 {
@@ -269,7 +280,7 @@ namespace LiftingGear_Windows.ViewModels
                     }
                     Application.Current.Dispatcher.Invoke(() =>
                     {
-                        ItemsCollection.Remove(CurrentModel);
+                        ItemsCollection.Remove(current);
                     });
                 }
                 else
@@ -280,7 +291,11 @@ namespace LiftingGear_Windows.ViewModels
                         new frmMessageBox() { Message = "Process Failed. Try Again Later", BoxTitle = "Inspection Management System", SubmitText = "Ok, Got It", CancelText = "Cancel" }.ShowDialog();
                     });
                 }
-            });
+            }).ContinueWith(t => Application.Current.Dispatcher.Invoke(() =>
+            {
+                progressBar.Close();
+                new frmMessageBox() { Message = "Process Failed. Try Again Later", BoxTitle = "Inspection Management System", SubmitText = "Ok, Got It", CancelText = "Cancel" }.ShowDialog();
+            }), TaskContinuationOptions.OnlyOnFaulted);
         }
         /// <summary>
         /// Items in the listed categories are refused before IsEditing is set, although
