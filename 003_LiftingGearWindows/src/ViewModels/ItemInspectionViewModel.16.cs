@@ -588,6 +588,7 @@ namespace LiftingGear_Windows.ViewModels
 
         private void MoveToPreviousPage(object obj)
         {
+            if (!EnsureNoUnsavedChanges("paging", false)) return;
             if (CurrentPage == null || CurrentPage.Data == null || CurrentPage.Index <= 1)
             {
                 return;
@@ -624,6 +625,7 @@ namespace LiftingGear_Windows.ViewModels
 
         private void MoveToNextPage(object obj)
         {
+            if (!EnsureNoUnsavedChanges("paging", false)) return;
             // An index equal to TotalPages means the last page is already shown.
             if (CurrentPage == null || CurrentPage.Data == null || CurrentPage.Index == CurrentPage.TotalPages)
             {
@@ -661,6 +663,7 @@ namespace LiftingGear_Windows.ViewModels
 
         private void MoveToLastPage(object obj)
         {
+            if (!EnsureNoUnsavedChanges("paging", false)) return;
             if (CurrentPage == null || CurrentPage.Data == null || CurrentPage.Index == CurrentPage.TotalPages)
             {
                 return;
