@@ -77,6 +77,8 @@ namespace LiftingGear_Windows.ViewModels
                 // at least 1 when this line runs.
                 if (totalItems <= 0) totalItems = 1;
                 int currentItem = 0;
+                try
+                {
                 // All layout work runs on a pool thread so the UI stays responsive. The document
                 // is only touched from this thread until the await returns and Close runs.
                 await Task.Run(() =>
@@ -633,10 +635,15 @@ namespace LiftingGear_Windows.ViewModels
                         });
                     }
                 });
+                }
+                finally
+                {
+                    progressBar.Close();
 
-                // Close runs only after the awaited loop has finished. It completes the last page
-                // and writes the PDF trailer; the using block then disposes the stream.
-                doc.Close();
+                    // Close runs only after the awaited loop has ended. It completes the last page
+                    // and writes the PDF trailer; the using block then disposes the stream.
+                    doc.Close();
+                }
             }
         }        
     }
