@@ -69,6 +69,7 @@ namespace LiftingGear_Windows.ViewModels
                 inspectionService.GetItemResultsByJobNumber(projectId, jobId, connection)
             );
             var filterResults = itemResults.Result;
+            connection.Dispose();
 
             // The loop below reads from OriginalList, so this replaces the list with the current
             // results before any page is built.
