@@ -121,15 +121,15 @@ namespace LiftingGear_Windows.ViewModels
           }
           else if (SelectedCategories.FirstOrDefault().CategoryId == (int)EnumManager.InspectionCategories.SlingAndShackleAssembly) // SlingAndShackleAssembly
           {
-            categoryWhereClause += "AND (CERTID LIKE '%" + value + "%' OR SERIALNO LIKE '%" + value + "%' OR ITEMTYPENAME LIKE '%" + value + "%' OR SAFELOAD LIKE '%" + value + "%' OR DEFECTS LIKE '%" + value + "%' OR DPIS LIKE '%" + value + "%' OR DESCRIPTION LIKE '%" + value + "%' OR ASSETID LIKE '%" + value + "%' OR ASSETID LIKE '%" + value + "%' OR ASSETID LIKE '%" + value + "%' OR QUANTITY LIKE '%" + value + "%')";
+            categoryWhereClause += "AND (CERTID LIKE '%" + value + "%' OR SERIALNO LIKE '%" + value + "%' OR ITEMTYPENAME LIKE '%" + value + "%' OR SAFELOAD LIKE '%" + value + "%' OR DEFECTS LIKE '%" + value + "%' OR DPIS LIKE '%" + value + "%' OR DESCRIPTION LIKE '%" + value + "%' OR ASSETID LIKE '%" + value + "%' OR LOCATIONNAME LIKE '%" + value + "%' OR ASSETID LIKE '%" + value + "%' OR QUANTITY LIKE '%" + value + "%')";
           }
           else if (SelectedCategories.FirstOrDefault().CategoryId == (int)EnumManager.InspectionCategories.IronRopeTagLine) // IronRopeTagLine
           {
-            categoryWhereClause += "AND (CERTID LIKE '%" + value + "%' OR SERIALNO LIKE '%" + value + "%'OR ITEMTYPENAME LIKE'" + value + "%' OR ModelNo LIKE '%" + value + "%' OR LocationName LIKE '%" + value + "%' OR ManufactureName LIKE '%" + value + "%' OR SafeLoad LIKE '%" + value + "%' OR WireRopeDia LIKE '%" + value + "%')";
+            categoryWhereClause += "AND (CERTID LIKE '%" + value + "%' OR SERIALNO LIKE '%" + value + "%' OR ITEMTYPENAME LIKE '%" + value + "%' OR ModelNo LIKE '%" + value + "%' OR LocationName LIKE '%" + value + "%' OR ManufactureName LIKE '%" + value + "%' OR SafeLoad LIKE '%" + value + "%' OR WireRopeDia LIKE '%" + value + "%')";
           }
           else if (SelectedCategories.FirstOrDefault().CategoryId == (int)EnumManager.InspectionCategories.FibreRopeTagLine) // FibreRopeTagLine
           {
-            categoryWhereClause += "AND (CERTID LIKE '%" + value + "%' OR SERIALNO LIKE '%" + value + "%'OR ITEMTYPENAME LIKE'" + value + "%' OR ModelNo LIKE '%" + value + "%' OR LocationName LIKE '%" + value + "%' OR ManufactureName LIKE '%" + value + "%' OR SafeLoad LIKE '%" + value + "%' OR WireRopeDia LIKE '%" + value + "%')";
+            categoryWhereClause += "AND (CERTID LIKE '%" + value + "%' OR SERIALNO LIKE '%" + value + "%' OR ITEMTYPENAME LIKE '%" + value + "%' OR ModelNo LIKE '%" + value + "%' OR LocationName LIKE '%" + value + "%' OR ManufactureName LIKE '%" + value + "%' OR SafeLoad LIKE '%" + value + "%' OR WireRopeDia LIKE '%" + value + "%')";
           }
           else if (SelectedCategories.FirstOrDefault().CategoryId == (int)EnumManager.InspectionCategories.BasketSling) // BasketSling
           {
@@ -141,7 +141,7 @@ namespace LiftingGear_Windows.ViewModels
           }
           else if (SelectedCategories.FirstOrDefault().CategoryId == (int)EnumManager.InspectionCategories.WebingTagLine) // Webing Tagline
           {
-            categoryWhereClause += "AND (CERTID LIKE '%" + value + "%' OR SerialNo LIKE '%" + value + "%'OR ITEMTYPENAME LIKE'" + value + "%' OR ModelNo LIKE '%" + value + "%')";
+            categoryWhereClause += "AND (CERTID LIKE '%" + value + "%' OR SerialNo LIKE '%" + value + "%' OR ITEMTYPENAME LIKE '%" + value + "%' OR ModelNo LIKE '%" + value + "%')";
           }
           else if (SelectedCategories.FirstOrDefault().CategoryId == (int)EnumManager.InspectionCategories.AirTest) // AirTest
           {
@@ -151,11 +151,11 @@ namespace LiftingGear_Windows.ViewModels
           }
           else if (SelectedCategories.FirstOrDefault().CategoryId == (int)EnumManager.InspectionCategories.DockChain) // Dock Chain
           {
-            categoryWhereClause += "AND (CERTID LIKE '%" + value + "%' OR SerialNo LIKE '%" + value + "%'OR ITEMTYPENAME LIKE'" + value + "%' OR LocationName LIKE '%" + value + "%')";
+            categoryWhereClause += "AND (CERTID LIKE '%" + value + "%' OR SerialNo LIKE '%" + value + "%' OR ITEMTYPENAME LIKE '%" + value + "%' OR LocationName LIKE '%" + value + "%')";
           }
           else if (SelectedCategories.FirstOrDefault().CategoryId == (int)EnumManager.InspectionCategories.CargoChain) // Cargo Chain
           {
-            categoryWhereClause += "AND (CERTID LIKE '%" + value + "%' OR SerialNo LIKE '%" + value + "%'OR ITEMTYPENAME LIKE'" + value + "%' OR LocationName LIKE '%" + value + "%')";
+            categoryWhereClause += "AND (CERTID LIKE '%" + value + "%' OR SerialNo LIKE '%" + value + "%' OR ITEMTYPENAME LIKE '%" + value + "%' OR LocationName LIKE '%" + value + "%')";
           }
         }
         // Keeps only the newest row per serial number, taking the highest Id as the newest. For
@@ -383,12 +383,12 @@ namespace LiftingGear_Windows.ViewModels
     }
 
     /// <summary>
-    /// Same prompt as EnsureNoUnsavedChanges but never throttled. An empty main grid returns true
-    /// straight away.
+    /// Same prompt as EnsureNoUnsavedChanges but never throttled. An empty main grid with no
+    /// unsaved container equipment lines returns true straight away.
     /// </summary>
     public bool CanNavigateAway(string actionName)
     {
-      if (ItemsCollection == null || ItemsCollection.Count == 0)
+      if ((ItemsCollection == null || ItemsCollection.Count == 0) && !HasUnsavedGridData())
       {
         return true;
       }
