@@ -114,10 +114,28 @@ namespace LiftingGear_Windows.ViewModels
             // WriteSelectedRows lays out by TotalWidth. WidthPercentage only applies when a table
             // is added through the document flow.
             table.TotalWidth = doc.PageSize.Width - doc.LeftMargin - doc.RightMargin;
-            // Rows are drawn as one block downward from tableTop (842 - 72 - 135 - 20 = 615).
-            // WriteSelectedRows starts no new page, so a long ItemsCollection runs toward the page
-            // bottom.
-            table.WriteSelectedRows(0, -1, doc.LeftMargin, tableTop, writer.DirectContent);
+            // Rows are drawn downward from tableTop (842 - 72 - 135 - 20 = 615).
+            // WriteSelectedRows starts no new page, so rows that would pass the bottom margin are
+            // written on a new page from its top margin.
+            int rowStart = 0;
+            float rowTop = tableTop;
+            while (rowStart < table.Size)
+            {
+                int rowEnd = rowStart;
+                float y = rowTop;
+                while (rowEnd < table.Size && (rowEnd == rowStart || y - table.GetRowHeight(rowEnd) >= doc.BottomMargin))
+                {
+                    y -= table.GetRowHeight(rowEnd);
+                    rowEnd++;
+                }
+                table.WriteSelectedRows(rowStart, rowEnd, doc.LeftMargin, rowTop, writer.DirectContent);
+                rowStart = rowEnd;
+                if (rowStart < table.Size)
+                {
+                    doc.NewPage();
+                    rowTop = doc.PageSize.Height - doc.TopMargin;
+                }
+            }
         }
         private float CalculateHeaderHeight244()
         {
@@ -147,6 +165,7 @@ namespace LiftingGear_Windows.ViewModels
                 // to go through the dispatcher.
                 Task.Factory.StartNew(() =>
                 {
+                    bool created = false;
                     try
                     {
                         // FileMode.Create replaces any existing file with the chosen name.
@@ -163,21 +182,24 @@ namespace LiftingGear_Windows.ViewModels
                             f.Close();
                             frmMessageBox msg = new frmMessageBox { Message = "PDF created successfully.", BoxTitle = "Inspection Management System", SubmitText = "Ok", CancelText = "Cancel" };
                             msg.ShowDialog();
-                            // Runs only after the confirmation box closes, because ShowDialog
-                            // blocks. On .NET Framework, Process.Start with a path opens it in the
-                            // program registered for that file type.
-                            Process.Start(saveFileDialog.FileName);
                         });
+                        created = true;
                        
                     }
                     catch (Exception ex)
                     {
+                        Application.Current.Dispatcher.Invoke(() => f.Close());
                         MessageBox.Show("Error while exporting data: " + ex.Message, "Error");
                     }
                     finally
                     {
                         // In finally so the document is closed whether writing finished or threw.
                         document.Close();
+                        // Runs only after the confirmation box closes, because ShowDialog
+                        // blocks. On .NET Framework, Process.Start with a path opens it in the
+                        // program registered for that file type.
+                        if (created)
+                            Process.Start(saveFileDialog.FileName);
                     }
                 });
             }
