@@ -118,6 +118,7 @@ namespace LiftingGear_Windows.ViewModels
             // Blank row
             PdfPCell blankCell = new PdfPCell(new Phrase(""));
             blankCell.FixedHeight = 120f;
+            blankCell.Colspan = 2;
             blankCell.BorderColor = BaseColor.Black;
             blankCell.BorderWidthLeft = 1;
             blankCell.BorderWidthRight = 1;
@@ -531,7 +532,7 @@ namespace LiftingGear_Windows.ViewModels
             cell1.HorizontalAlignment = Element.ALIGN_LEFT;
             nestedTable1.AddCell(cell1);
             PdfPCell cell2 = new PdfPCell(new Phrase(" Inspection Standard:" + data.InspectDate));
-            cell2.VerticalAlignment = Element.ALIGN_CENTER;
+            cell2.VerticalAlignment = Element.ALIGN_MIDDLE;
             cell2.HorizontalAlignment = Element.ALIGN_LEFT;
             nestedTable1.AddCell(cell2);
 
