@@ -82,7 +82,7 @@ namespace LiftingGear_Windows.ViewModels
             nestedTable.AddCell(cell1);
 
             PdfPCell cell2 = new PdfPCell(new Phrase("Report No:"));
-            cell2.VerticalAlignment = Element.ALIGN_CENTER;
+            cell2.VerticalAlignment = Element.ALIGN_MIDDLE;
             cell2.HorizontalAlignment = Element.ALIGN_LEFT;
             nestedTable.AddCell(cell2);
 
@@ -224,7 +224,7 @@ namespace LiftingGear_Windows.ViewModels
             table.TotalWidth = doc.PageSize.Width - doc.LeftMargin - doc.RightMargin;
 
             // Create the outer table with one column for rows
-            foreach (var item in ItemsCollection)
+            foreach (var item in new[] { data })
             {
                 // Create the inner table with two columns for cells
                 PdfPTable innerTable = new PdfPTable(2);
@@ -314,8 +314,6 @@ namespace LiftingGear_Windows.ViewModels
             // The result box sits 6 pt below the bottom of the picture table and is 80 pt tall.
             resultTable.WriteSelectedRows(0, -1, doc.LeftMargin, yPosition - table.TotalHeight - 6, writer.DirectContent);
 
-            resultTable.WriteSelectedRows(0, -1, doc.LeftMargin, yPosition - table.TotalHeight - 6, writer.DirectContent);
-
             // 90 = 6 pt gap + 80 pt result box + 4 pt gap. The inspector block starts just below
             // the result box.
             float yPosition2 = yPosition - table.TotalHeight - 90;
@@ -353,7 +351,6 @@ namespace LiftingGear_Windows.ViewModels
             imageTable1.TotalWidth = doc.PageSize.Width - doc.LeftMargin - doc.RightMargin;
 
             // Write the table to the document
-            imageTable1.WriteSelectedRows(0, -1, doc.LeftMargin, yPosition2, writer.DirectContent);
             imageTable1.WriteSelectedRows(0, -1, doc.LeftMargin, yPosition2, writer.DirectContent);
             // 170 = 90 to the inspector block + 70 pt inspector cells + 10 pt gap. With no items,
             // the picture table height is 0 and this lands at 550 - 170 = 380.
@@ -489,6 +486,11 @@ namespace LiftingGear_Windows.ViewModels
                     }
                     catch (Exception ex)
                     {
+                        if (document.IsOpen())
+                        {
+                            try { document.Close(); } catch (Exception) { }
+                        }
+                        Application.Current.Dispatcher.Invoke(() => progressBar.Close());
                         MessageBox.Show("Error while exporting data: " + ex.Message, "Error");
                     }
                 });
