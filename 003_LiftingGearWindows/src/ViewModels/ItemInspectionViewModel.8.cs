@@ -37,11 +37,23 @@ namespace LiftingGear_Windows.ViewModels
             if (dlg.ShowDialog() != true)
                 return;
 
+            var filteredList = ApplyDateFilterToList(OriginalList);
+            // A document without pages cannot be closed, so nothing is created when no item remains.
+            if (filteredList.Count == 0)
+            {
+                MessageBox.Show("No data available to export.");
+                return;
+            }
+
             // Create PDF document
             Document doc = new Document(PageSize.A4, 36, 36, 50, 36);
             // FileMode.Create overwrites an existing file of the same name. The writer must be
             // attached before doc.Open so all content is written to this stream.
-            PdfWriter writer = PdfWriter.GetInstance(doc, new FileStream(dlg.FileName, FileMode.Create));
+            FileStream fs = new FileStream(dlg.FileName, FileMode.Create);
+            PdfWriter writer = PdfWriter.GetInstance(doc, fs);
+            frmProgressBar progressBar = null;
+            try
+            {
 
             // Add watermark event
             writer.PageEvent = new CustomWatermarkEventHandler();
@@ -54,11 +66,11 @@ namespace LiftingGear_Windows.ViewModels
             Font smallBold = FontFactory.GetFont("Helvetica-Bold", 8);
             Font smallNormal = FontFactory.GetFont("Helvetica", 8);
 
-            frmProgressBar progressBar = new frmProgressBar();
+            progressBar = new frmProgressBar();
             progressBar.Progress = 0;
             progressBar.Show();
 
-            int totalItems = OriginalList.Count;
+            int totalItems = filteredList.Count;
             int currentItem = 0;
             // Page building runs off the UI thread. Anything touching WPF controls from inside
             // must go through the Dispatcher.
@@ -89,7 +101,6 @@ namespace LiftingGear_Windows.ViewModels
                     CommonMethods.LogError(ex.Message, "PDF Logo Load", false);
                 }
 
-                var filteredList = ApplyDateFilterToList(OriginalList);
                 foreach (var Item in filteredList)
                 {
                     // doc.Open already started the first page, so a new page is begun before every
@@ -520,6 +531,15 @@ namespace LiftingGear_Windows.ViewModels
             // Runs back on the UI thread after the await. Closing the document finishes the PDF
             // and closes the file stream, so it must come before the file is opened below.
             doc.Close();
+            }
+            catch (Exception ex)
+            {
+                progressBar?.Close();
+                try { if (doc.IsOpen()) doc.Close(); } catch (Exception) { }
+                fs.Dispose();
+                CommonMethods.LogError(ex.Message, "PDF Certificate", true);
+                return;
+            }
             // Set explicitly so the bar ends full whatever the per-item values reached.
             progressBar.Progress = 100;
             progressBar.Close();
