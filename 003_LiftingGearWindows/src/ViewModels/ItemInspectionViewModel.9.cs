@@ -44,7 +44,8 @@ namespace LiftingGear_Windows.ViewModels
              );
             // FileMode.Create overwrites a file that already has the chosen name. The stream is
             // not disposed here; it is released when the document is closed.
-            var writer = iTextSharp.text.pdf.PdfWriter.GetInstance(doc, new System.IO.FileStream(dlg.FileName, System.IO.FileMode.Create));
+            var fileStream = new System.IO.FileStream(dlg.FileName, System.IO.FileMode.Create);
+            var writer = iTextSharp.text.pdf.PdfWriter.GetInstance(doc, fileStream);
             // The page event is attached before Open so that it applies to every page, including
             // the first.
             writer.PageEvent = new CustomWatermarkEventHandler();
@@ -74,6 +75,8 @@ namespace LiftingGear_Windows.ViewModels
             // The document is built on a thread-pool thread so the progress window can repaint.
             // Everything that touches a window from inside this block has to go through its
             // Dispatcher.
+            try
+            {
             await Task.Run(async () =>
             {
                 // ===== PDF Generation =====
@@ -341,6 +344,25 @@ namespace LiftingGear_Windows.ViewModels
                 footerTable.AddCell(footerCell);
                 doc.Add(footerTable);
             });
+            }
+            catch (Exception ex)
+            {
+                CommonMethods.LogError(ex.Message, "PDF Visual Register");
+                progressBar.Close();
+                try
+                {
+                    doc.Close();
+                }
+                catch (Exception closeEx)
+                {
+                    CommonMethods.LogError(closeEx.Message, "PDF Visual Register");
+                }
+                finally
+                {
+                    fileStream.Dispose();
+                }
+                return;
+            }
 
             // Close runs after the background build has finished. It writes the rest of the PDF,
             // and with the writer's default settings it also closes the FileStream. The viewer
@@ -371,7 +393,8 @@ namespace LiftingGear_Windows.ViewModels
 
             // Rotated A4 is 842 x 595 pt. With 36 pt side margins, the table gets 770 pt of width.
             iTextSharp.text.Document doc = new iTextSharp.text.Document(iTextSharp.text.PageSize.A4.Rotate(), 36f, 36f, 50f, 36f);
-            var writer = iTextSharp.text.pdf.PdfWriter.GetInstance(doc, new System.IO.FileStream(dlg.FileName, System.IO.FileMode.Create));
+            var fileStream = new System.IO.FileStream(dlg.FileName, System.IO.FileMode.Create);
+            var writer = iTextSharp.text.pdf.PdfWriter.GetInstance(doc, fileStream);
             writer.PageEvent = new CustomWatermarkEventHandler();
             doc.Open();
 
@@ -395,6 +418,8 @@ namespace LiftingGear_Windows.ViewModels
             progressBar.Progress = 0;
             progressBar.Show();
 
+            try
+            {
             await Task.Run(async () =>
             {
                 // ===== PDF Generation =====
@@ -631,6 +656,25 @@ namespace LiftingGear_Windows.ViewModels
                 doc.Add(footerTable);
 
             });
+            }
+            catch (Exception ex)
+            {
+                CommonMethods.LogError(ex.Message, "PDF Test Register");
+                progressBar.Close();
+                try
+                {
+                    doc.Close();
+                }
+                catch (Exception closeEx)
+                {
+                    CommonMethods.LogError(closeEx.Message, "PDF Test Register");
+                }
+                finally
+                {
+                    fileStream.Dispose();
+                }
+                return;
+            }
 
             // Closing after the await finishes the PDF and releases the file before it is opened
             // below.
