@@ -106,7 +106,7 @@ namespace LiftingGear_Windows.ViewModels
         /// <summary>
         /// Selecting a tab picks an inspection category for the item. It loads that category's
         /// saved record, or builds a new draft from CurrentModel. The switch runs on catId, not on
-        /// value, so the record loaded follows CurrentModel's own category whenever it has one.
+        /// value, so the record loaded follows the category mapped from the selected tab.
         /// </summary>
         public int SelectedTabIndex
         {
@@ -128,10 +128,9 @@ namespace LiftingGear_Windows.ViewModels
                 // the tab that matches it leaves the loaded record as it is.
                 if (CurrentModel.CategoryId != value)
                 {
-                    // A positive CategoryId on CurrentModel wins over the tab. Example:
-                    // CurrentModel.CategoryId 3 and a new tab value 5 give catId 3.
-                    // DetailViewModel.CurrentCategory is used only when CategoryId is 0 or less.
-                    var catId = (CurrentModel != null && CurrentModel.CategoryId > 0) ? CurrentModel.CategoryId : DetailViewModel.CurrentCategory;
+                    // The category mapped from the selected tab is loaded. Example:
+                    // CurrentModel.CategoryId 3 and a new tab value 5 give catId 5.
+                    var catId = DetailViewModel.CurrentCategory;
                     // Single quotes in the serial number are doubled so it stays one SQL string
                     // literal. Example: O'B-12 becomes 'O''B-12'. catId is an int and goes in
                     // unquoted. Rows flagged ISDELETED are excluded.
@@ -150,8 +149,7 @@ namespace LiftingGear_Windows.ViewModels
                             DetailViewModel.CurrentTestVisualItem.ItemId = 0;
                             DetailViewModel.CurrentTestVisualItem.CategoryId = catId;
                             // The sub-category is the first one returned for
-                            // DetailViewModel.CurrentCategory, not for catId. The two differ when
-                            // CurrentModel already had a category.
+                            // DetailViewModel.CurrentCategory, which is the same value as catId.
                             DetailViewModel.CurrentTestVisualItem.SubCategoryId = new SubCategory().Get(new DORVERIX.Entities.SubCategoryModel { CategoryId = DetailViewModel.CurrentCategory }).FirstOrDefault().Id;
                             // Pictures are cleared so a new draft does not show the source
                             // record's photos.
