@@ -49,8 +49,11 @@ namespace LiftingGear_Windows.ViewModels
                 SetProperty(ref _selectedCategoryType, value, "SelectedCategoryType");
                 // Reloads ItemTypes with only that category's types, sorted by name, so the picker
                 // offers types from one category.
-                var lst = new DAL.ItemType().Get(new DORVERIX.Entities.ItemTypeModel { CategoryTypeId = value.CategoryTypeId });
-                ItemTypes = lst.OrderBy(x => x.Name).ToList();
+                if (value != null)
+                {
+                    var lst = new DAL.ItemType().Get(new DORVERIX.Entities.ItemTypeModel { CategoryTypeId = value.CategoryTypeId });
+                    ItemTypes = lst.OrderBy(x => x.Name).ToList();
+                }
             }
         }
         public List<CategoryTypeModel> CategoryTypes { get; set; }
@@ -99,7 +102,7 @@ namespace LiftingGear_Windows.ViewModels
         public List<ItemTypeManufacturerDataModel> OriginalList { get; set; }
         /// <summary>
         /// Holds the links of the last manufacturer LoadData processed; the save path takes its
-        /// first entry as the link of a newly added row.
+        /// first entry for the saved manufacturer as the link of a newly added row.
         /// </summary>
         public List<ItemTypeManufacturerModel> ItemsList { get; set; }
         public ObservableCollection<ItemTypeManufacturerDataModel> ItemsCollection {
@@ -216,12 +219,19 @@ namespace LiftingGear_Windows.ViewModels
         /// Filters OriginalList by Keyword, recomputes the page counters and copies one page into
         /// ItemsCollection. The keyword match ignores case and hits on manufacturer name, address
         /// or any linked item type name, with null fields and null item types treated as empty
-        /// text. With a null or empty cache it returns at once without touching the counters or the
-        /// collection, which LoadData has already cleared.
+        /// text. With a null or empty cache it zeroes the counters and flags and returns without
+        /// touching the collection, which LoadData has already cleared.
         /// </summary>
         private void ApplyPagination()
         {
-            if (OriginalList == null || !OriginalList.Any()) return;
+            if (OriginalList == null || !OriginalList.Any())
+            {
+                TotalItems = 0;
+                TotalPages = 0;
+                HasPreviousPage = false;
+                HasNextPage = false;
+                return;
+            }
 
             // Apply filter
             var filteredList = string.IsNullOrEmpty(Keyword)
@@ -323,28 +333,29 @@ namespace LiftingGear_Windows.ViewModels
                 int result = new DAL.ItemTypeManufacturer().Delete(id, manid);
                 if (result > 0)
                 {
-                    var model = OriginalList.FirstOrDefault(x => x.Manufacturer.ManufactureId == manid);
-                    if (model != null)
-                    {
-                        var it = model.ItemTypes.FirstOrDefault(x => x.ItemTypeID == id);
-                        if (it != null)
-                        {
-                            model.ItemTypes.Remove(it);
-                        }
-                        // The cached row is swapped for a new instance holding the same
-                        // manufacturer, the trimmed type list and the same link.
-                        int idx = OriginalList.IndexOf(model);
-                        OriginalList[idx] = new ItemTypeManufacturerDataModel
-                        {
-                            Manufacturer = model.Manufacturer,
-                            ItemTypes = model.ItemTypes,
-                            ItemTypeManufacturer = model.ItemTypeManufacturer
-                        };
-                    }
-                    // ApplyPagination changes ItemsCollection, which the view binds to, so it is
-                    // marshalled back to the UI thread; Invoke blocks the task until it finishes.
+                    // The cache update and ApplyPagination, which changes ItemsCollection that the
+                    // view binds to, are marshalled back to the UI thread; Invoke blocks the task
+                    // until they finish.
                     Application.Current.Dispatcher.Invoke(() =>
                     {
+                        var model = OriginalList.FirstOrDefault(x => x.Manufacturer.ManufactureId == manid);
+                        if (model != null)
+                        {
+                            var it = model.ItemTypes.FirstOrDefault(x => x.ItemTypeID == id);
+                            if (it != null)
+                            {
+                                model.ItemTypes.Remove(it);
+                            }
+                            // The cached row is swapped for a new instance holding the same
+                            // manufacturer, the trimmed type list and the same link.
+                            int idx = OriginalList.IndexOf(model);
+                            OriginalList[idx] = new ItemTypeManufacturerDataModel
+                            {
+                                Manufacturer = model.Manufacturer,
+                                ItemTypes = model.ItemTypes,
+                                ItemTypeManufacturer = model.ItemTypeManufacturer
+                            };
+                        }
                            ApplyPagination();
                     });
                 }
@@ -587,9 +598,9 @@ namespace LiftingGear_Windows.ViewModels
                             AddEditForm.Close();
                             // A row with the same ManufactureId is updated in place, so editing or
                             // reusing an existing manufacturer adds no second row; otherwise the
-                            // row is appended. Its link is ItemsList's first entry, or an empty
-                            // model when there is none.
-                            var newModel = new ItemTypeManufacturerDataModel { Manufacturer = savedManufacturer, ItemTypes = savedItemTypes, ItemTypeManufacturer = ItemsList?.FirstOrDefault() ?? new DORVERIX.Entities.ItemTypeManufacturerModel() };
+                            // row is appended. Its link is ItemsList's first entry for this
+                            // manufacturer, or an empty model when there is none.
+                            var newModel = new ItemTypeManufacturerDataModel { Manufacturer = savedManufacturer, ItemTypes = savedItemTypes, ItemTypeManufacturer = ItemsList?.FirstOrDefault(x => x.ManufacturerId == savedManufacturer.ManufactureId) ?? new DORVERIX.Entities.ItemTypeManufacturerModel() };
                             var existingItem = OriginalList.FirstOrDefault(x => x.Manufacturer.ManufactureId == savedManufacturer.ManufactureId);
                             if (existingItem != null)
                             {
