@@ -382,6 +382,8 @@ namespace LiftingGear_Windows.ViewModels
                 progressBar.Show();
                 Task.Factory.StartNew(() =>
                 {
+                    try
+                    {
                     var location = new InternalRigLocationModel();
                     if (IsAddNew)
                     {
@@ -409,10 +411,10 @@ namespace LiftingGear_Windows.ViewModels
                         var response = new LiftingGear_Windows.DAL.InternalRigLocation().Sync(syncModel);
                         if (response >= 1)
                         {
-                            new LiftingGear_Windows.DAL.Locations().Clear();
                             var locations = new LiftingGear_Windows.DAL.Locations().Fetch(FetchDataParam.rigId, 1, 10000);
-                            if (locations.LocationList.Count > 0)
+                            if (locations?.LocationList?.Count > 0)
                             {
+                                new LiftingGear_Windows.DAL.Locations().Clear();
                                 new LiftingGear_Windows.DAL.Locations().BulkInsertUpdate(locations.LocationList);
                             }
                             Application.Current.Dispatcher.Invoke(new Action(() =>
@@ -456,6 +458,23 @@ namespace LiftingGear_Windows.ViewModels
                         Application.Current.Dispatcher.Invoke(new Action(() =>
                         {
                             progressBar.Close();
+                            var messageBox = new LiftingGear_Windows.Views.frmMessageBox()
+                            {
+                                Message = "Location Not Saved Properly. Try Again Later",
+                                BoxTitle = "Inspection Management System",
+                                SubmitText = "Ok",
+                                CancelText = "Cancel"
+                            };
+                            messageBox.ShowDialog();
+                        }));
+                        OnCompleted?.Invoke(false, null);
+                    }
+                    }
+                    catch (Exception)
+                    {
+                        Application.Current.Dispatcher.Invoke(new Action(() =>
+                        {
+                            if (progressBar.IsVisible) progressBar.Close();
                             var messageBox = new LiftingGear_Windows.Views.frmMessageBox()
                             {
                                 Message = "Location Not Saved Properly. Try Again Later",
