@@ -182,6 +182,7 @@ namespace LiftingGear_Windows.ViewModels
                         {
                             var record = new PipeDetail().Get(new PipeDetailModel() { Id = CurrentModel.Id }).FirstOrDefault();
                             ItemsCollection.Add(record);
+                            ItemsList.Add(record);
                         }
                     }));
 
