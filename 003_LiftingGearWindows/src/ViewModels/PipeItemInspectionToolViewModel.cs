@@ -152,6 +152,7 @@ namespace LiftingGear_Windows.ViewModels
                         if (CurrentModel.InspectionToolId == 0)
                         {
                             ItemsCollection.Add(new PipeInspectionTool().Get(new PipeInspectionToolModel() { Id = CurrentModel.Id }).FirstOrDefault());                         
+                            ItemsList.Add(ItemsCollection.Last());
                         }
                     }));
                     // Dispatcher.Invoke waits for the UI work to finish, so the blocks above still
