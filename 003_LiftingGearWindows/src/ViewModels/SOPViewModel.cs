@@ -163,7 +163,7 @@ namespace LiftingGear_Windows.ViewModels
 
                 // The name check runs on the UI thread before any write. When a match is found,
                 // nothing is saved.
-                var isSOPAlreadyExisting = db.IsSOPExists(CurrentModel.SOP);
+                var isSOPAlreadyExisting = db.IsSOPExists(CurrentModel.SOP) && (CurrentModel.Id == 0 || OriginalList.Any(x => x.SOps.Id != CurrentModel.Id && x.SOps.SOP == CurrentModel.SOP));
 
 
                 if (isSOPAlreadyExisting)
