@@ -217,7 +217,7 @@ namespace LiftingGear_Windows.ViewModels
                 StandardsCollection.Add(new StandardDataModel()
                 {
                     Standard = item,
-                    StandardType = StandardTypes.Where(x => x.StandardID == item.Standardtypeid).FirstOrDefault(),
+                    StandardType = StandardTypes?.Where(x => x.StandardID == item.Standardtypeid).FirstOrDefault(),
                     ItemType = ItemTypes.Where(x => x.ItemTypeID == item.ItemtypeID).FirstOrDefault(),
                 });
             }
@@ -340,7 +340,7 @@ namespace LiftingGear_Windows.ViewModels
                             var rec = new StandardDataModel()
                             {
                                 Standard = CurrentModel,
-                                StandardType = StandardTypes.FirstOrDefault(x => x.StandardID == CurrentModel.Standardtypeid),
+                                StandardType = StandardTypes?.FirstOrDefault(x => x.StandardID == CurrentModel.Standardtypeid),
                                 ItemType = ItemTypes.FirstOrDefault(x => x.ItemTypeID == CurrentModel.ItemtypeID),
                             };
                             OriginalList.Add(rec);
@@ -348,7 +348,7 @@ namespace LiftingGear_Windows.ViewModels
                         else
                         {
                             record.Standard = CurrentModel;
-                            record.StandardType = StandardTypes.FirstOrDefault(x => x.StandardID == CurrentModel.Standardtypeid);
+                            record.StandardType = StandardTypes?.FirstOrDefault(x => x.StandardID == CurrentModel.Standardtypeid);
                             record.ItemType = ItemTypes.FirstOrDefault(x => x.ItemTypeID == CurrentModel.ItemtypeID);
                         }
 
