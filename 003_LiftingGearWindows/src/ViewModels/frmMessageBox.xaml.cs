@@ -80,6 +80,11 @@ namespace LiftingGear_Windows.ViewModels
             }
 
             // 3) Save Inspection Unit
+            if (SelectedCategory == null)
+            {
+                MessageBox.Show("Please Select Category");
+                return;
+            }
             CurrentModel.CategoryId = SelectedCategory.CategoryId;
 
             // A result below 1 counts as failure, and nothing is synced.
