@@ -59,6 +59,7 @@ namespace LiftingGear_Windows.Views
                 {
                     viewModel.LoginData.LoginId = appSetting.UserName;
                     viewModel.LoginData.Password = appSetting.Password;
+                    txtPassword.Password = appSetting.Password;
                 }
             }
         }
