@@ -66,11 +66,11 @@ namespace LiftingGear_Windows.Views
                     // skipped.
                     if (PresentationSource.FromVisual(this) != null)
                     {
-                        // The screen corner goes through TransformFromDevice before the window
+                        // The screen corner is already in device-independent units before the window
                         // size is taken off, putting the box bottom-right and 30 units above the
                         // bottom edge.
                         Matrix m = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice;
-                        Point corner = m.Transform(new Point(workRatio, height));
+                        Point corner = new Point(workRatio, height);
                         this.Left = corner.X - this.ActualWidth;
                         this.Top = corner.Y - this.ActualHeight-30;
                     }
@@ -96,6 +96,7 @@ namespace LiftingGear_Windows.Views
 
         void dispatcherTimer_Tick(object sender, EventArgs e)
         {
+            ((System.Windows.Threading.DispatcherTimer)sender).Stop();
             this.Close();
         }
     }
