@@ -143,6 +143,7 @@ namespace LiftingGear_Windows.Views
             this.DataContext = this;
             this.progressTimer = new System.Windows.Threading.DispatcherTimer();
             this.progressTimer.Tick += this.OnTick;
+            this.Closed += (s, e) => this.progressTimer.Stop();
 
             // Cancel starts enabled and visible; the owner can turn either off before the window
             // is shown.
