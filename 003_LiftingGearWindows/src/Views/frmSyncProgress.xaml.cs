@@ -34,6 +34,7 @@ namespace LiftingGear_Windows.Views
            
             progressTimer = new System.Windows.Threading.DispatcherTimer();
             progressTimer.Tick += OnTick;
+            Closed += (s, e) => progressTimer.Stop();
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
@@ -45,7 +46,9 @@ namespace LiftingGear_Windows.Views
         {
             this.Dispatcher.Invoke(() =>
             {
-                TimeSpan elapsed = StartTime.Subtract(DateTime.Now.TimeOfDay);
+                TimeSpan elapsed = DateTime.Now.TimeOfDay.Subtract(StartTime);
+                if (elapsed < TimeSpan.Zero)
+                    elapsed = elapsed.Add(TimeSpan.FromDays(1));
                 lblTimer.Content = elapsed.ToString(@"hh\:mm\:ss");
             });
         }
