@@ -377,7 +377,7 @@ namespace LiftingGear_Windows.DAL
                         // Back-fill the server ID into the local rows.
                         ret++;
                         var syncedList = new SyncResult().GetAll();
-                        syncedList = syncedList.Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName).ToList();
+                        syncedList = syncedList.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                         new SyncResult().SaveAll(syncedList);
                         SQLite.UpdateSyncResult(TABLE_NAME, "carID", item.EntityId, item.SyncId);
 
@@ -422,7 +422,7 @@ namespace LiftingGear_Windows.DAL
                     {
                         ret++;
                         var syncedList = new SyncResult().GetAll();
-                        syncedList = syncedList.Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName).ToList();
+                        syncedList = syncedList.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                         new SyncResult().SaveAll(syncedList);
 
                         // Pictures are removed before their parent row, both by server carID, in

@@ -223,7 +223,7 @@ namespace LiftingGear_Windows.DAL
                         {
                             count++;
                             List<SyncResult> allResults = new SyncResult().GetAll();
-                            allResults = allResults.Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName).ToList();
+                            allResults = allResults.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                             new SyncResult().SaveAll(allResults);
                             SQLiteManager.SQLite.UpdateSyncResult(TABLE_NAME, "MediaId", item.EntityId, item.SyncId);
                         }

@@ -800,7 +800,7 @@ namespace LiftingGear_Windows.DAL
 
                     List<SyncResult> allResults = new SyncResult().GetAll();
                     allResults = allResults
-                        .Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName)
+                        .Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName)
                         .ToList();
                     new SyncResult().SaveAll(allResults);
 
@@ -856,7 +856,7 @@ namespace LiftingGear_Windows.DAL
 
                 List<SyncResult> results = new SyncResult().GetAll();
                 results = results
-                    .Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName)
+                    .Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName)
                     .ToList();
                 new SyncResult().SaveAll(results);
 

@@ -248,10 +248,8 @@ namespace LiftingGear_Windows.DAL
                     {
                         result++;
                         var dbList = new SyncResult().GetAll();
-                        // Keeps only entries with the same EntityName and a different SyncId, so
-                        // SaveAll gets neither this item's earlier entries nor any other entity's
-                        // entries.
-                        dbList = dbList.Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName).ToList();
+                        // Keeps every entry except this item's earlier one.
+                        dbList = dbList.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                         new SyncResult().SaveAll(dbList);
                         // Rewrites the ItemType row for this SyncId. The next statements repoint
                         // child rows: with SyncId "17" and EntityId 305, ItemMaster rows with

@@ -213,9 +213,8 @@ namespace LiftingGear_Windows.DAL
                     {
                         result++;
                         var backupsrs = new SyncResult().GetAll();
-                        // SaveAll writes back only stored results with a different SyncId and the
-                        // same EntityName.
-                        backupsrs = backupsrs.Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName).ToList();
+                        // SaveAll writes back every stored result except this item's own entry.
+                        backupsrs = backupsrs.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                         new SyncResult().SaveAll(backupsrs);
 
                         // ✅ update Standard table

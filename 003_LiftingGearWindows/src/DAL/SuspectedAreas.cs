@@ -167,10 +167,8 @@ namespace LiftingGear_Windows.DAL
                     totalSynced++;
 
                     List<SyncResult> results = new SyncResult().GetAll();
-                    // Passes to SaveAll only stored results with this EntityName and a different
-                    // SyncId, so results of other entity names and this item's own SyncId are
-                    // absent from that list.
-                    results = results.Where(x => x.SyncId != item.SyncId && x.EntityName == item.EntityName).ToList();
+                    // Passes to SaveAll every stored result except this item's own entry.
+                    results = results.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                     new SyncResult().SaveAll(results);
 
                     // Update local records with server Ids
