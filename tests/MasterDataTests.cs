@@ -60,7 +60,10 @@ namespace LiftingGear.Tests
             Assert.Equal(1, model.StandardID);
             var request = CommonMethods.CopyTo<StandardRequestModel>(model);
             request.SyncId = model.Id;
+            // An item type's failed upload under the same SyncId stays in the sync log for its retry.
+            new SyncResult { ErrorOccured = true, EntityName = "ItemType", SyncId = model.Id.ToString(), ErrorMessage = "offline" }.Save();
             Assert.Equal(1, db.Sync(new List<StandardRequestModel> { request }));
+            Assert.Contains(new SyncResult().GetAll(), x => x.EntityName == "ItemType");
 
             Assert.Contains(db.Fetch(1, 10000).Standards, x => x.Name == "EN 13889");
             Assert.True(db.CheckIfStandardsExists("en 13889", 7));
@@ -149,6 +152,8 @@ namespace LiftingGear.Tests
         [Fact]
         public void TwoLocationsSavedAndSyncedStayListedAfterTheRefillAndAreRefusedTwice()
         {
+            // An item at server location 1, which is not the local location 1 synced below, keeps its location.
+            new InspectionItem().BulkInsertUpdate(new List<InspectionItemModel> { new InspectionItemModel { ItemId = 900, SerialNo = "SN-1", LocationId = 1, LocalLocationId = 99 } });
             foreach (string name in new[] { "Drill Floor", "Moonpool" })
             {
                 // SaveCommand of a new location: the check, both rows, the sync, then the table refilled from the server.
@@ -169,6 +174,7 @@ namespace LiftingGear.Tests
             Assert.Contains(list.ItemsCollection, x => x.LocationName == "Drill Floor");
             Assert.Equal("Moonpool", new LocationViewModel { Keyword = "moon" }.ItemsCollection.Single().LocationName);
             Assert.True(list.CheckIfLocationExists("drill floor"));
+            Assert.Equal(1, new InspectionItem().Get(null).Single().LocationId);
         }
 
         [Fact]
