@@ -108,16 +108,12 @@ namespace LiftingGear_Windows.Classes
 
                 if (intSyncCount >= 1)
                 {
-                    // The Locations table is emptied before the fetch below runs. If that fetch
-                    // throws or returns an empty list, the table stays empty until the next fetch.
-                    // This only happens when the upload reports at least one synced row.
-                    new Locations().Clear();
-
                     var response = new Locations().Fetch(FetchDataParam.rigId, 1, 10000);
 
-                    // A null LocationList throws here.
+                    // The Locations table is emptied only when the fetch returned rows to refill it.
                     if (response.LocationList.Count > 0)
                     {
+                        new Locations().Clear();
                         new Locations().BulkInsertUpdate(response.LocationList);
                     }
                 }
