@@ -443,7 +443,7 @@ namespace LiftingGear_Windows.Classes
                 bitmap.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
                 // RelativeOrAbsolute accepts relative paths here. An empty url picks notfound.png
                 // when viewing and photoadd.png otherwise.
-                bitmap.UriSource = new Uri(string.IsNullOrEmpty(url) ? System.IO.Path.Combine(Environment.CurrentDirectory, "Assets", view ? "notfound.png" : "photoadd.png") : url, UriKind.RelativeOrAbsolute);
+                bitmap.UriSource = new Uri(string.IsNullOrEmpty(url) ? System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets", view ? "notfound.png" : "photoadd.png") : url, UriKind.RelativeOrAbsolute);
                 bitmap.EndInit();
                 // A frozen bitmap can be used from threads other than the one that created it.
                 if (bitmap.CanFreeze)
@@ -455,7 +455,7 @@ namespace LiftingGear_Windows.Classes
                 BitmapImage fallback = new BitmapImage();
                 fallback.BeginInit();
                 fallback.CacheOption = BitmapCacheOption.OnLoad;
-                fallback.UriSource = new Uri(System.IO.Path.Combine(Environment.CurrentDirectory, "Assets", "photoadd.png"), UriKind.RelativeOrAbsolute);
+                fallback.UriSource = new Uri(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets", "photoadd.png"), UriKind.RelativeOrAbsolute);
                 fallback.EndInit();
                 if (fallback.CanFreeze)
                     fallback.Freeze();
@@ -474,9 +474,9 @@ namespace LiftingGear_Windows.Classes
                 if (string.IsNullOrEmpty(url))
                 {
                     if (view)
-                        bm.UriSource = new Uri(Environment.CurrentDirectory + @"\Assets\notfound.png", UriKind.RelativeOrAbsolute);
+                        bm.UriSource = new Uri(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\notfound.png"), UriKind.RelativeOrAbsolute);
                     else
-                        bm.UriSource = new Uri(Environment.CurrentDirectory + @"\Assets\photoadd.png", UriKind.RelativeOrAbsolute);
+                        bm.UriSource = new Uri(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\photoadd.png"), UriKind.RelativeOrAbsolute);
                 }
                 else
                     bm.UriSource = new Uri(url, UriKind.Absolute);
@@ -491,7 +491,7 @@ namespace LiftingGear_Windows.Classes
                 bm = new BitmapImage();
                 bm.BeginInit();
                 bm.CacheOption = BitmapCacheOption.OnLoad;
-                bm.UriSource = new Uri(Environment.CurrentDirectory + @"\Assets\photoadd.png", UriKind.RelativeOrAbsolute);
+                bm.UriSource = new Uri(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\photoadd.png"), UriKind.RelativeOrAbsolute);
                 bm.EndInit();
                 if (bm.CanFreeze)
                     bm.Freeze();
@@ -513,23 +513,23 @@ namespace LiftingGear_Windows.Classes
                 if (string.IsNullOrEmpty(url))
                 {
                     if (view)
-                        bm.UriSource = new Uri(Environment.CurrentDirectory + @"\Assets\notfound.png", UriKind.RelativeOrAbsolute);
+                        bm.UriSource = new Uri(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\notfound.png"), UriKind.RelativeOrAbsolute);
                     else
-                        bm.UriSource = new Uri(Environment.CurrentDirectory + @"\Assets\photoadd.png", UriKind.RelativeOrAbsolute);
+                        bm.UriSource = new Uri(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\photoadd.png"), UriKind.RelativeOrAbsolute);
                 }
                 else
                 {
                     // Check if it's a PDF file
                     if (url.EndsWith(".pdf", StringComparison.OrdinalIgnoreCase))
                     {
-                        bm.UriSource = new Uri(Environment.CurrentDirectory + @"\Assets\pdf.png", UriKind.RelativeOrAbsolute);
+                        bm.UriSource = new Uri(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\pdf.png"), UriKind.RelativeOrAbsolute);
                     }
                     // Check if it's a URL
                     else if (Uri.IsWellFormedUriString(url, UriKind.Absolute) &&
                             (url.StartsWith("http", StringComparison.OrdinalIgnoreCase) ||
                              url.StartsWith("www", StringComparison.OrdinalIgnoreCase)))
                     {
-                        bm.UriSource = new Uri(Environment.CurrentDirectory + @"\Assets\link.png", UriKind.RelativeOrAbsolute);
+                        bm.UriSource = new Uri(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\link.png"), UriKind.RelativeOrAbsolute);
                     }
                     else
                         bm.UriSource = new Uri(url, UriKind.Absolute);
@@ -539,7 +539,7 @@ namespace LiftingGear_Windows.Classes
             catch (Exception ex)
             {
                 LogError(ex.Message, " Error GetBitmapImage .Get()", false);
-                bm.UriSource = new Uri(Environment.CurrentDirectory + @"\Assets\photoadd.png", UriKind.RelativeOrAbsolute);
+                bm.UriSource = new Uri(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\photoadd.png"), UriKind.RelativeOrAbsolute);
             }
             bm.EndInit();
             return bm;

@@ -300,19 +300,18 @@ namespace LiftingGear_Windows.DataModel
 
         /// <summary>
         /// Every slot starts on the placeholder, so HasPic1 to HasPic7 start false. The path is
-        /// built from the process working directory, so Assets\photoadd.png must be reachable from
-        /// there, not merely beside the executable.
+        /// built from the executable folder, whatever the working directory of the process.
         /// </summary>
         public DailyMeetingPhotosDataModel()
         {
-            Pic1 = CommonMethods.GetBitmapImage(System.Environment.CurrentDirectory + "\\Assets" + "\\photoadd.png", false);
-            Pic2 = CommonMethods.GetBitmapImage(System.Environment.CurrentDirectory + "\\Assets" + "\\photoadd.png", false);
-            Pic3 = CommonMethods.GetBitmapImage(System.Environment.CurrentDirectory + "\\Assets" + "\\photoadd.png", false);
-            Pic4 = CommonMethods.GetBitmapImage(System.Environment.CurrentDirectory + "\\Assets" + "\\photoadd.png", false);
-            Pic5 = CommonMethods.GetBitmapImage(System.Environment.CurrentDirectory + "\\Assets" + "\\photoadd.png", false);
-            Pic6 = CommonMethods.GetBitmapImage(System.Environment.CurrentDirectory + "\\Assets" + "\\photoadd.png", false);
-            Pic7 = CommonMethods.GetBitmapImage(System.Environment.CurrentDirectory + "\\Assets" + "\\photoadd.png", false);
-            Pic8 = CommonMethods.GetBitmapImage(System.Environment.CurrentDirectory + "\\Assets" + "\\photoadd.png", false);
+            Pic1 = CommonMethods.GetBitmapImage(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\photoadd.png"), false);
+            Pic2 = CommonMethods.GetBitmapImage(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\photoadd.png"), false);
+            Pic3 = CommonMethods.GetBitmapImage(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\photoadd.png"), false);
+            Pic4 = CommonMethods.GetBitmapImage(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\photoadd.png"), false);
+            Pic5 = CommonMethods.GetBitmapImage(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\photoadd.png"), false);
+            Pic6 = CommonMethods.GetBitmapImage(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\photoadd.png"), false);
+            Pic7 = CommonMethods.GetBitmapImage(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\photoadd.png"), false);
+            Pic8 = CommonMethods.GetBitmapImage(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\photoadd.png"), false);
         }
     }
     /// <summary>

@@ -466,7 +466,7 @@ namespace LiftingGear_Windows.ViewModels
             // OnLoad reads the whole image during EndInit, so the file is not held open
             // afterwards. IgnoreImageCache makes a file replaced at the same path load fresh, and
             // Freeze lets the image be used from other threads. An empty path loads
-            // Assets\notfound.png under the current directory, and the same file is used if
+            // Assets\notfound.png beside the executable, and the same file is used if
             // anything throws.
             try
             {
@@ -478,7 +478,7 @@ namespace LiftingGear_Windows.ViewModels
                 if (!string.IsNullOrWhiteSpace(pathOrUrl))
                     image.UriSource = new Uri(pathOrUrl, UriKind.Absolute);
                 else
-                    image.UriSource = new Uri(System.IO.Path.Combine(Environment.CurrentDirectory, "Assets", "notfound.png"), UriKind.Absolute);
+                    image.UriSource = new Uri(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets", "notfound.png"), UriKind.Absolute);
 
                 image.EndInit();
                 image.Freeze();
@@ -487,7 +487,7 @@ namespace LiftingGear_Windows.ViewModels
             catch
             {
                 // fallback
-                return new BitmapImage(new Uri(System.IO.Path.Combine(Environment.CurrentDirectory, "Assets", "notfound.png"), UriKind.Absolute));
+                return new BitmapImage(new Uri(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets", "notfound.png"), UriKind.Absolute));
             }
         }
 
