@@ -459,7 +459,7 @@ namespace LiftingGear_Windows.ViewModels
             headerTable.AddCell(infoCell);
             PdfPCell titleCell = new PdfPCell();
             titleCell.HorizontalAlignment = Element.ALIGN_CENTER;
-            titleCell.VerticalAlignment = Element.ALIGN_CENTER;
+            titleCell.VerticalAlignment = Element.ALIGN_MIDDLE;
             titleCell.BorderColor = BaseColor.Black;
             titleCell.BorderWidth = 1.5f;
             Phrase titlePhrase = new Phrase(title, new Font(Font.HELVETICA, 16, Font.BOLD, BaseColor.Black));
@@ -627,6 +627,7 @@ namespace LiftingGear_Windows.ViewModels
 
                         doc.Add(table);
 
+                        doc.Close();
                         Application.Current.Dispatcher.Invoke(() =>
                         {
                             progressBar.Close();
@@ -645,12 +646,16 @@ namespace LiftingGear_Windows.ViewModels
                     }
                     catch (Exception ex)
                     {
-                        MessageBox.Show($"Error while exporting data: {ex.Message}", "Error");
+                        Application.Current.Dispatcher.Invoke(() =>
+                        {
+                            progressBar.Close();
+                            MessageBox.Show($"Error while exporting data: {ex.Message}", "Error");
+                        });
                     }
                     finally
                     {
                         // Closing the document also ends the file stream opened by the writer. It
-                        // runs even when the export fails.
+                        // runs even when the export fails, unless an earlier Close already did so.
                         doc.Close();
                     }
                 });
@@ -908,12 +913,12 @@ namespace LiftingGear_Windows.ViewModels
                             // The thumbnail is the first picture's thumbnail, or the notfound
                             // image when it has none. Only the first three slots get presence
                             // flags here.
-                            model.ThumbnailPath = pics.FirstOrDefault()?.ThumbnailPath ?? Environment.CurrentDirectory + "\\Assets\\notfound.png";
+                            model.ThumbnailPath = pics.FirstOrDefault()?.ThumbnailPath ?? System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\notfound.png");
                         }
                         else
                         {
                             model.CorActionPictures = new List<CorrectiveActionsPicturesModel>(); // set empty list
-                            model.ThumbnailPath = Environment.CurrentDirectory + "\\Assets\\notfound.png";
+                            model.ThumbnailPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\notfound.png");
                         }
 
                         // An action that has never been synced takes the first local picture path
@@ -1926,7 +1931,7 @@ namespace LiftingGear_Windows.ViewModels
                 // notfound image.
                 if (string.IsNullOrEmpty(imgUrl) || !IsURLValid(imgUrl))
                 {
-                    imgUrl = Environment.CurrentDirectory + "\\Assets\\notfound.png"; // Placeholder image
+                    imgUrl = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\notfound.png"); // Placeholder image
                 }
 
                 // Invoke is synchronous, so the lambda runs before the loop moves on and sees the
@@ -1971,7 +1976,7 @@ namespace LiftingGear_Windows.ViewModels
                     {
                         BitmapImage image = new BitmapImage();
                         image.BeginInit();
-                        image.UriSource = new Uri(Environment.CurrentDirectory + "\\Assets\\notfound.png", UriKind.RelativeOrAbsolute);
+                        image.UriSource = new Uri(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\notfound.png"), UriKind.RelativeOrAbsolute);
                         image.EndInit();
                         switch (i)
                         {
@@ -2145,8 +2150,9 @@ namespace LiftingGear_Windows.ViewModels
                     string thumbpath = Path.ChangeExtension(dialog.FileName, null) + "_thumb.png";
                     if (!File.Exists(thumbpath))
                     {
-                        System.Drawing.Image thumb = CommonMethods.resizeImage(new System.Drawing.Bitmap(dialog.FileName), new System.Windows.Size(200, 200));
-                        thumb.Save(thumbpath, ImageFormat.Png);
+                        using (var bmp = new System.Drawing.Bitmap(dialog.FileName))
+                        using (var thumb = CommonMethods.resizeImage(bmp, new System.Windows.Size(200, 200)))
+                            thumb.Save(thumbpath, ImageFormat.Png);
                     }
                     // If the slot already has a picture, it is updated in place and marked as
                     // changed. Otherwise a new entry is appended.
@@ -2299,8 +2305,17 @@ namespace LiftingGear_Windows.ViewModels
             string thumbpath = Path.ChangeExtension(filePath, null) + "_thumb.png";
             if (!File.Exists(thumbpath))
             {
-                System.Drawing.Image thumb = CommonMethods.resizeImage(new System.Drawing.Bitmap(filePath), new System.Windows.Size(200, 200));
-                thumb.Save(thumbpath, ImageFormat.Png);
+                try
+                {
+                    using (var bmp = new System.Drawing.Bitmap(filePath))
+                    using (var thumb = CommonMethods.resizeImage(bmp, new System.Windows.Size(200, 200)))
+                        thumb.Save(thumbpath, ImageFormat.Png);
+                }
+                catch (ArgumentException ex)
+                {
+                    CommonMethods.LogError(ex.ToString(), "CorrectiveActionsViewModel.AddPhoto");
+                    return;
+                }
             }
 
             // An existing picture in this slot is replaced in place and marked as changed, so Save
