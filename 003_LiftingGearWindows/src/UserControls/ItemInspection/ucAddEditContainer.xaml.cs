@@ -28,6 +28,11 @@ namespace LiftingGear_Windows.UserControls.ItemInspection
         public ucAddEditContainer()
         {
             this.InitializeComponent();
+            Unloaded += (s, args) =>
+            {
+                if (vm != null)
+                    vm.GotoChecklist -= Vm_GotoChecklist;
+            };
             //Set the current cultures short date pattern as standard
             System.Globalization.CultureInfo ci = System.Globalization.CultureInfo.CreateSpecificCulture(System.Globalization.CultureInfo.CurrentCulture.Name);
             // Only the short date pattern changes; every other format keeps the current culture's
@@ -41,6 +46,8 @@ namespace LiftingGear_Windows.UserControls.ItemInspection
             {
                 if (this.DataContext is ItemInspectionViewModel)
                 {
+                    if (vm != null)
+                        vm.GotoChecklist -= Vm_GotoChecklist;
                     vm = (ItemInspectionViewModel)this.DataContext;
 
                     //Subscribe for event in tab

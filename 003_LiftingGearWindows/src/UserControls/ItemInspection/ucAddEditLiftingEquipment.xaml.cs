@@ -27,6 +27,11 @@ namespace LiftingGear_Windows.UserControls.ItemInspection
         public ucAddEditLiftingEquipment()
         {
             this.InitializeComponent();
+            Unloaded += (s, args) =>
+            {
+                if (vm != null)
+                    vm.GotoChecklist -= Vm_GotoChecklist;
+            };
             //Set the current cultures short date pattern as standard
             System.Globalization.CultureInfo ci = System.Globalization.CultureInfo.CreateSpecificCulture(System.Globalization.CultureInfo.CurrentCulture.Name);
             // Dates shown with the short pattern on this thread then read day-month-year with
@@ -40,6 +45,8 @@ namespace LiftingGear_Windows.UserControls.ItemInspection
             {
                 if (this.DataContext is ItemInspectionViewModel)
                 {
+                    if (vm != null)
+                        vm.GotoChecklist -= Vm_GotoChecklist;
                     vm = (ItemInspectionViewModel)this.DataContext;
 
                     //Subscribe for event in tab

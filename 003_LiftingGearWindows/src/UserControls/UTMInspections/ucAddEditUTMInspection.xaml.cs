@@ -17,6 +17,11 @@ namespace LiftingGear_Windows.UserControls.UTMInspections
         public ucAddEditUTMInspection()
         {
             InitializeComponent();
+            Unloaded += (s, args) =>
+            {
+                if (vm != null)
+                    vm.GotoChecklist -= Vm_GotoChecklist;
+            };
         }
 
         /// <summary>
@@ -29,6 +34,8 @@ namespace LiftingGear_Windows.UserControls.UTMInspections
             {
                 if (DataContext is UTMInspectionViewModel)
                 {
+                    if (vm != null)
+                        vm.GotoChecklist -= Vm_GotoChecklist;
                     vm = (UTMInspectionViewModel)DataContext;
                     vm.GotoChecklist += Vm_GotoChecklist;
 
