@@ -191,7 +191,14 @@ namespace LiftingGear_Windows.UserControls.AnomalyInspection
             if (textBlock != null)
             {
                 var pdfPath = textBlock.Text;
-                System.Diagnostics.Process.Start(pdfPath);
+                try
+                {
+                    System.Diagnostics.Process.Start(pdfPath);
+                }
+                catch (System.Exception ex)
+                {
+                    MessageBox.Show("Cannot open file: " + ex.Message);
+                }
             }
         }
     }
