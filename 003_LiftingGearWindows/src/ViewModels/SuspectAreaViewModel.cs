@@ -103,8 +103,8 @@ namespace LiftingGear_Windows.ViewModels
             }
             else
             {
-                // A name that is already stored stops the save before anything is written.
-                bool check = db.CheckIfSuspectAreasExists(CurrentModel.SusAreaName);
+                // A name that another stored area holds stops the save before anything is written.
+                bool check = db.CheckIfSuspectAreasExists(CurrentModel.SusAreaName) && (CurrentModel.Id == 0 || SuspectAreasCollection.Any(x => x.SuspectArea.Id != CurrentModel.Id && string.Equals(x.SuspectArea.SusAreaName, CurrentModel.SusAreaName, StringComparison.OrdinalIgnoreCase)));
                 if (check)
                 {
                     frmMessageBox frmMsgBox = new frmMessageBox()
