@@ -158,6 +158,10 @@ namespace LiftingGear.Tests
             typeof(HelideckViewModel).GetMethod(method, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, args);
 
         [Fact]
+        public void AListDateTheLoadWroteDayFirstKeepsItsDayAndMonth() =>
+            Assert.Equal("05-06-2024", ViewModelStatic("FormatListDate", "05-06-2024", false));
+
+        [Fact]
         public void HelicopterTypeRemovedOfflineStaysOffOnReopenAndIsKeptWhenAddedBackBeforeTheSync()
         {
             var item = NewDeck("Deck Foxtrot");

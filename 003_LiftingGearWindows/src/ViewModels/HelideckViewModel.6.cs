@@ -96,9 +96,9 @@ namespace LiftingGear_Windows.ViewModels
         }
 
         /// <summary>
-        /// Blank, "N/A" and "null" all count as empty. Invariant culture is tried first, so a slash
-        /// date is read month-first before the local culture gets a chance. Text that cannot be
-        /// parsed comes back unchanged.
+        /// Blank, "N/A" and "null" all count as empty. The list's own dd-MM-yyyy text is read as
+        /// such; then invariant culture is tried, so a slash date is read month-first before the
+        /// local culture gets a chance. Text that cannot be parsed comes back unchanged.
         /// </summary>
         private static string FormatListDate(string value, bool emptyAsNa = false)
         {
@@ -106,7 +106,8 @@ namespace LiftingGear_Windows.ViewModels
                 return emptyAsNa ? "N/A" : "";
 
             DateTime parsed;
-            if (DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out parsed)
+            if (DateTime.TryParseExact(value, "dd-MM-yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out parsed)
+                || DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out parsed)
                 || DateTime.TryParse(value, out parsed))
                 return parsed.ToString("dd-MM-yyyy");
 
