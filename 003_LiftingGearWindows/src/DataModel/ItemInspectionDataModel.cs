@@ -894,7 +894,7 @@ namespace LiftingGear_Windows.DataModel
             {
                 // Every "()" in the name is removed, not only a trailing one. For example, "ABC()"
                 // becomes "ABC".
-                if (item.ManufactureName.Contains("()"))
+                if (!string.IsNullOrEmpty(item.ManufactureName) && item.ManufactureName.Contains("()"))
                     item.ManufactureName = item.ManufactureName.Replace("()", "").Trim();
             }
 

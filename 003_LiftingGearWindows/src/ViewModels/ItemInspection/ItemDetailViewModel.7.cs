@@ -27,9 +27,8 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
                     itemType = SelectedItemType;
                     // Category 0 uses the general selection and then switches CurrentCategory to
                     // the first selected category. The refresh after the dialog therefore fills
-                    // that category's list. SelectedCategories must hold at least one entry, or
-                    // reading CategoryId throws.
-                    CurrentCategory = SelectedCategories.FirstOrDefault().CategoryId;
+                    // that category's list.
+                    CurrentCategory = SelectedCategories.FirstOrDefault()?.CategoryId ?? 0;
                     break;
                 case 1:
                     // An item with ItemType 0 gets a new model whose ItemTypeID is the item's own
@@ -101,7 +100,7 @@ namespace LiftingGear_Windows.ViewModels.ItemInspection
             {
                 case 0:
                     itemType = SelectedItemType;
-                    CurrentCategory = SelectedCategories.FirstOrDefault().CategoryId;
+                    CurrentCategory = SelectedCategories.FirstOrDefault()?.CategoryId ?? 0;
                     break;
                 case 1:
                     itemType = CurrentTestVisualItem.ItemType != 0 ? ItemTypesTestVisual.FirstOrDefault(x => x.ItemTypeID == CurrentTestVisualItem.ItemType) : new ItemTypeModel() { ItemTypeID = CurrentTestVisualItem.Id };
