@@ -76,6 +76,20 @@ namespace LiftingGear.Tests
         }
 
         [Fact]
+        public void AnEmptyAnswerAfterAFailedCallClearsTheStoredError()
+        {
+            string server = Globals.BASE_URL;
+            Globals.BASE_URL = "http://127.0.0.1:9/";
+            new Category().Fetch();
+            Assert.True(ApiHelper.HasLastApiError());
+
+            // The stand-in answers a logout with 200 and no body.
+            Globals.BASE_URL = server;
+            ApiHelper.Execute<object>("api/authentication/Logout", RestSharp.Method.POST, "{}");
+            Assert.False(ApiHelper.HasLastApiError());
+        }
+
+        [Fact]
         public void FetchBringsDownTheServersRecords()
         {
             AuthSessionManager.Login(ApiServerFixture.UserName, ApiServerFixture.Password);
