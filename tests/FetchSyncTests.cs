@@ -35,7 +35,7 @@ namespace LiftingGear.Tests
             FetchDataParam.jobNo = Job;
         }
 
-        /// <summary>The helideck steps of FetchData (.5) but the items: each fetches through its DAL and stores what comes back.</summary>
+        /// <summary>The helideck steps of FetchData (DataProcessor.Fetch.cs) but the items: each fetches through its DAL and stores what comes back.</summary>
         private static readonly Dictionary<FetchStep, Action> Steps = new Dictionary<FetchStep, Action>
         {
             [FetchStep.SubCategories] = () => new SubCategory().BulkInsertUpdate(new SubCategory().Fetch(1, 10000).SubCategoryList),

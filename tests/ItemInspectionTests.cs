@@ -198,7 +198,7 @@ namespace LiftingGear.Tests
         [Fact]
         public void AnAssetAddedFromTheMpiEditorIsInItsAssetListAndStoredOnTheItem()
         {
-            // The fetch steps for the asset categories and equipment types (DataProcessor.5).
+            // The fetch steps for the asset categories and equipment types (DataProcessor.Fetch.cs).
             new RACategoryDAL().BulkInsertUpdate(new RACategoryDAL().Fetch(1, 10000).RACategories);
             new RAEquipTypeDAL().BulkInsertUpdate(new RAEquipTypeDAL().Fetch(1, 10000).RAEquipTypes);
 
