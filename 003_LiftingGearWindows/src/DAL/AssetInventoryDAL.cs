@@ -192,7 +192,7 @@ namespace LiftingGear_Windows.DAL
                     // Drops the logged entries of the same entity with this item's SyncId, keeps
                     // all others, then saves that list back.
                     var errorLogs = new SyncResult().GetAll();
-                    errorLogs = errorLogs.Where(x => !(x.SyncId == item.SyncId && x.EntityName == item.EntityName)).ToList();
+                    errorLogs = errorLogs.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                     new SyncResult().SaveAll(errorLogs);
 
                     // Writes the returned id into AssetInventoryId for the row with this SyncId.

@@ -199,16 +199,16 @@ namespace LiftingGear_Windows.DAL
                         {
                             using (Bitmap original = new Bitmap(item.PicturePath))
                             {
-                            Bitmap imgdata = original;
-                            // Pictures 500 pixels wide or more are resized toward 300 by 300
-                            // before encoding. A 1200-pixel photo is shrunk, while a 480-pixel one
-                            // is sent unchanged.
-                            if (imgdata.Width >= 500)
-                                imgdata = (Bitmap)CommonMethods.resizeImage(imgdata, new System.Windows.Size(300, 300));
+                                Bitmap imgdata = original;
+                                // Pictures 500 pixels wide or more are resized toward 300 by 300
+                                // before encoding. A 1200-pixel photo is shrunk, while a 480-pixel one
+                                // is sent unchanged.
+                                if (imgdata.Width >= 500)
+                                    imgdata = (Bitmap)CommonMethods.resizeImage(imgdata, new System.Windows.Size(300, 300));
 
-                            item.CarImageBinary = CommonMethods.ImageToByte(imgdata);
-                            if (!ReferenceEquals(imgdata, original))
-                                imgdata.Dispose();
+                                item.CarImageBinary = CommonMethods.ImageToByte(imgdata);
+                                if (!ReferenceEquals(imgdata, original))
+                                    imgdata.Dispose();
                             }
                         }
                     }

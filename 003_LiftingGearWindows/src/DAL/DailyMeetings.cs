@@ -153,7 +153,7 @@ namespace LiftingGear_Windows.DAL
                     var dispatchSyncModel = new SyncResult().GetAll();
                     // Rewrites the stored results without the entry of this entity whose
                     // SyncId matches this item's.
-                    dispatchSyncModel = dispatchSyncModel.Where(x => !(x.SyncId == item.SyncId && x.EntityName == item.EntityName)).ToList();
+                    dispatchSyncModel = dispatchSyncModel.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                     new SyncResult().SaveAll(dispatchSyncModel);
                     // The local SyncId is replaced by the server EntityId here and in ItemMaster.
                     // Rows that pointed at the temporary key then point at the server id.

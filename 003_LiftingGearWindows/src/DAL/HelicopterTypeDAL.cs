@@ -270,7 +270,7 @@ namespace LiftingGear_Windows.DAL
                         result++;
 
                         var prevSyncResults = new SyncResult().GetAll();
-                        prevSyncResults = prevSyncResults.Where(x => !(x.SyncId == item.SyncId && x.EntityName == item.EntityName)).ToList();
+                        prevSyncResults = prevSyncResults.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                         new SyncResult().SaveAll(prevSyncResults);
                         // Writes the server id into HelicopterId on the local row whose SyncId
                         // matches.

@@ -241,7 +241,7 @@ namespace LiftingGear_Windows.DAL
                         var errors = new SyncResult().GetAll();
                         // Rewrites the stored error list, dropping only the entry with this entity
                         // name and the accepted SyncId.
-                        errors = errors.Where(x => !(x.SyncId == item.SyncId && x.EntityName == item.EntityName)).ToList();
+                        errors = errors.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                         new SyncResult().SaveAll(errors);
                         SQLite.UpdateSyncResult(TABLE_NAME, "IRATAExpId", item.EntityId, item.SyncId);
                         // The grid row takes the server id too, so a second save in the same visit
@@ -285,7 +285,7 @@ namespace LiftingGear_Windows.DAL
                     {
                         success++;
                         var errors = new SyncResult().GetAll();
-                        errors = errors.Where(x => !(x.SyncId == item.SyncId && x.EntityName == item.EntityName)).ToList();
+                        errors = errors.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                         new SyncResult().SaveAll(errors);
 
                         // Removes the row for good by its server IRATAExpId: for EntityId 42 the

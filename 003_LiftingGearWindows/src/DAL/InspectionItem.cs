@@ -636,7 +636,7 @@ AND LOWER(TRIM(SerialNo)) = LOWER(TRIM(@name))";
                         /// after sync found remove the old one
                         var existing = new SyncResult().GetAll();
                         // Rewrites the stored sync results, so no entry with this SyncId and entity is kept.
-                        existing = existing.Where(x => !(x.SyncId == item.SyncId && x.EntityName == item.EntityName)).ToList();
+                        existing = existing.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                         new SyncResult().SaveAll(existing);
                         SQLite.UpdateSyncResult(TABLE_NAME, "ItemId", item.EntityId, syncKey);
                         var parent = list.FirstOrDefault(r =>
@@ -708,7 +708,7 @@ AND LOWER(TRIM(SerialNo)) = LOWER(TRIM(@name))";
                     {
                         result++;
                         var existing = new SyncResult().GetAll();
-                        existing = existing.Where(x => !(x.SyncId == item.SyncId && x.EntityName == item.EntityName)).ToList();
+                        existing = existing.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                         new SyncResult().SaveAll(existing);
                         if (!int.TryParse(item.EntityId, out int deletedItemId))
                             continue;

@@ -301,7 +301,7 @@ namespace LiftingGear_Windows.DAL
                     // when the rest are saved back.
                     var oldResults = new SyncResult().GetAll();
                     oldResults = oldResults
-                        .Where(x => !(x.SyncId == localKey && x.EntityName == syncRet.EntityName))
+                        .Where(x => x.SyncId != localKey || x.EntityName != syncRet.EntityName)
                         .ToList();
 
                     new SyncResult().SaveAll(oldResults);

@@ -203,7 +203,7 @@ namespace LiftingGear_Windows.DAL
                         // Keeps every stored result except those for the same entity with this
                         // SyncId, then writes the list back, so an earlier failure for this unit
                         // is cleared once it succeeds.
-                        allSyncs = allSyncs.Where(x => !(x.SyncId == item.SyncId && x.EntityName == item.EntityName)).ToList();
+                        allSyncs = allSyncs.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                         new SyncResult().SaveAll(allSyncs);
 
                         // Rows whose InspectionUnitId equals the SyncId take the server's

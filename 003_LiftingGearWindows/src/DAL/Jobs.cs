@@ -171,7 +171,7 @@ namespace LiftingGear_Windows.DAL
                     {
                         result++;
                         var allSyncResult = new SyncResult().GetAll();
-                        allSyncResult = allSyncResult.Where(x => !(x.SyncId == item.SyncId && x.EntityName == item.EntityName)).ToList();
+                        allSyncResult = allSyncResult.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                         new SyncResult().SaveAll(allSyncResult);
                         SQLite.UpdateSyncResult(TABLE_NAME, "JobNo", item.EntityId, item.SyncId);
                     }

@@ -197,7 +197,7 @@ namespace LiftingGear_Windows.DAL
                         List<LiftingGear_Windows.Models.SyncResult> lst = new LiftingGear_Windows.Models.SyncResult().GetAll();
                         // Every entry except those of this EntityName with the same SyncId is
                         // saved back.
-                        lst = lst.Where(x => !(x.SyncId == item.SyncId && x.EntityName == item.EntityName)).ToList();
+                        lst = lst.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                         new LiftingGear_Windows.Models.SyncResult().SaveAll(lst);
 
                         SQLite.UpdateSyncResult(TABLE_NAME, "PipeDetailId", item.EntityId, item.SyncId);

@@ -182,8 +182,7 @@ namespace LiftingGear_Windows.DAL
                     {
                         id++;
                         // Rewrites the stored SyncResult list so that it drops only entries with
-                        // this EntityName and this SyncId, then saves that
-                        // list back through SaveAll.
+                        // this EntityName and this SyncId, then saves that list back through SaveAll.
                         var _folder = new SyncResult().GetAll();
                         _folder = _folder.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                         new SyncResult().SaveAll(_folder);

@@ -170,7 +170,7 @@ namespace LiftingGear_Windows.DAL
                     // Keeps every stored result except this item: with stored (SOP, "7"), (SOP,
                     // "9") and (Area, "3") and item (SOP, "7"), (SOP, "9") and (Area, "3") are
                     // handed to SaveAll.
-                    results = results.Where(x => !(x.SyncId == item.SyncId && x.EntityName == item.EntityName)).ToList();
+                    results = results.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
 
                    
                     new SyncResult().SaveAll(results);

@@ -210,7 +210,7 @@ namespace LiftingGear_Windows.DAL
                                     }
                                     finally
                                     {
-                                        if (!ReferenceEquals(bitmap, original) && bitmap != null) bitmap.Dispose();
+                                        if (!ReferenceEquals(bitmap, original)) bitmap.Dispose();
                                     }
                                 }
                             }

@@ -291,7 +291,7 @@ namespace LiftingGear_Windows.DAL
                     {
                         result++;
                         var results = new SyncResult().GetAll();
-                        results = results.Where(x => !(x.SyncId == item.SyncId && x.EntityName == item.EntityName)).ToList();
+                        results = results.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                         new SyncResult().SaveAll(results);
                         // Passes the UTMInspectId column, the server's EntityId and SyncId to
                         // UpdateSyncResult for the local row.
@@ -340,7 +340,7 @@ namespace LiftingGear_Windows.DAL
                         continue;
                     }
                     var results = new SyncResult().GetAll();
-                    results = results.Where(x => !(x.SyncId == item.SyncId && x.EntityName == item.EntityName)).ToList();
+                    results = results.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                     new SyncResult().SaveAll(results);
 
                     string insqry = "DELETE FROM  UTM_Item_Inspections where UTMInspectId = " + item.EntityId + ";";

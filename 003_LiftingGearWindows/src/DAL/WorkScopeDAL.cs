@@ -203,7 +203,7 @@ namespace LiftingGear_Windows.DAL
                         var backupsrs = new SyncResult().GetAll();
                         // SaveAll writes back every stored result except this item's (same SyncId
                         // and EntityName).
-                        backupsrs = backupsrs.Where(x => !(x.SyncId == item.SyncId && x.EntityName == item.EntityName)).ToList();
+                        backupsrs = backupsrs.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                         new SyncResult().SaveAll(backupsrs);
 
                         // Passes the server's EntityId for the WorkScopeId column, keyed by this
@@ -248,7 +248,7 @@ namespace LiftingGear_Windows.DAL
                     {
                         result++;
                         var backupsrs = new SyncResult().GetAll();
-                        backupsrs = backupsrs.Where(x => !(x.SyncId == item.SyncId && x.EntityName == item.EntityName)).ToList();
+                        backupsrs = backupsrs.Where(x => x.SyncId != item.SyncId || x.EntityName != item.EntityName).ToList();
                         new SyncResult().SaveAll(backupsrs);
                         string query = "DELETE FROM DailyWrokScope WHERE WorkScopeId = @id;";
                         var parameters = new List<SQLiteParameter> { new SQLiteParameter("@id", item.EntityId) };

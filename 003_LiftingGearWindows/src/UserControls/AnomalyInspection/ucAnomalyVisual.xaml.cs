@@ -46,7 +46,6 @@ namespace LiftingGear_Windows.UserControls.AnomalyInspection
                         vm.GotoChecklist -= Vm_GotoChecklist;
                     }
                     vm = ((ItemInspectionViewModel)DataContext);
-                    vm.GotoChecklist -= Vm_GotoChecklist;
                     vm.GotoChecklist += Vm_GotoChecklist;
                 }
             }

@@ -38,7 +38,6 @@ namespace LiftingGear_Windows.UserControls.NDTSection
                         vm.GotoChecklist -= Vm_GotoChecklist;
                     }
                     vm = (ItemInspectionViewModel)this.DataContext;
-                    vm.GotoChecklist -= Vm_GotoChecklist;
                     vm.GotoChecklist += Vm_GotoChecklist;
                 }
             }

@@ -41,7 +41,6 @@ namespace LiftingGear_Windows.UserControls.WinchInspection
                 {
                     if (vm != null) vm.GotoChecklist -= Vm_GotoChecklist;
                     vm = (ItemInspectionViewModel)DataContext;
-                    vm.GotoChecklist -= Vm_GotoChecklist;
                     vm.GotoChecklist += Vm_GotoChecklist;
 
                 }
