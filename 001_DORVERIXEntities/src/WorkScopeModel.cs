@@ -76,6 +76,7 @@ namespace DORVERIX.Entities
             {
                 if (SetProperty(ref _daysOnTask, value))
                     IsModified = true;
+                RaisePropertyChanged("PctCompleted");
             }
         }
         public decimal? TotalDaysOnTask
@@ -85,7 +86,6 @@ namespace DORVERIX.Entities
             {
                 if (SetProperty(ref _totalDaysOnTask, value))
                     IsModified = true;
-                RaisePropertyChanged("PctCompleted");
             }
         }
         public decimal? DaysRemaining
