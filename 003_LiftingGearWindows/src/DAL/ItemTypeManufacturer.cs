@@ -173,17 +173,18 @@ namespace LiftingGear_Windows.DAL
             List<ItemTypeManufacturerModel> manufacturers = new List<ItemTypeManufacturerModel>();
             try
             {
-                string query = @"SELECT * FROM Item_Type_Manufacturer WHERE LocalManId = @LocalManId";
+                string query = @"SELECT * FROM Item_Type_Manufacturer WHERE ItemTypeId = @ItemTypeId";
                 using (SQLiteCommand command = new SQLiteCommand(query, Connections.GetSqliteConnection()))
                 {
-                    command.Parameters.AddWithValue("@LocalManId", itemTypeId);
-                    using (SQLiteDataReader reader = command.ExecuteReader())
+                    command.Parameters.AddWithValue("@ItemTypeId", itemTypeId);
+                    command.Connection.Open();
+                    using (SQLiteDataReader reader = command.ExecuteReader(System.Data.CommandBehavior.CloseConnection))
                     {
                         while (reader.Read())
                         {
                             ItemTypeManufacturerModel manufacturer = new ItemTypeManufacturerModel
                             {
-                                ItemTypeManufactureId = Convert.ToInt32(reader["ItemTypeManufacturerId"]),
+                                ItemTypeManufactureId = Convert.ToInt32(reader["ItemTypeManufactureId"]),
                                 ItemTypeId = Convert.ToInt32(reader["ItemTypeId"]),
                                 ManufacturerId = Convert.ToInt32(reader["ManufacturerId"]),
                                 LocalManId = Convert.ToInt32(reader["LocalManId"]),
