@@ -102,7 +102,8 @@ namespace LiftingGear_Windows.UserControls.CustomControls
 
         public static readonly DependencyProperty MySelectedItemProperty =
             DependencyProperty.Register(
-                "MySelectedItem", typeof(object), typeof(ZentanorCombo));
+                "MySelectedItem", typeof(object), typeof(ZentanorCombo),
+                new PropertyMetadata(null, OnMySelectedItemChanged));
 
         public static readonly DependencyProperty MySelectedValueProperty =
             DependencyProperty.Register(
@@ -165,18 +166,25 @@ namespace LiftingGear_Windows.UserControls.CustomControls
             get => GetValue(MySelectedItemProperty);
             set
             {
-                // Bindings and styles set the dependency property directly and skip this setter.
-                // The label update, SelectionChanged and the dependent refill therefore run only
-                // when code assigns MySelectedItem. Assigning an equal item does nothing.
+                // Bindings and styles set the dependency property directly and skip this setter,
+                // so the label update, SelectionChanged and the dependent refill run in
+                // OnMySelectedItemChanged. Assigning the same item does nothing.
                 if (!Equals(
                         value,
                         GetValue(MySelectedItemProperty)))
                 {
                     SetValue(MySelectedItemProperty, value);
-                    SetDefaultLabelVisibility();
-                    OnSelectionChanged();
                 }
             }
+        }
+
+        private static void OnMySelectedItemChanged(
+            DependencyObject d,
+            DependencyPropertyChangedEventArgs e)
+        {
+            ZentanorCombo control = (ZentanorCombo)d;
+            control.SetDefaultLabelVisibility();
+            control.OnSelectionChanged();
         }
 
         public object MySelectedValue
