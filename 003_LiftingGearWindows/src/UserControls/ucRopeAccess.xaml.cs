@@ -1,9 +1,9 @@
 /*
  * Flags inspection grid rows as modified only when an edit really changes a value, closes an open
- * dropdown on any outside click, and shows inspection dates as month/day/year text. When a cell
- * enters edit mode, its bound property is read by reflection and stored under the row and binding
- * path; on commit, the editor's value is compared with that snapshot. The open ComboBox reference
- * is shared by the dropdown events and a control-wide mouse handler.
+ * dropdown on any outside click, and shows inspection dates in the culture's short date form. When
+ * a cell enters edit mode, its bound property is read by reflection and stored under the row and
+ * binding path; on commit, the editor's value is compared with that snapshot. The open ComboBox
+ * reference is shared by the dropdown events and a control-wide mouse handler.
  */
 using iTextSharp.text;
 using iTextSharp.text.pdf;
@@ -327,13 +327,14 @@ namespace LiftingGear_Windows.UserControls
         }
 
         /// <summary>
-        /// The slash in MM/dd/yyyy becomes the current culture's date separator. This runs on load
-        /// and after each date change, and clears the text when no date is set.
+        /// Writes the date in the current culture's short pattern, which the picker reads its text
+        /// back with, so day and month keep their places. This runs on load and after each date
+        /// change, and clears the text when no date is set.
         /// </summary>
         private static void FormatInspectDatePicker(DatePicker dp)
         {
             if (dp.SelectedDate.HasValue)
-                dp.Text = dp.SelectedDate.Value.ToString("MM/dd/yyyy");
+                dp.Text = dp.SelectedDate.Value.ToString("d");
             else
                 dp.Text = string.Empty;
         }
