@@ -259,8 +259,8 @@ namespace LiftingGear_Windows.ViewModels
 
         /// <summary>
         /// A name must be entered. When a stored name matches ignoring case, the save is an update
-        /// if the current model already has a StandardID. It is refused if the model has none and
-        /// the stored row has one. Otherwise the model is written as it is.
+        /// if that row is the current model and it already has a StandardID. It is refused if the
+        /// stored row is another one with a StandardID. Otherwise the model is written as it is.
         /// </summary>
         private void ExecuteSaveCommand(object obj)
         {
@@ -271,7 +271,7 @@ namespace LiftingGear_Windows.ViewModels
             else
             {
                 StandardTypeModel st = GetStandardType(CurrentModel.StandardName);
-                if (st != null && st.Id > 0 && CurrentModel.StandardID > 0)
+                if (st != null && st.Id > 0 && CurrentModel.StandardID > 0 && st.Id == CurrentModel.Id)
                 {
                     //Update the existing StandardType
                     CurrentModel.Id = st.Id;
