@@ -452,14 +452,14 @@ namespace LiftingGear_Windows.ViewModels
                     db.InsertUpdate(PopupModel.ItemType);
                 }
 
-                // Each link is written with ItemtypeCategoryId 0, and earlier links are not
-                // removed here.
+                // Each link is written with ItemtypeCategoryId 0 under ItemTypeID, or the local Id
+                // when ItemTypeID is 0, and earlier links are not removed here.
                 foreach (MultipleChoiceItem item in selectedCategoryIds)
                 {
                     ItemTypeCategoryModel model = new ItemTypeCategoryModel()
                     {
                         CategoryId = item.ID,
-                        ItemtypeId = PopupModel.ItemType.ItemTypeID,
+                        ItemtypeId = PopupModel.ItemType.ItemTypeID == 0 ? PopupModel.ItemType.Id : PopupModel.ItemType.ItemTypeID,
                         ItemtypeCategoryId = 0,
                         LocalItemTypeId = PopupModel.ItemType.Id
                     };
@@ -694,13 +694,13 @@ namespace LiftingGear_Windows.ViewModels
             var existing = db.GetExistingItemType(PopupModel.ItemType.Name);
 
             // If editing (ItemTypeID > 0), always use the passed name and ID
-            if (existing != null && existing.Id > 0 && CurrentModel.ItemTypeID > 0)
+            if (existing != null && existing.Id > 0 && CurrentModel.ItemTypeID > 0 && existing.Id == PopupModel.ItemType.Id)
             {
                 // Update mode: set the model to update the expected row
                 PopupModel.ItemType.ItemTypeID = existing.ItemTypeID;
-                // While editing (CurrentModel.ItemTypeID > 0), a row found by name lends its
-                // ItemTypeID, Id, SyncId, CreatedBy and IsNew, so InsertUpdate updates that row
-                // instead of adding a new one.
+                // While editing (CurrentModel.ItemTypeID > 0), the edited row found by name lends
+                // its ItemTypeID, Id, SyncId, CreatedBy and IsNew, so InsertUpdate updates that row
+                // instead of adding a new one. Another row of that name is a duplicate below.
                 PopupModel.ItemType.Id = existing.Id;
                 PopupModel.ItemType.SyncId = existing.SyncId;
                 PopupModel.ItemType.CreatedBy = existing.CreatedBy;
