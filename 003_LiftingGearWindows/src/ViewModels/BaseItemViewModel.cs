@@ -28,22 +28,38 @@ namespace LiftingGear_Windows.ViewModels
                 SetProperty(ref _currentItem, value);
                 if (_currentItem == null) return;
                 // Pictures map by list position to Pic1 to Pic4; any after the fourth are not
-                // shown, and slots with no picture at their index are not assigned here.
+                // shown, and slots with no picture at their index are emptied.
                 if (_currentItem.InspectionItemPictures != null && _currentItem.InspectionItemPictures.Count >= 1)
                 {
                     Pic1 = CommonMethods.GetBitmapImage(_currentItem.InspectionItemPictures[0].PicturePath, false);
+                }
+                else
+                {
+                    Pic1 = null;
                 }
                 if (_currentItem.InspectionItemPictures != null && _currentItem.InspectionItemPictures.Count >= 2)
                 {
                     Pic2 = CommonMethods.GetBitmapImage(_currentItem.InspectionItemPictures[1].PicturePath, false);
                 }
+                else
+                {
+                    Pic2 = null;
+                }
                 if (_currentItem.InspectionItemPictures != null && _currentItem.InspectionItemPictures.Count >= 3)
                 {
                     Pic3 = CommonMethods.GetBitmapImage(_currentItem.InspectionItemPictures[2].PicturePath, false);
                 }
+                else
+                {
+                    Pic3 = null;
+                }
                 if (_currentItem.InspectionItemPictures != null && _currentItem.InspectionItemPictures.Count >= 4)
                 {
                     Pic4 = CommonMethods.GetBitmapImage(_currentItem.InspectionItemPictures[3].PicturePath, false);
+                }
+                else
+                {
+                    Pic4 = null;
                 }
             }
         }
