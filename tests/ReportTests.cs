@@ -258,6 +258,17 @@ namespace LiftingGear.Tests
         }
 
         [Fact]
+        public void ItemPdfForSubCategoryTwoPrintsTheInspectionStandard()
+        {
+            // ExecuteAddpdf22's loop for subcategory 2.
+            var item = vm.OriginalList[0];
+            item.StandardName = "EN 13889";
+            var doc = new Document(PageSize.A4, 36, 36, 72, 72);
+            var (_, text) = Write(doc, w => Call("BodySectionWithTwoColumns1", w, doc, "Corrective Action Reports", item));
+            Assert.Contains("Inspection Standard:EN 13889", text);
+        }
+
+        [Fact]
         public void DocketListsTheGridRows()
         {
             // The Test & Visual list's Docket button on its Test Item Register rows. ExecuteDocketpdf's

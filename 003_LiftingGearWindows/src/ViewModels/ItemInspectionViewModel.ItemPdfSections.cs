@@ -531,7 +531,7 @@ namespace LiftingGear_Windows.ViewModels
             cell1.VerticalAlignment = Element.ALIGN_TOP;
             cell1.HorizontalAlignment = Element.ALIGN_LEFT;
             nestedTable1.AddCell(cell1);
-            PdfPCell cell2 = new PdfPCell(new Phrase(" Inspection Standard:" + data.InspectDate));
+            PdfPCell cell2 = new PdfPCell(new Phrase(" Inspection Standard:" + data.StandardName));
             cell2.VerticalAlignment = Element.ALIGN_MIDDLE;
             cell2.HorizontalAlignment = Element.ALIGN_LEFT;
             nestedTable1.AddCell(cell2);
