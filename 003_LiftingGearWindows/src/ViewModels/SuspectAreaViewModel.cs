@@ -67,6 +67,7 @@ namespace LiftingGear_Windows.ViewModels
                     SuspectArea = item,
                 });
             }
+            OriginalList = SuspectAreasCollection.ToList();
         }
         private void ExecuteBackCommand(object obj)
         {
