@@ -165,6 +165,12 @@ namespace LiftingGear.Tests
             Assert.Contains(dal.Fetch(1001).DailyWorkScopeList, x => x.WorkScope == "Blasting");
             Assert.Equal(75m, vm.DailyWorkScopeTotals.PctCompleted);
             Assert.Equal("Blasting is 75% completed", vm.CurrentModel.Activity);
+
+            // Editing the row's days on task in the grid refreshes its shown percentage.
+            var changed = new List<string>();
+            row.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+            row.DaysOnTask = 7;
+            Assert.Contains("PctCompleted", changed);
         }
 
         [Fact]

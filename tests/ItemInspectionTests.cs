@@ -242,6 +242,16 @@ namespace LiftingGear.Tests
         }
 
         [Fact]
+        public void AThreeMonthPeriodMovesTheNextExamWithTheInspectDate()
+        {
+            // The editor's period combo (ComboBox_SelectionChanged) sets 3 months, then the date is changed.
+            var item = new ItemInspectionDataModel { InspectDate = "01/10/2026" };
+            item.NextExamDuration = 3;
+            item.InspectDate = "02/20/2026";
+            Assert.Equal("2026-05-20", item.DateNextThExam);
+        }
+
+        [Fact]
         public void AnItemWithoutSubCategoryIsRefusedByTheServerAndStaysUnsynced()
         {
             var model = Item("X-1", 0);

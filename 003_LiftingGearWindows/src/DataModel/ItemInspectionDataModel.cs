@@ -581,9 +581,9 @@ namespace LiftingGear_Windows.DataModel
                 SetProperty(ref _inspectdate, value);
 
 
-                // The next exam date is recomputed here only when the combo index is 1 or above.
-                // It uses whatever _nextExamDuration currently holds.
-                if (NextExamSelectedIndex > 0)
+                // The next exam date is recomputed here only when a duration is set, which the
+                // combo index gives from 3 months up.
+                if (_nextExamDuration > 0)
                 {
                     // A modal dialog is shown from inside the setter, which blocks the caller
                     // until the user closes it.
@@ -1606,8 +1606,6 @@ namespace LiftingGear_Windows.DataModel
                     int duration = 6;
                     switch (value)
                     {
-                        // With a duration of 3, NextExamSelectedIndex is 0, and the recompute in
-                        // InspectDate does not run for that index.
                         case 0: duration = 3; break;
                         case 1: duration = 6; break;
                         case 2: duration = 12; break;
