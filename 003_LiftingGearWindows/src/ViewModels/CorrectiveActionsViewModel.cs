@@ -438,7 +438,7 @@ namespace LiftingGear_Windows.ViewModels
         {
             if (SelectedAuditCategory != null)
             {
-                ItemTypes = SQLite.GetAll<ItemTypeModel>("", "select * from itemtype where itemtypeid in (select itemtypeid from itemtypecategory where categoryid in (" + SelectedAuditCategory.CategoryId.ToString() + ")) order by name");
+                ItemTypes = SQLite.GetAll<ItemTypeModel>("", "select * from itemtype where itemtypeid in (select itemtypeid from itemtypecategory where categoryid in (" + categoryId.ToString() + ")) order by name");
             }
         }
         private void SetHeader(PdfWriter writer, Document doc, string title)
