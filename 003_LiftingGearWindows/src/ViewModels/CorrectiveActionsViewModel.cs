@@ -1956,6 +1956,9 @@ namespace LiftingGear_Windows.ViewModels
                             model.Pic3 = image;
                             model.Pic3Present = true;
                             break;
+                        case 3:
+                            model.Pic4 = image;
+                            break;
                     }
                 });
             }
