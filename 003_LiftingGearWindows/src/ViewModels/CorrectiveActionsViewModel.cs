@@ -2079,7 +2079,8 @@ namespace LiftingGear_Windows.ViewModels
                             // The row is removed on the UI thread because the bound
                             // ObservableCollection must only change there. It is removed after
                             // either message, so it happens whether or not the remote delete
-                            // worked.
+                            // worked. It leaves OriginalList too, so a search doesn't bring it back.
+                            OriginalList.Remove(CurrentModel);
                             ItemsCollection.Remove(CurrentModel);
                         });
                     }
